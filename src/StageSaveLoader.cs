@@ -239,8 +239,8 @@ public class StageSaveLoader : MonoBehaviour
         }
 
         // Looks the references up again so enforceIntegrity works even if Start has not run yet.
-        spawn = transform.Find("SpawnAnimated").gameObject;
-        goal = transform.Find("Goal").gameObject;
+        this.spawn = transform.Find("SpawnAnimated").gameObject;
+        this.goal = transform.Find("Goal").gameObject;
         levelSides = this.transform.Find("LevelSides");
         boosterParent = transform.Find("PlaceableTray");
         snackParent = transform.Find("Snacks");

@@ -1,0 +1,61 @@
+// The engine's part at start: the boot scene's objects (GlobalControl and its services), built in code.
+using System.Reflection;
+using UnityEngine;
+
+public static class Boot
+{
+    /// <summary>A blank placeholder sprite (no art here).</summary>
+    public static Sprite Blank(string name = "blank")
+    {
+        Sprite s = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+        s.name = name;
+        return s;
+    }
+
+    public static Sprite[] Blanks(int count)
+    {
+        var list = new Sprite[count];
+        for (int i = 0; i < count; i++) list[i] = Blank("blank" + i);
+        return list;
+    }
+
+    public static AnimationCurve Linear() { return new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)); }
+
+    public static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    /// <summary>GlobalControl: scene changes, shared sprites, sounds, nearby users, notifications and Firebase, kept across scenes.</summary>
+    public static GameObject BuildGlobalControl()
+    {
+        var gc = new GameObject("GlobalControl");
+        gc.AddComponent<DontDestroyOnLoad>();
+        var things = gc.AddComponent<GlobalThings>();
+        things.ratIcons = Blanks(5); things.cheeseIcons = Blanks(5); things.achRewards = Blanks(10); things.graveStones = Blanks(5);
+        gc.AddComponent<SceneControl>();
+        var soundObject = Child(gc, "SoundControl");
+        var sound = soundObject.AddComponent<SoundControl>();
+        foreach (FieldInfo f in typeof(SoundControl).GetFields())
+        {
+            if (f.FieldType == typeof(AudioSource))
+                f.SetValue(sound, Source(soundObject, f.Name));
+            else if (f.FieldType == typeof(AudioSource[]))
+                f.SetValue(sound, new[] { Source(soundObject, f.Name + "0"), Source(soundObject, f.Name + "1") });
+        }
+        gc.AddComponent<NearUsers>();
+        gc.AddComponent<Notifications>();
+        gc.AddComponent<FireBaseEvents>();
+        return gc;
+    }
+
+    static AudioSource Source(GameObject parent, string name)
+    {
+        var source = Child(parent, name).AddComponent<AudioSource>();
+        source.playOnAwake = false;
+        source.clip = AudioClip.Create(name, 44100, 1, 44100, false);
+        return source;
+    }
+}
