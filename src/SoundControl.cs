@@ -154,8 +154,8 @@ public class SoundControl : MonoBehaviour {
 			if (menuMusic.isPlaying) {
 				if (fadeIntoLevel < 0.5f) {
 					// First half of the progress fades menu music out; for example progress 0.3
-					// gives volume 0.6.
-					menuMusic.volume = fadeIntoLevel * 2;
+					// gives volume 0.4.
+					menuMusic.volume = 1 - fadeIntoLevel * 2;
 				} else {
 					menuMusic.volume = 0;
 					menuMusic.Stop ();
@@ -176,7 +176,7 @@ public class SoundControl : MonoBehaviour {
 			}
 			if (mainTheme.isPlaying) {
 				if (fadeIntoMenu < 0.5f) {
-					mainTheme.volume = fadeIntoMenu * 2;
+					mainTheme.volume = 1 - fadeIntoMenu * 2;
 				} else {
 					mainTheme.volume = 0;
 					mainTheme.Stop ();

@@ -46,9 +46,7 @@ public class TopText : MonoBehaviour {
 		//time played since creation of the save file
 		lastSecondAdd += Time.unscaledDeltaTime;
 		if (lastSecondAdd > 1) {
-			lastSecondAdd = 0;
-			// Counts one second per threshold crossing; the leftover beyond 1 is dropped, so it
-			// runs slightly slow.
+			lastSecondAdd -= 1;
 			PlayerPrefs.SetInt ("secondsplayed", PlayerPrefs.GetInt ("secondsplayed") + 1);
 		}
 		//fps
@@ -56,19 +54,18 @@ public class TopText : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Strict greater-than comparisons: exactly 3600 prints "60m " and exactly 60 prints "1m ".
 	/// Seconds are shown only when under an hour, so 3725 gives "1h 2m ".
 	/// </summary>
 	public static string secondsToString(float seconds){
 		string text = "";
 		bool justSeconds = true;
-		if (seconds / 3600f > 1) {
+		if (seconds / 3600f >= 1) {
 			text += Mathf.FloorToInt (seconds / 3600f) +"h ";
 			seconds -= Mathf.FloorToInt (seconds/3600f) * 3600f;
 			justSeconds = false;
 		}
 
-		if (seconds / 60f > 1) {
+		if (seconds / 60f >= 1) {
 			text += Mathf.FloorToInt (seconds / 60f) + "m ";
 			seconds -= Mathf.FloorToInt (seconds/60f) * 60f;
 		}

@@ -44,6 +44,7 @@ public class ZoomCamera : MonoBehaviour {
                 if (moveTime > 1)
                 {
                     r.height = showPos;
+                    r.y = 1 - r.height;
                     cam.rect = r;
                 }
 
