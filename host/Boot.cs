@@ -55,6 +55,7 @@ public static class Boot
     {
         var source = Child(parent, name).AddComponent<AudioSource>();
         source.playOnAwake = false;
+        source.loop = name.Contains("Music") || name.Contains("Theme");
         source.clip = AudioClip.Create(name, 44100, 1, 44100, false);
         return source;
     }
