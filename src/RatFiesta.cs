@@ -9,6 +9,22 @@ public class RatFiesta : MonoBehaviour
 {
 	public Vector3 bombPos;
 
+	/// <summary>
+	/// Each rat under this object falls at a speed picked between these, in units per frame at
+	/// 60 fps; RatFiestaRatMovement.Speed has no inspector field, so it is handed out here.
+	/// </summary>
+	public int minRatSpeed = 2;
+
+	public int maxRatSpeed = 4;
+
+	void Start()
+	{
+		foreach (RatFiestaRatMovement rat in GetComponentsInChildren<RatFiestaRatMovement>())
+		{
+			rat.Speed = Random.Range(minRatSpeed, maxRatSpeed + 1);
+		}
+	}
+
 	void Update()
 	{
 		if (bombPos == Vector3.zero && Input.GetMouseButtonDown(0))

@@ -44,7 +44,7 @@ public class RatFiestaTimerTextUpdate : MonoBehaviour
 		else
 		{
 			// timesUp is static, so once any instance sees the timer expire the countdown text
-			// stops updating.
+			// stops updating until resetFiestaTimer starts a new wait.
 			if (!timesUp)
 			{
 				updateText.text = getTimeLeftText(unlockSeconds - (SpawnHoleController.getSecondsFromBoot() - PlayerPrefs.GetInt("fiest")));
@@ -55,6 +55,7 @@ public class RatFiestaTimerTextUpdate : MonoBehaviour
 	public void resetFiestaTimer()
 	{
 		PlayerPrefs.SetInt("fiest", SpawnHoleController.getSecondsFromBoot());
+		timesUp = false;
 	}
 
 	/// <summary>

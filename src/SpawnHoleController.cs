@@ -389,6 +389,7 @@ public class SpawnHoleController : MonoBehaviour
 
 	public void triggerTutorial(int type)
 	{
+		tutPopup.askToSpawn(type, ratInfos.GetChild(type).position);
 	}
 	
 	public void hideTutorial()

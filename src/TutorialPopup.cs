@@ -31,9 +31,9 @@ public class TutorialPopup : MonoBehaviour
 	public string[] tutText = new string[]{"What he lacks in abilities he makes up for in attitude!", "Will destroy the first obstacle he comes to contact with", "Can survive a single hit from any sharp obstacle", "Blows up on impact and destroys objects within its radius", "Glides forward as long as his space suit is intact"};
 
 	/// <summary>
-	/// -1 means nothing is waiting; it starts at 0, so the first hide may spawn type 0.
+	/// -1 means nothing is waiting.
 	/// </summary>
-	private int typeWaiting;
+	private int typeWaiting = -1;
 
 	private Vector3 posWaiting;
 
