@@ -183,15 +183,18 @@ public class MetaControl : MonoBehaviour
             if(starAnimTime > 3f)
             {
                 starAnimTime = 3f;
-                GameObject g = Instantiate(lidFlyerPrefab);
-                LidFlyer l = g.GetComponent<LidFlyer>();
-                // Uses the third animated star, so reaching this point needs at least three stars.
-                g.transform.position = animatedStars[2].transform.position;
-                l.profileButton = profileButton;
-                l.uiTarget = uiTarget;
-                l.FastStart();
-                profileButton.AddLid();
-                soundControl.playSound(soundControl.lidLevels);
+                // Only three stars earn a lid, which flies from the third star.
+                if(animatedStars.Count == 3)
+                {
+                    GameObject g = Instantiate(lidFlyerPrefab);
+                    LidFlyer l = g.GetComponent<LidFlyer>();
+                    g.transform.position = animatedStars[2].transform.position;
+                    l.profileButton = profileButton;
+                    l.uiTarget = uiTarget;
+                    l.FastStart();
+                    profileButton.AddLid();
+                    soundControl.playSound(soundControl.lidLevels);
+                }
                 if(lidToOpen != null)
                 {
                     // The level index is offset by 2 to match the child order under levelParent.
@@ -335,6 +338,7 @@ public class MetaControl : MonoBehaviour
                     startPos = main.anchoredPosition3D;
                     endPos = partLocations[1].GetComponent<RectTransform>().anchoredPosition3D + startPos;
                 }
+                sd.UpdateScreen(direction);
             }
         }
         else
@@ -345,8 +349,8 @@ public class MetaControl : MonoBehaviour
             moveTime = 0.999f;
             startPos = main.anchoredPosition3D;
             endPos = partLocations[2].GetComponent<RectTransform>().anchoredPosition3D + startPos;
+            sd.UpdateScreen(direction);
         }
-        sd.UpdateScreen(direction);
     }
 
     public void moveToshopFromFactory()

@@ -144,8 +144,8 @@ public class SceneControl : MonoBehaviour
 	}
 
 	/// <summary>
-	/// MetaControl reads openInLevels in its Start, so this must find it before that; the map's
-	/// screen tracker (ScreenDrag) is moved to the levels screen with it.
+	/// MetaControl reads openInLevels in its Start, so this must find it before that; its instant
+	/// move puts the menu on the level map, screen tracker (ScreenDrag) and all.
 	/// </summary>
 	void openInLevels()
 	{
@@ -158,7 +158,9 @@ public class SceneControl : MonoBehaviour
 		mc.openInLevels = true;
 		if (mc.sd != null)
 		{
-			mc.sd.UpdateScreen(4);
+			mc.instant = true;
+			mc.move(4);
+			mc.instant = false;
 		}
 	}
 

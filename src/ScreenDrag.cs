@@ -77,6 +77,7 @@ public class ScreenDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 
 	public void OnDrag(PointerEventData pointerdata)
 	{
+		MoveMain(pointerdata.position);
 	}
 
 	public void OnEndDrag(PointerEventData pointerdata)
