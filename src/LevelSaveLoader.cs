@@ -178,9 +178,9 @@ public class LevelSaveLoader : MonoBehaviour {
             for (int i = 0; i < linesLevel.Length; i++) {
                 allLines[i] = linesLevel[i];
             }
-            // The editor pairs lines (1,2), (3,4), ... and stops before the last two lines. With 6
-            // stage lines only slots 10 and 11 are filled, and slot 12 stays null.
-            for (int i = 1; i < linesStages.Length - 2; i += 2) {
+            // Builds pair lines (0,1), (2,3), ... as on device. With 6 stage lines this fills slots 10
+            // to 12.
+            for (int i = 0; i < linesStages.Length - 1; i += 2) {
                 allLines[linesLevel.Length + Mathf.FloorToInt(i / 2f)] = linesStages[i] + " " + linesStages[i + 1];
             }
             return allLines;

@@ -1,0 +1,182 @@
+// Issue 4: the shipped data files, and loading level N into stages on the game path.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class LevelLoadTests : World
+{
+    // The level scene's StageController: a LevelSaveLoader fed the data files as TextAssets.
+    static LevelSaveLoader Controller(out Transform helmets)
+    {
+        Application.isMobilePlatform = true;
+        helmets = new GameObject("HelmetParent").transform;
+        var loader = new GameObject("StageController").AddComponent<LevelSaveLoader>();
+        loader.stagePrefab = Kit.Stage(Kit.Pieces(), true);
+        loader.levelFileProduction = new TextAsset(File.ReadAllText(Kit.Data("LevelDataProduction.txt")));
+        loader.stageFile = new TextAsset(File.ReadAllText(Kit.Data("stagesData.txt")));
+        loader.helmetParent = helmets;
+        return loader;
+    }
+
+    static Transform Stage(LevelSaveLoader loader, int i) { return loader.transform.GetChild(i); }
+
+    [Fact]
+    public void SavedLevelLoadsIntoStagesWithTheirPieces()
+    {
+        PlayerPrefs.SetInt("ltbl", 12);
+        var loader = Controller(out Transform helmets);
+        FrameLoop.Step();
+
+        // ltbl 12: stage 0 = snacks, steam nozzle, valve; stage 1 = snack, three spikes, a tray booster.
+        Assert.Equal(12, loader.levelTarget);
+        Assert.Equal(2, loader.transform.childCount);
+        Transform s0 = Stage(loader, 0), s1 = Stage(loader, 1);
+        Assert.Equal(new Vector3(22, 0, 0), s1.localPosition);
+        Assert.Equal(new Vector3(1, 5, 0), s0.GetComponent<StageInstance>().spawn.localPosition);
+        Assert.Equal(new Vector3(-1, -1, 0), s1.GetComponent<StageInstance>().goal.localPosition);
+        Assert.Equal(new[] { "SpawnAnimated", "Goal", "LevelSides", "PlaceableTray", "Snacks", "SteamNozzle(Clone)", "Valve(Clone)" },
+            s0.Cast<Transform>().Select(t => t.name));
+        Assert.Equal(new Vector3(-4, -3, 0), s0.GetChild(5).localPosition);
+        Assert.Equal(2, s0.Find("Snacks").childCount);
+        Assert.Equal(new Vector3(1, 1, 1), s0.Find("Snacks").GetChild(1).localPosition);
+        Assert.Equal(3, s1.Cast<Transform>().Count(t => t.name == "Spike(Clone)"));
+
+        // Each spike's helmet collider moved to HelmetParent where the spike stands, and is on.
+        Assert.Equal(3, helmets.childCount);
+        Assert.Equal(new Vector2(26, -3), (Vector2)helmets.GetChild(0).position);
+        Assert.True(helmets.GetChild(2).GetComponent<CircleCollider2D>().enabled);
+
+        // From level 1 on, the tray booster is put at a random free spot inside the play area.
+        Transform booster = s1.Find("PlaceableTray").GetChild(0);
+        Assert.Equal(6, s1.GetComponent<StageSaveLoader>().getObjectType(booster.gameObject));
+        Assert.NotEqual(new Vector3(4, 2, 1), booster.localPosition);
+        Assert.InRange(booster.localPosition.x, -7.53f, 7.53f);
+        Assert.InRange(booster.localPosition.y, -5.6f, 3.08f);
+        Assert.False(s1.Find("PlaceableTray").GetComponent<PlaceableTray>().enableTutorial);
+        Assert.Empty(Debug.errors);
+    }
+
+    [Fact]
+    public void StageFileLinesPairIntoLevelsAfterTheLevelFileAndNextPrevWrap()
+    {
+        PlayerPrefs.SetInt("ltbl", 30);
+        var loader = Controller(out _);
+        FrameLoop.Step();
+        // Slot 30 = stage lines 0 and 1.
+        Assert.Equal(2, loader.transform.childCount);
+        Assert.Equal(new Vector3(-3, 4, 0), Stage(loader, 0).Find("SpawnAnimated").localPosition);
+        Assert.Equal(new Vector3(3, 4, 0), Stage(loader, 1).Find("SpawnAnimated").localPosition);
+
+        // Below 0 wraps to the last slot, 35 = stage lines 10 and 11.
+        loader.levelTarget = 0;
+        loader.loadPrev();
+        Assert.Equal(35, loader.levelTarget);
+        Assert.Equal(2, loader.transform.childCount);
+        Assert.Equal(new Vector3(-3, 4, 0), Stage(loader, 1).Find("SpawnAnimated").localPosition);
+        Assert.Equal(new Vector3(3, -2, 0), Stage(loader, 0).Find("Goal").localPosition);
+
+        // Past the last slot wraps to level 0: one stage, its tray booster left in place for the tutorial.
+        loader.loadNext();
+        Assert.Equal(0, loader.levelTarget);
+        Assert.Equal(1, loader.transform.childCount);
+        Transform tray = Stage(loader, 0).Find("PlaceableTray");
+        Assert.Equal(new Vector3(-4, 1, 1), tray.GetChild(0).localPosition);
+        Assert.True(tray.GetComponent<PlaceableTray>().enableTutorial);
+        Assert.Empty(Debug.errors);
+    }
+
+    [Fact]
+    public void LevelTargetPastTheMergedListBuildsNoStage()
+    {
+        PlayerPrefs.SetInt("ltbl", 36);
+        var loader = Controller(out _);
+        FrameLoop.Step();
+        Assert.Equal(0, loader.transform.childCount);
+        Assert.Contains(Debug.errors, e => e.Contains("IndexOutOfRange"));
+    }
+}
+
+/// <summary>Plain prefabs for the loaders and the editor tools (names, tags, colliders and the parts the scripts read).</summary>
+static class Kit
+{
+    static readonly string[] Names = { "Brick", "Spike", "Poison", "Saw", "Valve", "Snack", "Booster", "Domino",
+        "MoverBlock", "Arrows", "Button", "DoubleBooster", "PortalOut", "PortalBooster", "Metal", "SteamNozzle" };
+    static readonly string[] Tags = { "Brick", "Spike", "Poison", "Saw", "Valve", "Star", "Booster", "Domino",
+        "Brick", "Untagged", "TriggerButton", "Booster", "Portal", "Booster", "Brick", "SteamNozzle" };
+
+    /// <summary>The path of a shipped data file (Assets/Resources above the test's folder).</summary>
+    public static string Data(string file)
+    {
+        for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+        {
+            string path = Path.Combine(dir.FullName, "Assets", "Resources", file);
+            if (File.Exists(path)) return path;
+        }
+        throw new FileNotFoundException(file);
+    }
+
+    static GameObject holder;
+
+    /// <summary>Prefabs live under an inactive holder (one per test world), so they never run themselves.</summary>
+    public static GameObject Holder()
+    {
+        if (holder != null) return holder;
+        holder = new GameObject("Prefabs");
+        holder.SetActive(false);
+        return holder;
+    }
+
+    public static GameObject Make(string name, string tag = "Untagged", Transform parent = null)
+    {
+        var go = new GameObject(name) { tag = tag };
+        go.transform.SetParent(parent ?? Holder().transform, false);
+        return go;
+    }
+
+    /// <summary>The prefab list in index order (StageSaveLoader.prefabs == GeneratorTool.prefabs).</summary>
+    public static GameObject[] Pieces()
+    {
+        var list = new GameObject[Names.Length];
+        for (int i = 0; i < list.Length; i++)
+        {
+            var go = list[i] = Make(Names[i], Tags[i]);
+            if (i == 0 || i == 7 || i == 8 || i == 14) go.AddComponent<BoxCollider2D>();
+            if (i == 1 || i == 2) go.AddComponent<BoxCollider2D>().isTrigger = true;
+            if (i == 3 || i == 4 || i == 5 || i == 6 || i == 10 || i == 11 || i == 13) go.AddComponent<CircleCollider2D>().isTrigger = true;
+            if (i == 1 || i == 3) { var helmet = Make("HelmetCollider", "Untagged", go.transform).AddComponent<CircleCollider2D>(); helmet.isTrigger = true; helmet.enabled = false; }
+            if (i == 4) go.AddComponent<Valve>();
+            if (i == 7 || i == 8) go.AddComponent<Rigidbody2D>().isKinematic = i == 8;
+            if (i == 14) go.layer = 11;
+            if (i == 15) { var steam = Make("Steam", "Steam", go.transform); steam.AddComponent<BoxCollider2D>().isTrigger = true; steam.SetActive(false); }
+            if (i == 6 || i == 11 || i == 13)
+            {
+                go.AddComponent<Animator>();
+                var booster = go.AddComponent<Booster>();
+                booster.boosterType = i == 6 ? 1 : i == 11 ? 2 : 3;
+                booster.rotatable = true;
+                booster.smoke = Make("Smoke", "Untagged", go.transform).AddComponent<Animator>();
+            }
+        }
+        return list;
+    }
+
+    /// <summary>The stage prefab (StageSaveLoader + StageInstance, children 0..4 in the loaders' order); editor scenes unparent it.</summary>
+    public static GameObject Stage(GameObject[] pieces, bool withTray)
+    {
+        var stage = Make("Stage");
+        var spawn = Make("SpawnAnimated", "Untagged", stage.transform);
+        var goal = Make("Goal", "Goal", stage.transform);
+        goal.AddComponent<CircleCollider2D>().isTrigger = true;
+        var sides = Make("LevelSides", "Untagged", stage.transform);
+        Make("Collider", "LevelSides", sides.transform).SetActive(false);
+        var tray = Make("PlaceableTray", "Untagged", stage.transform);
+        if (withTray) tray.AddComponent<PlaceableTray>();
+        Make("Snacks", "Untagged", stage.transform);
+        stage.AddComponent<StageSaveLoader>().prefabs = pieces;
+        var instance = stage.AddComponent<StageInstance>();
+        instance.spawn = spawn.transform; instance.goal = goal.transform; instance.boosters = tray.transform; instance.sides = sides.transform;
+        return stage;
+    }
+}
