@@ -34,9 +34,10 @@ public class StoreControl : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Has no effect.
+	/// Buys this much dust through the store; it is added once the purchase is paid.
 	/// </summary>
 	public void BuyButtonClick(int dust)
 	{
+		Stores.Store.Purchase("dust" + dust, paid => { if (paid) PlayerPrefs.SetInt("dust", PlayerPrefs.GetInt("dust") + dust); });
 	}
 }

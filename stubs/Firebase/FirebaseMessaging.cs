@@ -19,6 +19,12 @@ namespace Firebase.Messaging
 		static string token;
 
 		/// <summary>
+		/// False on a device without the messaging service: listeners join but no token comes. Set by tests; Reset
+		/// makes it true.
+		/// </summary>
+		public static bool available = true;
+
+		/// <summary>
 		/// The token is made when the first listener joins and is handed to each listener as it joins.
 		/// </summary>
 		public static event EventHandler<TokenReceivedEventArgs> TokenReceived
@@ -26,6 +32,10 @@ namespace Firebase.Messaging
 			add
 			{
 				tokenReceived += value;
+				if (!available)
+				{
+					return;
+				}
 				if (token == null)
 				{
 					token = FirebaseApp.NewKey() + FirebaseApp.NewKey();
@@ -42,6 +52,7 @@ namespace Firebase.Messaging
 		{
 			tokenReceived = null;
 			token = null;
+			available = true;
 		}
 	}
 }
