@@ -124,9 +124,9 @@ public class LevelRewards : MonoBehaviour
 		for (int i = 0; i < nearUsers.users.Count; i++)
 		{
 			GameObject obj = Instantiate(stickers[0]);
-			// StickerType is parsed as an integer, so a non-numeric value throws. The result is
-			// clamped to the range 1 to stickerSprites.Length.
-			int sprite = Mathf.Clamp(int.Parse(nearUsers.users[i].StickerType) - 1, 1, stickerSprites.Length);
+			// StickerType is parsed as an integer, so a non-numeric value throws. The 1-based type is
+			// clamped to the range 1 to stickerSprites.Length, then made an index.
+			int sprite = Mathf.Clamp(int.Parse(nearUsers.users[i].StickerType), 1, stickerSprites.Length) - 1;
 			obj.GetComponent<SpriteRenderer>().sprite = stickerSprites[sprite];
 			PlayerIcon pi = obj.GetComponent<PlayerIcon>();
 			pi.playerName = nearUsers.users[i].PlayerName;

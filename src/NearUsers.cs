@@ -56,6 +56,11 @@ public class NearUsers : MonoBehaviour
 		{
 			updateWanted = true;
 		}
+		// A player who stops taking part (ProximityOptions.Cancel clears the name) leaves the list.
+		if (!takesPart() && users.Count > 0)
+		{
+			updateWanted = true;
+		}
 		if (updateWanted)
 		{
 			UpdateUsers();
