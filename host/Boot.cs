@@ -34,7 +34,7 @@ public static class Boot
         var gc = new GameObject("GlobalControl");
         gc.AddComponent<DontDestroyOnLoad>();
         var things = gc.AddComponent<GlobalThings>();
-        things.ratIcons = Blanks(5); things.cheeseIcons = Blanks(5); things.achRewards = Blanks(10); things.graveStones = Blanks(5);
+        things.ratIcons = Blanks(5); things.cheeseIcons = Blanks(5); things.achRewards = Blanks(11); things.graveStones = Blanks(5);
         gc.AddComponent<SceneControl>();
         var soundObject = Child(gc, "SoundControl");
         var sound = soundObject.AddComponent<SoundControl>();
@@ -46,6 +46,7 @@ public static class Boot
                 f.SetValue(sound, new[] { Source(soundObject, f.Name + "0"), Source(soundObject, f.Name + "1") });
         }
         gc.AddComponent<NearUsers>();
+        gc.AddComponent<LocationGetter>();
         gc.AddComponent<Notifications>();
         gc.AddComponent<FireBaseEvents>();
         return gc;
