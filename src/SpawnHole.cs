@@ -210,14 +210,16 @@ public class SpawnHole : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Unlike the fiesta version this writes back into secondsLeft, but Update recomputes it each
-	/// frame first.
+	/// Works on a copy of secondsLeft: the tray, the ad button and clicks read the field between
+	/// updates.
 	/// </summary>
 	private string getTimeLeftText()
 	{
 		string timeLeft = string.Empty;
 		
 		bool secondsLocked = true;
+
+		float secondsLeft = this.secondsLeft;
 
 		if (secondsLeft / 3600 > 1)
 		{

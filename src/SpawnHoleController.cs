@@ -129,7 +129,7 @@ public class SpawnHoleController : MonoBehaviour
 				stamp = 0;
 			}
 			
-			int newRatType = PlayerPrefs.GetInt("rhbt" + i);
+			int newRatType = PlayerPrefs.GetInt("rhbt" + i, -1);
 			
 			holeReset(i, newRatType, stamp, true);
 		}
