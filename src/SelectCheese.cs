@@ -195,7 +195,8 @@ public class SelectCheese : MonoBehaviour {
 	public void updateGooStates(){
 		for (int i = 0; i < gooPrices.Length; i++) {
 			GameObject g=gooPrices[i].transform.parent.gameObject;
-			if(PlayerPrefs.GetInt("ctu"+i)==0){
+			//juice 0 is the starter one; level rewards unlock the others (ctu type+1)
+			if(PlayerPrefs.GetInt("ctu"+i,i==0?1:0)==0){
 				g.GetComponent<JuiceDrag>().enabled=false;
 				g.GetComponent<Image>().color=Color.grey;
 				g.transform.GetChild(0).GetComponent<Image>().color=Color.grey;
@@ -220,7 +221,7 @@ public class SelectCheese : MonoBehaviour {
 		//manage having activated machine in the past
 		bool atLeastOne=false;
 		for (int i = 0; i < containerCount; i++) {
-			cheesesBuilding[i]=PlayerPrefs.GetInt("fct"+i);
+			cheesesBuilding[i]=PlayerPrefs.GetInt("fct"+i,-1);
 
 			//if the hole has animation
 			if(cheesesBuilding[i]>=0){
