@@ -1,7 +1,11 @@
 // The start: does the engine's part for one run: boot objects, the level scene's builder, scripted play, a report.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public static class Program
 {
@@ -10,9 +14,63 @@ public static class Program
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         PlayerPrefs.UseFile(Environment.GetEnvironmentVariable("PREFS_FILE") ?? "playerprefs.txt");
-        Boot.BuildGlobalControl();
+        GameObject gc = Boot.BuildGlobalControl();
+        SceneManager.sceneBuilder = name => { if (name == "LevelBase") LevelScene.Build(); };
         FrameLoop.Step();
-        Console.WriteLine("Booted: " + (GameObject.Find("GlobalControl") != null));
+
+        // The level to play goes through "ltbl", as the level map passes it (LevelChooser).
+        if (args.Length > 0) PlayerPrefs.SetInt("ltbl", int.Parse(args[0], CultureInfo.InvariantCulture));
+        // Rats come from the menu's rat maker, which this host does not run: an empty stock gets three plain rats.
+        if (Player.getTotalAmountOfRats() == 0) PlayerPrefs.SetInt("rs0", 3);
+        int level = PlayerPrefs.GetInt("ltbl");
+        gc.GetComponent<SceneControl>().loadScene("LevelBase");
+        FrameLoop.Step();
+
+        StageCtrl stage = UnityEngine.Object.FindObjectOfType<StageCtrl>();
+        var picks = new List<int>();
+        for (int type = 0; type < 5; type++)
+            for (int n = PlayerPrefs.GetInt("rs" + type); n > 0 && picks.Count < 10; n--) picks.Add(type);
+        ChooseRats(stage, picks.ToArray());
+        bool won = PlayToEnd(stage);
+
+        Console.WriteLine("Level " + (level + 1) + ": " + (won ? "won" : stage.readyForLoseScreen ? "lost" : "unfinished"));
+        Console.WriteLine("Stages passed: " + (stage.stageIndex + (won ? 1 : 0)) + "/" + stage.stages.Length);
+        Console.WriteLine("Snacks: " + stage.starsCollected + "/" + stage.allStarsInLevel);
+        Console.WriteLine("Stars: " + stage.starControl.stars.Count(s => s.value >= 1) + "/3");
+        Console.WriteLine("Rats lost: " + stage.deadRatTypes.Count);
+        Console.WriteLine("Dust saved: " + PlayerPrefs.GetInt("dust"));
+        PlayerPrefs.Save();
         return 0;
+    }
+
+    /// <summary>Picks the given rat types in RatChooser, waits for them to land in RatType, and closes the chooser.</summary>
+    public static void ChooseRats(StageCtrl stage, params int[] types)
+    {
+        FrameLoop.RunUntil(() => stage.hasInitiated, 5);
+        RatChooser chooser = UnityEngine.Object.FindObjectOfType<RatChooser>();
+        foreach (int type in types) chooser.pickRat(type);
+        FrameLoop.RunUntil(() => stage.typeCounts.Sum() == types.Length, 600);
+        chooser.closeButton.GetComponent<Button>().onClick.Invoke();
+        FrameLoop.RunUntil(() => !stage.choosingRats, 600);
+    }
+
+    /// <summary>Presses Play, then a frame on fires the shot as the spawn animation's event does in the game (Shooter.spawnBall).</summary>
+    public static void Shoot(StageCtrl stage)
+    {
+        GameObject.Find("UI/Play").GetComponent<Button>().onClick.Invoke();
+        FrameLoop.Step();
+        stage.shooter.spawnBall();
+        FrameLoop.Step();
+    }
+
+    /// <summary>Shoots whenever a shot can be taken and steps frames until StageCtrl readies the win or lose screen; true on a win.</summary>
+    public static bool PlayToEnd(StageCtrl stage, int maxFrames = 7200)
+    {
+        for (int i = 0; i < maxFrames && !stage.readyForWinScreen && !stage.readyForLoseScreen; i++)
+        {
+            if (!stage.ratActive && !stage.playerSucked && stage.swapTime >= 1 && stage.typeCounts.Sum() > 0) Shoot(stage);
+            else FrameLoop.Step();
+        }
+        return stage.readyForWinScreen;
     }
 }

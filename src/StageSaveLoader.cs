@@ -69,18 +69,17 @@ public class StageSaveLoader : MonoBehaviour
         boosterParent.SetSiblingIndex(3);
         snackParent.SetSiblingIndex(4);
 
-        // These first two loops index this transform's children, not the tray's or the snacks'.
-        // The loop over all children after them sets every direct child to z 0.
+        // The tray's pieces, the snacks, then every direct child are set to z 0.
         for(int i = 0; i < boosterParent.childCount; i ++)
         {
-            Transform instance = transform.GetChild(i);
+            Transform instance = boosterParent.GetChild(i);
             Vector3 temp = instance.position;
             temp.z = 0;
             instance.position = temp;
         }
         for (int i = 0; i < snackParent.childCount; i++)
         {
-            Transform instance = transform.GetChild(i);
+            Transform instance = snackParent.GetChild(i);
             Vector3 temp = instance.position;
             temp.z = 0;
             instance.position = temp;

@@ -1,0 +1,178 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class LevelPlayTests : World
+{
+    // Stage lines: spawn x,y,angle, goal x,y,angle, then index,x,y,angle,sx,sy per piece (3 saw, 0 brick, 5 snack, 6 booster).
+    // A spawn at angle 0 shoots straight down.
+
+    [Fact]
+    public void AShotOnTheFirstLevelTakesTheSnackReachesTheGoalAndWins()
+    {
+        StageCtrl stage = Open(0, null, 1);
+        Program.ChooseRats(stage, 0);
+        Program.Shoot(stage);
+        RunUntil(() => stage.readyForWinScreen || stage.readyForLoseScreen, 900, "the level's end");
+
+        Assert.True(stage.readyForWinScreen);
+        Assert.False(stage.readyForLoseScreen);
+        Assert.True(stage.playerInGoal);
+        Assert.Equal(1, stage.allStarsInLevel);
+        Assert.Equal(1, stage.starsCollected);
+        Assert.All(stage.starControl.stars, s => Assert.Equal(1f, s.value));
+        Assert.Empty(stage.deadRatTypes);
+        Assert.Equal(1, PlayerPrefs.GetInt("rs0"));
+    }
+
+    [Fact]
+    public void ASawKillsAPlainRatWhileTheHelmetRatPassesAndTheEatingRatBreaksIt()
+    {
+        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,3,0,1,0,1,1", 1, 1, 1);
+        GameObject saw = stage.currentStage.transform.GetChild(5).gameObject;
+        Program.ChooseRats(stage, 0, 1, 2);
+
+        Player plain = ShootAndSettle(stage, 0);
+        Assert.False(plain.gameObject.activeSelf);
+        Assert.Equal(new[] { 0 }, stage.deadRatTypes);
+        Assert.Equal(0, PlayerPrefs.GetInt("rs0"));
+        Assert.Equal(2, stage.aliveBalls);
+
+        Player helmet = ShootAndSettle(stage, 2);
+        Assert.True(helmet.gameObject.activeSelf);
+        Assert.True(saw.activeSelf);
+
+        Player eater = ShootAndSettle(stage, 1);
+        Assert.True(eater.gameObject.activeSelf);
+        Assert.False(saw.activeSelf);
+        Assert.Equal(new[] { 0 }, stage.deadRatTypes);
+    }
+
+    [Fact]
+    public void ABoosterLaunchesTheRatAlongItsUpIntoAGoalBesideTheSpawn()
+    {
+        StageCtrl stage = Open(0, "0,4,0,6,-1,0,6,0,1,-90,1,1", 1);
+        Program.ChooseRats(stage, 0);
+        Program.Shoot(stage);
+        var body = Object.FindObjectOfType<Player>().GetComponent<Rigidbody2D>();
+        RunUntil(() => body.velocity.x > 14, 120, "the launch");
+        Assert.Equal(14.5f, body.velocity.x, 1);
+        Assert.Equal(0f, body.velocity.y, 1);
+
+        RunUntil(() => stage.readyForWinScreen || stage.readyForLoseScreen, 900, "the level's end");
+        Assert.True(stage.readyForWinScreen);
+    }
+
+    [Fact]
+    public void ARatInTheGoalOfAStageIsCarriedOverToTheNextStage()
+    {
+        string line = "0,4,0,0,-2,0,5,0,1,0,1,1";
+        StageCtrl stage = Open(1, "\n" + line + " " + line, 2);
+        Program.ChooseRats(stage, 0, 0);
+        Program.Shoot(stage);
+        RunUntil(() => stage.stageIndex == 1 && stage.swapTime >= 1, 900, "the next stage");
+
+        Assert.Equal(2, stage.typeCounts[0]);
+        Assert.Equal(2, stage.aliveBalls);
+        Assert.Equal(0, stage.ratTypesInGoal[0]);
+        Assert.False(stage.readyForWinScreen);
+        Assert.Equal(22f, Camera.main.transform.position.x, 3);
+
+        Assert.True(Program.PlayToEnd(stage, 900));
+        Assert.Equal(2, stage.starsCollected);
+    }
+
+    [Fact]
+    public void TheLevelIsLostOnlyOnceEveryRatRests()
+    {
+        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,5,-5,1,0,1,1", 2);
+        Program.ChooseRats(stage, 0, 0);
+
+        ShootAndSettle(stage, 0);
+        FrameLoop.Run(0.5f);
+        Assert.False(stage.readyForLoseScreen);
+
+        ShootAndSettle(stage, 0);
+        FrameLoop.Step();
+        Assert.True(stage.readyForLoseScreen);
+        Assert.False(stage.readyForWinScreen);
+    }
+
+    [Fact]
+    public void TheTrayRefusesADropNearABlockTakesALegalOneAndTurnsABoosterOnATap()
+    {
+        StageCtrl stage = Open(0, null, 1);
+        Program.ChooseRats(stage, 0);
+        Transform booster = stage.currentStage.boosters.GetChild(0);
+        Transform cross = GameObject.Find("Cross").transform;
+
+        Mouse(new Vector3(-4, 1), true);
+        Mouse(new Vector3(0, -1.5f), true);
+        At(new Vector3(0, -1.5f), cross.position);
+        Mouse(new Vector3(0, -1.5f), false);
+        At(new Vector3(-4, 1), booster.localPosition);
+
+        Mouse(new Vector3(-4, 1), true);
+        Mouse(new Vector3(0, 2.5f), true);
+        Mouse(new Vector3(0, 2.5f), false);
+        At(new Vector3(0, 2.5f), booster.position);
+
+        Mouse(new Vector3(0, 2.5f), true);
+        Mouse(new Vector3(0, 2.5f), false);
+        Assert.Equal(90f, booster.eulerAngles.z, 2);
+    }
+
+    [Fact]
+    public void TheBombRatExplodesOnASawClearingPiecesAndTakingSnacksInReach()
+    {
+        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,3,0,1,0,1,1,0,2,1,0,1,1,5,-1,1,0,1,1", 0, 0, 0, 1);
+        Transform pieces = stage.currentStage.transform;
+        GameObject saw = pieces.GetChild(5).gameObject, brick = pieces.GetChild(6).gameObject;
+        GameObject helmetCollider = GameObject.Find("HelmetParent").transform.GetChild(0).gameObject;
+        Program.ChooseRats(stage, 3);
+
+        Player bomb = ShootAndSettle(stage, 3);
+        FrameLoop.Run(0.5f);
+
+        Assert.False(bomb.gameObject.activeSelf);
+        Assert.Equal(new[] { 3 }, stage.deadRatTypes);
+        Assert.False(saw.activeSelf);
+        Assert.False(brick.activeSelf);
+        Assert.False(helmetCollider.activeSelf);
+        Assert.Equal(2, stage.thingsExploded);
+        Assert.Equal(1, stage.starsCollected);
+    }
+
+    // The boot objects and the level scene on level `level` of levelText (null: the shipped files), with the rat stock
+    // by type, run to its first frame.
+    static StageCtrl Open(int level, string levelText, params int[] stock)
+    {
+        Boot.BuildGlobalControl();
+        SceneManager.sceneBuilder = name => LevelScene.Build(levelText);
+        PlayerPrefs.SetInt("ltbl", level);
+        for (int i = 0; i < stock.Length; i++) PlayerPrefs.SetInt("rs" + i, stock[i]);
+        SceneManager.LoadScene("LevelBase");
+        FrameLoop.Step();
+        return Object.FindObjectOfType<StageCtrl>();
+    }
+
+    // Switches to the rat type (as a tap on its icon does), shoots it and runs until it rests or is gone.
+    static Player ShootAndSettle(StageCtrl stage, int type)
+    {
+        stage.swapType(type);
+        Program.Shoot(stage);
+        Player rat = Object.FindObjectsOfType<Player>().Last();
+        RunUntil(() => !stage.ratActive, 900, "the rat to rest");
+        return rat;
+    }
+
+    static void At(Vector3 expected, Vector3 actual) { Assert.True(Vector3.Distance(expected, actual) < 0.01f, expected + " != " + actual); }
+
+    static void Mouse(Vector3 world, bool down)
+    {
+        Input.mousePosition = Camera.main.WorldToScreenPoint(world);
+        Input.SetMouseButton(0, down);
+        FrameLoop.Step();
+    }
+}
