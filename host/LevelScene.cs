@@ -41,7 +41,7 @@ public static class LevelScene
     }
 
     /// <summary>The text of a data file in Assets/Resources, found from the program's folder upward.</summary>
-    public static string DataText(string file)
+    static string DataText(string file)
     {
         for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
         {
@@ -86,7 +86,7 @@ public static class LevelScene
     }
 
     /// <summary>The stage pieces by the index the data files use (StageSaveLoader.prefabs).</summary>
-    public static GameObject[] Pieces(GameObject holder)
+    static GameObject[] Pieces(GameObject holder)
     {
         var brick = Piece(holder, "Brick", "Brick");
         Collider<BoxCollider2D>(brick, false);
