@@ -46,7 +46,6 @@ public static class Program
     /// <summary>Picks the given rat types in RatChooser, waits for them to land in RatType, and closes the chooser.</summary>
     public static void ChooseRats(StageCtrl stage, params int[] types)
     {
-        FrameLoop.RunUntil(() => stage.hasInitiated, 5);
         RatChooser chooser = UnityEngine.Object.FindObjectOfType<RatChooser>();
         foreach (int type in types) chooser.pickRat(type);
         FrameLoop.RunUntil(() => stage.typeCounts.Sum() == types.Length, 600);
