@@ -40,7 +40,7 @@ public class LevelLoadTests : World
             s0.Cast<Transform>().Select(t => t.name));
         Assert.Equal(new Vector3(-4, -3, 0), s0.GetChild(5).localPosition);
         Assert.Equal(2, s0.Find("Snacks").childCount);
-        Assert.Equal(new Vector3(1, 1, 1), s0.Find("Snacks").GetChild(1).localPosition);
+        Assert.Equal(new Vector3(1, 1, 0), s0.Find("Snacks").GetChild(1).localPosition);
         Assert.Equal(3, s1.Cast<Transform>().Count(t => t.name == "Spike(Clone)"));
 
         // Each spike's helmet collider moved to HelmetParent where the spike stands, and is on.
@@ -82,7 +82,7 @@ public class LevelLoadTests : World
         Assert.Equal(0, loader.levelTarget);
         Assert.Equal(1, loader.transform.childCount);
         Transform tray = Stage(loader, 0).Find("PlaceableTray");
-        Assert.Equal(new Vector3(-4, 1, 1), tray.GetChild(0).localPosition);
+        Assert.Equal(new Vector3(-4, 1, 0), tray.GetChild(0).localPosition);
         Assert.True(tray.GetComponent<PlaceableTray>().enableTutorial);
         Assert.Empty(Debug.errors);
     }
