@@ -124,6 +124,40 @@ public class LevelPlayTests : World
     }
 
     [Fact]
+    public void TheBoughtExtraBoosterIsDraggedIntoTheTrayAndAnIllegalDropGivesItBack()
+    {
+        PlayerPrefs.SetInt("ebt", 1);
+        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,5,0,1,0,1,1", 1);
+        var extra = Make<ExtraBooster>("ExtraBooster", GameObject.Find("UI"));
+        Make("Frame", extra.gameObject);
+        Make<UnityEngine.UI.Image>("Icon", extra.gameObject);
+        extra.bg = Make<UnityEngine.UI.Image>("Bg", extra.gameObject);
+        extra.boosterPrefabs = new[] { stage.currentStage.GetComponent<StageSaveLoader>().prefabs[6] };
+        extra.boosterIcons = extra.bgs = Boot.Blanks(1);
+        Program.ChooseRats(stage, 0);
+        var tray = stage.currentStage.boosters.GetComponent<PlaceableTray>();
+
+        Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(3, 2));
+        extra.pointerDown();
+        extra.pointerExit();
+        Assert.Equal(0, PlayerPrefs.GetInt("ebt"));
+        Mouse(new Vector3(3, 2), true);
+        Mouse(new Vector3(3, 2), false);
+        Transform added = tray.placeables.Last();
+        Assert.Single(tray.placeables);
+        At(new Vector3(3, 2), added.position);
+
+        Mouse(new Vector3(3, 2), true);
+        Mouse(new Vector3(6, -1.5f), true);
+        Mouse(new Vector3(6, -1.5f), false);
+        FrameLoop.Step();
+        Assert.Empty(tray.placeables);
+        Assert.False(added);
+        Assert.Equal(1, PlayerPrefs.GetInt("ebt"));
+        Assert.True(extra.bg.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void TheBombRatExplodesOnASawClearingPiecesAndTakingSnacksInReach()
     {
         StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,3,0,1,0,1,1,0,2,1,0,1,1,5,-1,1,0,1,1", 0, 0, 0, 1);
