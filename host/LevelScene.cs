@@ -35,7 +35,7 @@ public static class LevelScene
         new GameObject("Backgrounds");
         MainCamera();
         UI(holder, rat);
-        WinCanvas();
+        WinCanvas(holder);
         LoseCanvas();
         return stageCtrl;
     }
@@ -51,20 +51,133 @@ public static class LevelScene
         throw new FileNotFoundException("Assets/Resources/" + file);
     }
 
-    /// <summary>The win screen's canvas (hidden until the level is won).</summary>
-    public static GameObject WinCanvas()
+    /// <summary>
+    /// The win screen's canvas (hidden until the level is won): WinScreen with its scaler, counters, stars, graves and
+    /// buttons, and the level's achievement list (AchievementControl, two levels below the canvas). Its prefabs sit
+    /// under holder.
+    /// </summary>
+    public static GameObject WinCanvas(GameObject holder)
     {
         var canvas = new GameObject("WinCanvas");
         canvas.AddComponent<Canvas>().enabled = false;
+        var ws = canvas.AddComponent<WinScreen>();
+        GameObject scaler = Boot.Child(canvas, "Scaler");
+        ws.scaler = scaler.transform;
+        ws.ratsLostText = Label(scaler, "RatsLost");
+        ws.cheeseText = Label(scaler, "Snacks");
+        ws.mulText = Label(scaler, "Multiplier");
+        ws.dustText = Label(scaler, "Dust");
+        ws.starIcon = Boot.Child(scaler, "StarIcon").transform;
+        ws.snackIcon = Boot.Child(scaler, "SnackIcon").transform;
+        ws.dustIcon = Boot.Child(scaler, "DustIcon").transform;
+        ws.ratSurviveIcon = Boot.Child(scaler, "RatsSurvived");
+        ws.ratSurviveIcon.SetActive(false);
+        ws.playedBeforeInfo = Boot.Child(scaler, "PlayedBefore");
+        ws.playedBeforeInfo.SetActive(false);
+        ws.graveParent = Boot.Child(scaler, "Graves");
+        ws.tutBg = Boot.Child(scaler, "TutBg");
+        ws.stars = new GameObject[3];
+        ws.starCenters = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            ws.stars[i] = Boot.Child(scaler, "Star" + i);
+            ws.stars[i].AddComponent<Image>();
+            ws.starCenters[i] = Boot.Child(ws.stars[i], "Center");
+        }
+        ws.effects = new[] { Boot.Child(canvas, "Spots").AddComponent<ParticleSystem>(), Boot.Child(canvas, "Sparks").AddComponent<ParticleSystem>() };
+        ws.poof = Boot.Child(scaler, "Poof").AddComponent<Animator>();
+        ws.rewardCP = Boot.Child(scaler, "LidTarget").transform;
+        ws.lidSprite = Boot.Blank("lid");
+        ws.iconCurve = Pop(); ws.iconSpeed = 3;
+        ws.spawnCurve = Boot.Linear(); ws.spawnSpeed = 2;
+        ws.graveSpawnCurve = Boot.Linear(); ws.graveSpeed = 2;
+        ws.textCurve = Boot.Linear(); ws.textSpeed = 1;
+        ws.starCurve = Pop(); ws.starSpeed = 2;
+        ws.dustCurve = Boot.Linear();
+        ws.waveCurve = Pop(); ws.waveSpeed = 2;
+        ws.rewardCurve = Boot.Linear();
+
+        // Prefabs: background, grave, sparkles, the star's sparks and spots, the multiplier label, a flying reward.
+        ws.backgroundPrefab = Boot.Child(holder, "WinBackground");
+        ws.backgroundPrefab.AddComponent<Canvas>();
+        ws.gravePrefab = Boot.Child(holder, "Grave");
+        ws.gravePrefab.AddComponent<Image>();
+        var bling = Boot.Child(holder, "Bling").AddComponent<Bling>();
+        bling.gameObject.AddComponent<Image>();
+        bling.scaleCurve = Arc(); bling.rotateCurve = Boot.Linear(); bling.speed = 2;
+        ws.blingPrefab = bling.gameObject;
+        ws.particlePrefab = Boot.Child(holder, "Spark");
+        ws.particlePrefab.AddComponent<Image>();
+        ws.particlePrefab.AddComponent<UIParticle>();
+        ws.starSpotPrefab = Boot.Child(holder, "StarSpot");
+        ws.starSpotPrefab.AddComponent<Image>();
+        ws.starSpotPrefab.AddComponent<StarSpot>().liveCurve = Arc();
+        ws.mulEffectPrefab = Boot.Child(holder, "MulEffect");
+        ws.mulEffectPrefab.AddComponent<Text>();
+        var mul = ws.mulEffectPrefab.AddComponent<MulEffect>();
+        mul.scaleCurve = Pop(); mul.moveCurve = Boot.Linear();
+        var reward = Boot.Child(holder, "Reward");
+        reward.AddComponent<Image>();
+        reward.AddComponent<Reward>().blingPrefab = bling.gameObject;
+        Label(reward, "Amount");
+        ws.rewardPrefab = reward;
+
+        // The achievement list: cards go into Viewport/Content; a claimed card's rewards fly to RewardTarget.
+        var ac = Boot.Child(scaler, "Achievements").AddComponent<AchievementControl>();
+        Boot.Child(Boot.Child(ac.gameObject, "Viewport"), "Content");
+        ac.AchPrefab = AchievementCard(holder);
+        ac.rewardPrefab = reward;
+        ac.rewardPos = Boot.Child(scaler, "RewardTarget").transform;
+        ac.rotateCurve = Arc(); ac.scaleCurve = Pop(); ac.moveCurve = Boot.Linear();
+        ac.achCloseCurve = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 0));
+        ac.achMoveCurve = Boot.Linear();
+        ac.speed = 2;
+        ws.ac = ac;
+
+        Boot.Child(scaler, "Next").AddComponent<Button>().onClick.AddListener(ws.loadNextLevel);
+        Boot.Child(scaler, "Levels").AddComponent<Button>().onClick.AddListener(ws.loadLevelMenu);
+        Boot.Child(scaler, "Menu").AddComponent<Button>().onClick.AddListener(ws.gotoMeta);
         return canvas;
     }
 
-    /// <summary>The lose screen's canvas (hidden until the level is lost).</summary>
+    // An achievement card (Achievement): texts, bar, the claim button (shown once the tier is done) and its rewards.
+    static GameObject AchievementCard(GameObject holder)
+    {
+        var card = Boot.Child(holder, "Achievement").AddComponent<Achievement>();
+        GameObject go = card.gameObject;
+        Label(go, "NameText"); Label(go, "DescText"); Label(go, "BarText");
+        Boot.Child(go, "Slider").AddComponent<Slider>();
+        var claim = Boot.Child(go, "Claim");
+        claim.AddComponent<Button>().onClick.AddListener(card.claim);
+        claim.SetActive(false);
+        card.rewardPos = Boot.Child(go, "Rewards").transform;
+        card.rewardType = Boot.Child(card.rewardPos.gameObject, "Reward").AddComponent<Image>();
+        card.rewardAmountText = Label(card.rewardType.gameObject, "Amount");
+        card.reward2Type = Boot.Child(card.rewardPos.gameObject, "Reward2").AddComponent<Image>();
+        card.reward2AmountText = Label(card.reward2Type.gameObject, "Amount");
+        card.shakeCurve = Arc(); card.shakeSpeed = 2; card.shakeInterval = 2;
+        return go;
+    }
+
+    /// <summary>The lose screen's canvas (hidden until the level is lost): LostGame, its scaler and buttons.</summary>
     public static GameObject LoseCanvas()
     {
         var canvas = new GameObject("LoseCanvas");
         canvas.AddComponent<Canvas>().enabled = false;
+        var lost = canvas.AddComponent<LostGame>();
+        lost.scaler = Boot.Child(canvas, "Scaler");
+        lost.spawnCurve = Pop();
+        lost.spawnSpeed = 2;
+        Boot.Child(lost.scaler, "Retry").AddComponent<Button>().onClick.AddListener(lost.reload);
+        Boot.Child(lost.scaler, "Menu").AddComponent<Button>().onClick.AddListener(lost.gotoMeta);
         return canvas;
+    }
+
+    static Text Label(GameObject parent, string name)
+    {
+        var text = Boot.Child(parent, name).AddComponent<Text>();
+        text.text = "0";
+        return text;
     }
 
     static AnimationCurve Arc() { return new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0)); }

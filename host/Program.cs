@@ -31,7 +31,11 @@ public static class Program
         for (int type = 0; type < 5; type++)
             for (int n = PlayerPrefs.GetInt("rs" + type); n > 0 && picks.Count < 10; n--) picks.Add(type);
         ChooseRats(stage, picks.ToArray());
+        int dustBefore = PlayerPrefs.GetInt("dust");
         bool won = PlayToEnd(stage);
+        // The win screen adds the dust earned and counts it up; it is let run until its count shows the whole sum.
+        WinScreen winScreen = UnityEngine.Object.FindObjectOfType<WinScreen>();
+        if (won) FrameLoop.RunUntil(() => winScreen.GetComponent<Canvas>().enabled && winScreen.dustText.text == (PlayerPrefs.GetInt("dust") - dustBefore).ToString(), 1200);
 
         Console.WriteLine("Level " + (level + 1) + ": " + (won ? "won" : stage.readyForLoseScreen ? "lost" : "unfinished"));
         Console.WriteLine("Stages passed: " + (stage.stageIndex + (won ? 1 : 0)) + "/" + stage.stages.Length);

@@ -149,8 +149,10 @@ public class AchievementControl : MonoBehaviour
                             if (ValuesGlobal.achievements[i].Split(';').Length > (j + 1) * 5)
                             {
                                 int maxProgress = int.Parse(ValuesGlobal.achievements[i].Split(';')[2 + j * 5]);
-                                // The >= 0 test drops claimed tiers, which are stored as -1.
-                                if (PlayerPrefs.GetInt("ap" + i + "-" + j) + getAchIncrement(i) < maxProgress && PlayerPrefs.GetInt("ap" + i + "-" + j) >= 0) //will be done later
+                                // The >= 0 test drops claimed tiers, which are stored as -1; a tier whose
+                                // tier before is not claimed yet gets no card (a card shows the first
+                                // tier not claimed, as on the menu).
+                                if (PlayerPrefs.GetInt("ap" + i + "-" + j) + getAchIncrement(i) < maxProgress && PlayerPrefs.GetInt("ap" + i + "-" + j) >= 0 && (j == 0 || PlayerPrefs.GetInt("ap" + i + "-" + (j - 1)) < 0)) //will be done later
                                 {
                                     GameObject go = Instantiate(AchPrefab, content);
                                     go.GetComponent<Achievement>().ac = this;

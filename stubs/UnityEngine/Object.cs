@@ -129,6 +129,8 @@ namespace UnityEngine
         {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
+            // A listener on a script inside the cloned tree (a button's onClick set in the inspector) calls the clone's script.
+            if (v is Delegate d && d.Target is Object target && map.TryGetValue(target, out var into)) return Delegate.CreateDelegate(d.GetType(), into, d.Method);
             Type t = v.GetType();
             if (t.IsPrimitive || t.IsEnum || v is string || t.IsValueType && t.Namespace == "UnityEngine") return v;
             if (v is Array a)
@@ -146,7 +148,7 @@ namespace UnityEngine
             if (depth > 0 && t.IsSerializable && !t.IsValueType && t.GetConstructor(Type.EmptyTypes) != null && depth < 8)
             {
                 var copy = Activator.CreateInstance(t);
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                foreach (var f in InstanceFields(t))
                     f.SetValue(copy, CopyValue(f.GetValue(v), map, depth + 1));
                 return copy;
             }
