@@ -199,7 +199,7 @@ public static class LevelScene
     }
 
     /// <summary>The stage pieces by the index the data files use (StageSaveLoader.prefabs).</summary>
-    static GameObject[] Pieces(GameObject holder)
+    public static GameObject[] Pieces(GameObject holder)
     {
         var brick = Piece(holder, "Brick", "Brick");
         Collider<BoxCollider2D>(brick, false);
@@ -280,7 +280,7 @@ public static class LevelScene
     }
 
     /// <summary>The stage prefab: spawn, goal, side walls, tray and snacks at child slots 0 to 4.</summary>
-    static GameObject Stage(GameObject holder, GameObject[] pieces)
+    public static GameObject Stage(GameObject holder, GameObject[] pieces)
     {
         var stage = Boot.Child(holder, "Stage");
         var spawn = Piece(stage, "SpawnAnimated");

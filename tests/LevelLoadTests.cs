@@ -13,7 +13,7 @@ public class LevelLoadTests : World
         Application.isMobilePlatform = true;
         helmets = new GameObject("HelmetParent").transform;
         var loader = new GameObject("StageController").AddComponent<LevelSaveLoader>();
-        loader.stagePrefab = Kit.Stage(Kit.Pieces(), true);
+        loader.stagePrefab = LevelScene.Stage(Kit.Holder(), Kit.Pieces());
         loader.levelFileProduction = new TextAsset(File.ReadAllText(Kit.Data("LevelDataProduction.txt")));
         loader.stageFile = new TextAsset(File.ReadAllText(Kit.Data("stagesData.txt")));
         loader.helmetParent = helmets;
@@ -101,11 +101,6 @@ public class LevelLoadTests : World
 /// <summary>Plain prefabs for the loaders and the editor tools (names, tags, colliders and the parts the scripts read).</summary>
 static class Kit
 {
-    static readonly string[] Names = { "Brick", "Spike", "Poison", "Saw", "Valve", "Snack", "Booster", "Domino",
-        "MoverBlock", "Arrows", "Button", "DoubleBooster", "PortalOut", "PortalBooster", "Metal", "SteamNozzle" };
-    static readonly string[] Tags = { "Brick", "Spike", "Poison", "Saw", "Valve", "Star", "Booster", "Domino",
-        "Brick", "Untagged", "TriggerButton", "Booster", "Portal", "Booster", "Brick", "SteamNozzle" };
-
     /// <summary>The path of a shipped data file (Assets/Resources above the test's folder).</summary>
     public static string Data(string file)
     {
@@ -135,35 +130,11 @@ static class Kit
         return go;
     }
 
-    /// <summary>The prefab list in index order (StageSaveLoader.prefabs == GeneratorTool.prefabs).</summary>
-    public static GameObject[] Pieces()
-    {
-        var list = new GameObject[Names.Length];
-        for (int i = 0; i < list.Length; i++)
-        {
-            var go = list[i] = Make(Names[i], Tags[i]);
-            if (i == 0 || i == 7 || i == 8 || i == 14) go.AddComponent<BoxCollider2D>();
-            if (i == 1 || i == 2) go.AddComponent<BoxCollider2D>().isTrigger = true;
-            if (i == 3 || i == 4 || i == 5 || i == 6 || i == 10 || i == 11 || i == 13) go.AddComponent<CircleCollider2D>().isTrigger = true;
-            if (i == 1 || i == 3) { var helmet = Make("HelmetCollider", "Untagged", go.transform).AddComponent<CircleCollider2D>(); helmet.isTrigger = true; helmet.enabled = false; }
-            if (i == 4) go.AddComponent<Valve>();
-            if (i == 7 || i == 8) go.AddComponent<Rigidbody2D>().isKinematic = i == 8;
-            if (i == 14) go.layer = 11;
-            if (i == 15) { var steam = Make("Steam", "Steam", go.transform); steam.AddComponent<BoxCollider2D>().isTrigger = true; steam.SetActive(false); }
-            if (i == 6 || i == 11 || i == 13)
-            {
-                go.AddComponent<Animator>();
-                var booster = go.AddComponent<Booster>();
-                booster.boosterType = i == 6 ? 1 : i == 11 ? 2 : 3;
-                booster.rotatable = true;
-                booster.smoke = Make("Smoke", "Untagged", go.transform).AddComponent<Animator>();
-            }
-        }
-        return list;
-    }
+    /// <summary>The level scene's prefab list in index order (StageSaveLoader.prefabs == GeneratorTool.prefabs).</summary>
+    public static GameObject[] Pieces() { return LevelScene.Pieces(Holder()); }
 
-    /// <summary>The stage prefab (StageSaveLoader + StageInstance, children 0..4 in the loaders' order); editor scenes unparent it.</summary>
-    public static GameObject Stage(GameObject[] pieces, bool withTray)
+    /// <summary>The Generation scene's stage (StageSaveLoader + StageInstance, children 0..4 in the loaders' order, no tray script).</summary>
+    public static GameObject Stage(GameObject[] pieces)
     {
         var stage = Make("Stage");
         var spawn = Make("SpawnAnimated", "Untagged", stage.transform);
@@ -172,7 +143,6 @@ static class Kit
         var sides = Make("LevelSides", "Untagged", stage.transform);
         Make("Collider", "LevelSides", sides.transform).SetActive(false);
         var tray = Make("PlaceableTray", "Untagged", stage.transform);
-        if (withTray) tray.AddComponent<PlaceableTray>();
         Make("Snacks", "Untagged", stage.transform);
         stage.AddComponent<StageSaveLoader>().prefabs = pieces;
         var instance = stage.AddComponent<StageInstance>();
