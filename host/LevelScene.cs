@@ -40,16 +40,18 @@ public static class LevelScene
         return stageCtrl;
     }
 
-    /// <summary>The text of a data file in Assets/Resources, found from the program's folder upward.</summary>
-    static string DataText(string file)
+    /// <summary>The path of a data file in Assets/Resources, found from the program's folder upward.</summary>
+    public static string DataPath(string file)
     {
         for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
         {
             string path = Path.Combine(dir.FullName, "Assets", "Resources", file);
-            if (File.Exists(path)) return File.ReadAllText(path);
+            if (File.Exists(path)) return path;
         }
         throw new FileNotFoundException("Assets/Resources/" + file);
     }
+
+    public static string DataText(string file) { return File.ReadAllText(DataPath(file)); }
 
     /// <summary>
     /// The win screen's canvas (hidden until the level is won): WinScreen with its scaler, counters, stars, graves and

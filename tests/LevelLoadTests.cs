@@ -1,6 +1,5 @@
 // Issue 4: the shipped data files, and loading level N into stages on the game path.
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -14,8 +13,8 @@ public class LevelLoadTests : World
         helmets = new GameObject("HelmetParent").transform;
         var loader = new GameObject("StageController").AddComponent<LevelSaveLoader>();
         loader.stagePrefab = LevelScene.Stage(Kit.Holder(), Kit.Pieces());
-        loader.levelFileProduction = new TextAsset(File.ReadAllText(Kit.Data("LevelDataProduction.txt")));
-        loader.stageFile = new TextAsset(File.ReadAllText(Kit.Data("stagesData.txt")));
+        loader.levelFileProduction = new TextAsset(LevelScene.DataText("LevelDataProduction.txt"));
+        loader.stageFile = new TextAsset(LevelScene.DataText("stagesData.txt"));
         loader.helmetParent = helmets;
         return loader;
     }
@@ -101,17 +100,6 @@ public class LevelLoadTests : World
 /// <summary>Plain prefabs for the loaders and the editor tools (names, tags, colliders and the parts the scripts read).</summary>
 static class Kit
 {
-    /// <summary>The path of a shipped data file (Assets/Resources above the test's folder).</summary>
-    public static string Data(string file)
-    {
-        for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-        {
-            string path = Path.Combine(dir.FullName, "Assets", "Resources", file);
-            if (File.Exists(path)) return path;
-        }
-        throw new FileNotFoundException(file);
-    }
-
     static GameObject holder;
 
     /// <summary>Prefabs live under an inactive holder (one per test world), so they never run themselves.</summary>

@@ -180,7 +180,7 @@ public class LevelPlayTests : World
 
     // The boot objects and the level scene on level `level` of levelText (null: the shipped files), with the rat stock
     // by type, run to its first frame.
-    static StageCtrl Open(int level, string levelText, params int[] stock)
+    internal static StageCtrl Open(int level, string levelText, params int[] stock)
     {
         Boot.BuildGlobalControl();
         SceneManager.sceneBuilder = name => LevelScene.Build(levelText);

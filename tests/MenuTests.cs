@@ -1,6 +1,5 @@
 // Job 5: the menu screens (MetaControl, ScreenDrag, ResolutionAdapter) and the level map (UITracker, LevelChooser).
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -182,13 +181,6 @@ public class MenuTests : World
         FrameLoop.Step();
     }
 
-    static TextAsset Data(string file)
-    {
-        string dir = System.AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(dir, "Assets", "Resources", file))) dir = Path.GetDirectoryName(dir);
-        return new TextAsset(File.ReadAllText(Path.Combine(dir, "Assets", "Resources", file)));
-    }
-
     static SpriteRenderer Sprite(string name, GameObject parent)
     {
         var r = Make<SpriteRenderer>(name, parent);
@@ -266,8 +258,8 @@ public class MenuTests : World
         var rewards = levels.AddComponent<LevelRewards>();
 
         var tracker = camObject.AddComponent<UITracker>();
-        tracker.levelFileProduction = mc.levelFileProduction = Data("LevelDataProduction.txt");
-        tracker.stageFile = mc.stageFile = Data("stagesData.txt");
+        tracker.levelFileProduction = mc.levelFileProduction = new TextAsset(LevelScene.DataText("LevelDataProduction.txt"));
+        tracker.stageFile = mc.stageFile = new TextAsset(LevelScene.DataText("stagesData.txt"));
         tracker.velOnPress = 0.0125f; tracker.velOnRelease = 0.0125f; tracker.slowDown = 0.9f;
         tracker.pipes2 = global::Boot.Blanks(2); tracker.pipes3 = global::Boot.Blanks(2);
         tracker.pipes2Parent = pipes2.transform; tracker.pipes3Parent = pipes3.transform;

@@ -1,7 +1,6 @@
 // Test helper: GlobalControl from the host's boot code and the "Meta" scene (menu, achievements, shop, factory
 // juices, level map with rewards and stickers, profile) built as the scene holds it, for MetaShopTests and ProfileTests.
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -180,8 +179,8 @@ public abstract class MetaScene : World, IDisposable
         rewards.iconChooser = proximity; tracker.iconChooser = proximity;
 
         // The menu itself.
-        mc.levelFileProduction = new TextAsset(Data("LevelDataProduction.txt"));
-        mc.stageFile = new TextAsset(Data("stagesData.txt"));
+        mc.levelFileProduction = new TextAsset(LevelScene.DataText("LevelDataProduction.txt"));
+        mc.stageFile = new TextAsset(LevelScene.DataText("stagesData.txt"));
         mc.factory = factory; mc.levelParent = levels; mc.tracker = tracker; mc.sd = sd;
         mc.main = main.GetComponent<RectTransform>(); mc.profileButton = profile; mc.uiTarget = profile.transform;
         mc.partLocations = Enumerable.Range(0, 5).Select(i => Make("Location" + i, canvas).transform).ToArray();
@@ -209,13 +208,6 @@ public abstract class MetaScene : World, IDisposable
             else f.SetValue(c, Make(f.Name, c.gameObject).AddComponent(t));
         }
         return c;
-    }
-
-    static string Data(string file)
-    {
-        var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!Directory.Exists(Path.Combine(dir.FullName, "Assets", "Resources"))) dir = dir.Parent;
-        return File.ReadAllText(Path.Combine(dir.FullName, "Assets", "Resources", file));
     }
 
     /// <summary>Another player's record in the database stand-in, as their own game would have written it.</summary>

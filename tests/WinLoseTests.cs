@@ -25,7 +25,7 @@ public class WinLoseTests : World, IDisposable
     [Fact]
     public void AWonLevelSavesItsStarsAndDustAndOffersTheFinishedAchievementWhoseClaimPaysItsReward()
     {
-        StageCtrl stage = Open(0, null, 1);
+        StageCtrl stage = LevelPlayTests.Open(0, null, 1);
         Program.ChooseRats(stage, 0);
         Assert.True(Program.PlayToEnd(stage, 900));
         WinScreen ws = Counted();
@@ -66,7 +66,7 @@ public class WinLoseTests : World, IDisposable
     [Fact]
     public void ALostLevelShowsTheLoseScreenAndReloads()
     {
-        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,5,-5,1,0,1,1", 1);
+        StageCtrl stage = LevelPlayTests.Open(1, "\n0,4,0,6,-2,0,5,-5,1,0,1,1", 1);
         Program.ChooseRats(stage, 0);
         Assert.False(Program.PlayToEnd(stage, 900));
         LostGame lost = Object.FindObjectOfType<LostGame>();
@@ -88,7 +88,7 @@ public class WinLoseTests : World, IDisposable
     public void AReplayedLevelAddsNoAchievementProgressButRaisesItsBestAndEarnsDust()
     {
         PlayerPrefs.SetInt("sgl1", 2);
-        StageCtrl stage = Open(1, "\n" + Straight, 1);
+        StageCtrl stage = LevelPlayTests.Open(1, "\n" + Straight, 1);
         Program.ChooseRats(stage, 0);
         Assert.True(Program.PlayToEnd(stage, 900));
         WinScreen ws = Counted();
@@ -110,7 +110,7 @@ public class WinLoseTests : World, IDisposable
     public void TheStarsComeFromTheShareOfSnacksTaken(int snacks, int stars)
     {
         string line = Straight + string.Concat(Enumerable.Range(0, snacks - 1).Select(i => ",5,-6," + i + ",0,1,1"));
-        StageCtrl stage = Open(1, "\n" + line, 1);
+        StageCtrl stage = LevelPlayTests.Open(1, "\n" + line, 1);
         Program.ChooseRats(stage, 0);
         Assert.True(Program.PlayToEnd(stage, 900));
         WinScreen ws = Counted();
@@ -129,7 +129,7 @@ public class WinLoseTests : World, IDisposable
     {
         // All five rat types in play; the bomb rat blows up the saw above the goal and a brick, and dies; a plain rat
         // then falls into the goal. The one snack, far off, is left.
-        StageCtrl stage = Open(1, "\n0,4,0,0,-2,0,3,0,1,0,1,1,0,2,1,0,1,1,5,-6,3,0,1,1", 1, 1, 1, 1, 1);
+        StageCtrl stage = LevelPlayTests.Open(1, "\n0,4,0,0,-2,0,3,0,1,0,1,1,0,2,1,0,1,1,5,-6,3,0,1,1", 1, 1, 1, 1, 1);
         Program.ChooseRats(stage, 0, 1, 2, 3, 4);
         stage.swapType(3);
         Program.Shoot(stage);
@@ -143,19 +143,6 @@ public class WinLoseTests : World, IDisposable
         Assert.Equal(increments, Enumerable.Range(0, 10).Select(i => PlayerPrefs.GetInt("ap" + i + "-0")));
         // Only the tier in progress gains.
         Assert.False(PlayerPrefs.HasKey("ap4-1"));
-    }
-
-    // The boot objects and the level scene on level `level` of levelText (null: the shipped files), with the rat stock
-    // by type, run to its first frame.
-    static StageCtrl Open(int level, string levelText, params int[] stock)
-    {
-        Boot.BuildGlobalControl();
-        SceneManager.sceneBuilder = name => LevelScene.Build(levelText);
-        PlayerPrefs.SetInt("ltbl", level);
-        for (int i = 0; i < stock.Length; i++) PlayerPrefs.SetInt("rs" + i, stock[i]);
-        SceneManager.LoadScene("LevelBase");
-        FrameLoop.Step();
-        return Object.FindObjectOfType<StageCtrl>();
     }
 
     // The win screen once it has counted up the snacks and the dust earned (the tests start with no dust).
