@@ -28,6 +28,12 @@ public static class Boot
         return go;
     }
 
+    /// <summary>The boot scene (build index 0).</summary>
+    public static void Build()
+    {
+        BuildGlobalControl();
+    }
+
     /// <summary>GlobalControl: scene changes, shared sprites, sounds, nearby users, notifications and Firebase, kept across scenes.</summary>
     public static GameObject BuildGlobalControl()
     {

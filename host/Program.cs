@@ -14,8 +14,9 @@ public static class Program
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         PlayerPrefs.UseFile(Environment.GetEnvironmentVariable("PREFS_FILE") ?? "playerprefs.txt");
-        GameObject gc = Boot.BuildGlobalControl();
-        SceneManager.sceneBuilder = name => { if (name == "LevelBase") LevelScene.Build(); };
+        RegisterScenes();
+        SceneManager.LoadScene("Boot");
+        GameObject gc = GameObject.Find("GlobalControl");
         FrameLoop.Step();
 
         // The level to play goes through "ltbl", as the level map passes it (LevelChooser).
@@ -45,6 +46,18 @@ public static class Program
         Console.WriteLine("Dust saved: " + PlayerPrefs.GetInt("dust"));
         PlayerPrefs.Save();
         return 0;
+    }
+
+    /// <summary>The scenes in build order (the boot scene 0, "Meta" 1, "LevelBase" 2), each built by its builder when loaded.</summary>
+    public static void RegisterScenes()
+    {
+        SceneManager.buildScenes = new List<string> { "Boot", "Meta", "LevelBase" };
+        SceneManager.sceneBuilder = name =>
+        {
+            if (name == "Boot") Boot.Build();
+            else if (name == "Meta") MetaScene.Build();
+            else if (name == "LevelBase") LevelScene.Build();
+        };
     }
 
     /// <summary>Picks the given rat types in RatChooser, waits for them to land in RatType, and closes the chooser.</summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class MetaShopTests : MetaScene
+public class MetaShopTests : MetaWorld
 {
     static string Label(Component card, string child) { return card.transform.Find(child).GetComponent<Text>().text; }
 

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class ProfileTests : MetaScene
+public class ProfileTests : MetaWorld
 {
     NearUsers near { get { return gc.GetComponent<NearUsers>(); } }
 

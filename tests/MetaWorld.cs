@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-public abstract class MetaScene : World, IDisposable
+public abstract class MetaWorld : World, IDisposable
 {
     protected GameObject gc;
     protected MetaControl mc;
@@ -23,7 +23,7 @@ public abstract class MetaScene : World, IDisposable
     protected IconChooser chooser;
 
     /// <summary>Each test starts from a fresh save, as the menu's reset leaves it.</summary>
-    protected MetaScene() { SceneControl.resetEverything(); }
+    protected MetaWorld() { SceneControl.resetEverything(); }
 
     /// <summary>No script may have thrown (the engine only logs what a script throws).</summary>
     public new void Dispose()
