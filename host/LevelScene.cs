@@ -143,7 +143,7 @@ public static class LevelScene
     }
 
     // An achievement card (Achievement): texts, bar, the claim button (shown once the tier is done) and its rewards.
-    static GameObject AchievementCard(GameObject holder)
+    internal static GameObject AchievementCard(GameObject holder)
     {
         var card = Boot.Child(holder, "Achievement").AddComponent<Achievement>();
         GameObject go = card.gameObject;
@@ -175,15 +175,15 @@ public static class LevelScene
         return canvas;
     }
 
-    static Text Label(GameObject parent, string name)
+    internal static Text Label(GameObject parent, string name)
     {
         var text = Boot.Child(parent, name).AddComponent<Text>();
         text.text = "0";
         return text;
     }
 
-    static AnimationCurve Arc() { return new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0)); }
-    static AnimationCurve Pop() { return new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.5f, 1.2f), new Keyframe(1, 1)); }
+    internal static AnimationCurve Arc() { return new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0)); }
+    internal static AnimationCurve Pop() { return new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.5f, 1.2f), new Keyframe(1, 1)); }
 
     static GameObject Piece(GameObject parent, string name, string tag = "Untagged")
     {

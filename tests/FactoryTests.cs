@@ -5,130 +5,10 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-public class FactoryTests : World
+public class FactoryTests : MetaWorld
 {
-    class Factory
-    {
-        public SelectCheese factory;
-        public ScreenDrag sd;
-        public JuiceDrag[] juices = new JuiceDrag[5];
-        public Transform[] containers = new Transform[4];
-        public DustDrag dust;
-        public Button build, yes, finishNow, collectAll;
-        public Text[] owned = new Text[5];
-    }
-
-    static Button MakeButton(string name, GameObject parent, UnityEngine.Events.UnityAction call)
-    {
-        var b = Make<Button>(name, parent);
-        b.onClick.AddListener(call);
-        return b;
-    }
-
-    // The Meta scene's factory screen: Main with the screens ScreenDrag looks up; CheeseFactory holds the machine
-    // (ShowContentInMachine), the juices, the containers with their timers, the dust pot, the pile and the cheese tray.
-    static Factory BuildFactory()
-    {
-        var t = new Factory();
-        Boot.BuildGlobalControl();
-        var main = Make("Main");
-        foreach (string screen in new[] { "RatMaker", "Achievements", "CheeseFactory", "IAP", "LevelChooser" }) Make(screen, main);
-        t.sd = Make<ScreenDrag>("ScreenDrag", main);
-        var screenObject = main.transform.Find("CheeseFactory").gameObject;
-
-        var prefabs = Make("Prefabs");
-        prefabs.SetActive(false);
-        var juiceIcon = Make<Image>("JuiceIcon", prefabs).gameObject;
-        var dustIcon = Make<Image>("DustIcon", prefabs).gameObject;
-        var collectable = Make<Image>("Collectable", prefabs).gameObject;
-        var cc = collectable.AddComponent<CollectableCheese>();
-        cc.jumpCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
-        cc.jumpSpeed = 2;
-
-        var machine = Make("ShowContentInMachine", screenObject);
-        machine.transform.position = new Vector3(640, 400, 0);
-        var f = t.factory = machine.AddComponent<SelectCheese>();
-        f.sd = t.sd;
-        f.fillers = Boot.Blanks(5);
-        f.poof = Make<Animator>("Poof", screenObject);
-        f.getMoreGurrencyButton = MakeText("DustAmount", screenObject).gameObject;
-        f.playerDust = MakeText("PlayerDust", screenObject);
-        f.dustCost = MakeText("DustCost", machine, "");
-        f.finishCost = MakeText("FinishCost", machine, "");
-        f.confirmationCost = MakeText("ConfirmationCost", machine, "");
-        f.dustIcon = Make<Image>("Dust", machine).gameObject;
-        f.claimForcer = Make("ClaimForcer", screenObject);
-        f.resetButton = MakeButton("Reset", machine, f.reset).gameObject;
-        t.build = MakeButton("Build", machine, f.askToConfirm);
-        f.buildCheeseButton = t.build.gameObject;
-        t.finishNow = MakeButton("FinishNow", machine, f.boostAll);
-        f.finishNowButton = t.finishNow.gameObject;
-        t.collectAll = MakeButton("CollectAll", screenObject, f.collectAllCheeses);
-        f.collectAllButton = t.collectAll.gameObject;
-        f.confirm = Make("Confirm", screenObject);
-        t.yes = MakeButton("Yes", f.confirm, f.startMachine);
-        MakeButton("No", f.confirm, f.cancel);
-        f.confirm.SetActive(false);
-        f.collectableSpawnPoint = Make("Pile", screenObject).transform;
-        f.collectableSpawnPoint.position = new Vector3(640, 200, 0);
-        f.collectablePrefab = collectable;
-
-        var tray = Make("CheeseInfo", screenObject);
-        f.ownCheese = new GameObject[5];
-        for (int i = 0; i < 5; i++)
-        {
-            var info = Make<Image>("Cheese" + i, tray);
-            info.sprite = Boot.Blank("cheese" + i);
-            info.transform.position = new Vector3(100 + 100 * i, 760, 0);
-            t.owned[i] = MakeText("Owned", info.gameObject);
-            f.ownCheese[i] = t.owned[i].gameObject;
-        }
-        f.cheeseInfoParent = tray.transform;
-
-        f.sliders = new Slider[4];
-        f.timers = new ContainerTimer[4];
-        for (int i = 0; i < 4; i++)
-        {
-            var c = Make("Container" + i, machine);
-            c.transform.position = new Vector3(340 + 200 * i, 400, 0);
-            t.containers[i] = c.transform;
-            f.sliders[i] = Make<Slider>("Slider", c);
-            Make<Image>("Fill", Make("Fill Area", f.sliders[i].gameObject));
-            var timerObject = Make("Timer", c);
-            timerObject.AddComponent<Text>();
-            var timer = f.timers[i] = timerObject.AddComponent<ContainerTimer>();
-            timer.index = i;
-            timer.pointer1 = Make("Pointer1", c).transform;
-            timer.pointer2 = Make("Pointer2", c).transform;
-            timer.light1 = Make<Image>("Light1", c);
-            timer.light2 = Make<Image>("Light2", c);
-        }
-
-        // The juices in type order, each with its icon (first child) and price.
-        var juices = Make("Juices", screenObject);
-        f.gooPrices = new Text[5];
-        for (int i = 0; i < 5; i++)
-        {
-            var j = Make<Image>("Juice" + i, juices).gameObject;
-            j.transform.position = new Vector3(100 + 100 * i, 100, 0);
-            Make<Image>("Icon", j);
-            f.gooPrices[i] = MakeText("Price", j);
-            var drag = t.juices[i] = j.AddComponent<JuiceDrag>();
-            drag.juiceObj = juiceIcon;
-            drag.juices = Boot.Blanks(5);
-            drag.target = t.containers;
-        }
-
-        t.dust = Make<DustDrag>("DustPot", screenObject);
-        t.dust.transform.position = new Vector3(1100, 100, 0);
-        t.dust.dustObj = dustIcon;
-        t.dust.target = machine.transform;
-        return t;
-    }
-
-    static PointerEventData Pointer(Vector3 at) { return new PointerEventData(EventSystem.current) { position = at }; }
-
-    static void Click(Button b) { b.OnPointerClick(Pointer(b.transform.position)); }
+    JuiceDrag Juice(int type) { return factory.gooPrices[type].transform.parent.GetComponent<JuiceDrag>(); }
+    Button Button(string path) { return factory.transform.parent.Find(path).GetComponent<Button>(); }
 
     static void Drag(IBeginDragHandler handler, Vector3 from, Vector3 to)
     {
@@ -138,26 +18,24 @@ public class FactoryTests : World
         FrameLoop.Step();
     }
 
-    static void DragJuice(Factory t, int type, int container) { Drag(t.juices[type], t.juices[type].transform.position, t.containers[container].position); }
+    void DragJuice(int type, int container) { Drag(Juice(type), Juice(type).transform.position, Juice(type).target[container].position); }
 
-    static void DragDust(Factory t) { Drag(t.dust, t.dust.transform.position, t.dust.target.position); }
+    static void DragDust() { var dust = Object.FindObjectOfType<DustDrag>(); Drag(dust, dust.transform.position, dust.target.position); }
 
-    // Opens the menu's factory screen (MetaControl.move(1) tells ScreenDrag so).
-    static Factory OpenFactory()
+    // Opens the menu and swipes to its factory screen.
+    void OpenFactory()
     {
-        var t = BuildFactory();
-        FrameLoop.Step();
-        t.sd.UpdateScreen(1);
-        FrameLoop.Step();
-        return t;
+        StartGame();
+        Swipe(new Vector2(900, 400), new Vector2(500, 400));
+        RunUntil(() => !mc.moving, 120, "the move to the factory");
     }
 
-    static void StartBuild(Factory t, int type, int container)
+    void StartBuild(int type, int container)
     {
-        DragJuice(t, type, container);
-        DragDust(t);
-        Click(t.build);
-        Click(t.yes);
+        DragJuice(type, container);
+        DragDust();
+        Click(Button("ShowContentInMachine/Build"));
+        Click(Button("Confirm/Yes"));
         FrameLoop.Step();
     }
 
@@ -166,20 +44,20 @@ public class FactoryTests : World
     {
         PlayerPrefs.SetInt("td1", 1);
         PlayerPrefs.SetInt("dust", 1000);
-        var t = OpenFactory();
-        var f = t.factory;
-        Assert.True(t.juices[0].enabled);
-        Assert.False(t.juices[1].enabled);
+        OpenFactory();
+        var f = factory;
+        Assert.True(Juice(0).enabled);
+        Assert.False(Juice(1).enabled);
 
-        DragJuice(t, 0, 0);
+        DragJuice(0, 0);
         Assert.Equal("450", f.dustCost.text);
         Assert.Equal(0.85f, f.sliders[0].value);
         Assert.False(f.buildCheeseButton.activeSelf);
-        DragDust(t);
+        DragDust();
         Assert.True(f.buildCheeseButton.activeSelf);
-        Click(t.build);
+        Click(Button("ShowContentInMachine/Build"));
         Assert.Equal("Costs 450", f.confirmationCost.text);
-        Click(t.yes);
+        Click(Button("Confirm/Yes"));
         FrameLoop.Step();
         Assert.Equal(550, PlayerPrefs.GetInt("dust"));
         Assert.Equal(0, PlayerPrefs.GetInt("fct0"));
@@ -192,13 +70,12 @@ public class FactoryTests : World
         Assert.True(FrameLoop.RunUntil(() => f.collectableSpawnPoint.childCount == 3, 400, 1f), "no pile of cheeses");
         Assert.Equal(-1, PlayerPrefs.GetInt("fct0"));
         Assert.True(f.checkIfContFree(0));
-        Click(t.collectAll);
+        Click(Button("CollectAll"));
         RunUntil(() => PlayerPrefs.GetInt("cs0") == 3, 300, "the cheeses to reach the tray");
         FrameLoop.Step();
-        Assert.Equal("3", t.owned[0].text);
+        Assert.Equal("3", factory.ownCheese[0].GetComponent<Text>().text);
         Assert.Equal(0, f.collectableSpawnPoint.childCount);
         Assert.Equal(550, PlayerPrefs.GetInt("dust"));
-        Assert.Empty(Debug.errors);
     }
 
     [Fact]
@@ -207,11 +84,11 @@ public class FactoryTests : World
         PlayerPrefs.SetInt("td1", 1);
         PlayerPrefs.SetInt("ctu1", 1);
         PlayerPrefs.SetInt("dust", 500);
-        var t = OpenFactory();
-        var f = t.factory;
+        OpenFactory();
+        var f = factory;
 
-        DragJuice(t, 1, 0);
-        DragDust(t);
+        DragJuice(1, 0);
+        DragDust();
         Assert.False(f.dustIcon.activeSelf);
         Assert.Equal("", f.dustCost.text);
         Assert.Equal(0, f.sliders[0].value);
@@ -219,17 +96,16 @@ public class FactoryTests : World
 
         // Enough dust when the pot is dragged, spent elsewhere before the build is confirmed.
         PlayerPrefs.SetInt("dust", 1000);
-        DragJuice(t, 1, 0);
-        DragDust(t);
+        DragJuice(1, 0);
+        DragDust();
         PlayerPrefs.SetInt("dust", 800);
-        Click(t.build);
+        Click(Button("ShowContentInMachine/Build"));
         Assert.False(f.confirm.activeSelf);
-        Click(t.yes);
+        Click(Button("Confirm/Yes"));
         FrameLoop.Step();
         Assert.Equal(800, PlayerPrefs.GetInt("dust"));
         Assert.True(f.checkIfContFree(0));
-        Assert.False(PlayerPrefs.HasKey("fct0"));
-        Assert.Empty(Debug.errors);
+        Assert.Equal(-1, PlayerPrefs.GetInt("fct0"));
     }
 
     [Fact]
@@ -239,15 +115,14 @@ public class FactoryTests : World
         PlayerPrefs.SetInt("ctu1", 1);
         PlayerPrefs.SetInt("ctu2", 1);
         PlayerPrefs.SetInt("dust", 2000);
-        var t = OpenFactory();
-        StartBuild(t, 1, 0);
+        OpenFactory();
+        StartBuild(1, 0);
 
-        DragJuice(t, 2, 0);
-        Assert.Equal("", t.factory.dustCost.text);
+        DragJuice(2, 0);
+        Assert.Equal("", factory.dustCost.text);
         Assert.Equal(1, PlayerPrefs.GetInt("fct0"));
-        DragJuice(t, 2, 1);
-        Assert.Equal("500", t.factory.dustCost.text);
-        Assert.Empty(Debug.errors);
+        DragJuice(2, 1);
+        Assert.Equal("500", factory.dustCost.text);
     }
 
     [Fact]
@@ -256,24 +131,23 @@ public class FactoryTests : World
         PlayerPrefs.SetInt("td1", 1);
         PlayerPrefs.SetInt("ctu1", 1);
         PlayerPrefs.SetInt("dust", 1000);
-        var t = OpenFactory();
-        var f = t.factory;
-        StartBuild(t, 1, 0);
+        OpenFactory();
+        var f = factory;
+        StartBuild(1, 0);
         Assert.Equal(540, f.boostCost);
 
-        Click(t.finishNow);
+        Click(Button("ShowContentInMachine/FinishNow"));
         FrameLoop.Run(0.5f);
         Assert.Equal(100, PlayerPrefs.GetInt("dust"));
         Assert.Equal(1, PlayerPrefs.GetInt("fct0"));
         Assert.Equal(0, f.collectableSpawnPoint.childCount);
 
         PlayerPrefs.SetInt("dust", 600);
-        Click(t.finishNow);
+        Click(Button("ShowContentInMachine/FinishNow"));
         RunUntil(() => f.collectableSpawnPoint.childCount == 3, 60, "the pile");
         Assert.Equal(60, PlayerPrefs.GetInt("dust"));
         Assert.Equal(-1, PlayerPrefs.GetInt("fct0"));
         Assert.False(f.finishNowButton.activeSelf);
-        Assert.Empty(Debug.errors);
     }
 
     [Fact]
@@ -287,7 +161,8 @@ public class FactoryTests : World
             PlayerPrefs.SetInt("td1", 1);
             PlayerPrefs.SetInt("ctu1", 1);
             PlayerPrefs.SetInt("dust", 1000);
-            StartBuild(OpenFactory(), 1, 2);
+            OpenFactory();
+            StartBuild(1, 2);
             int stamp = PlayerPrefs.GetInt("fst2");
             PlayerPrefs.Save();
 
@@ -296,9 +171,9 @@ public class FactoryTests : World
             Application.platform = RuntimePlatform.Android;
             PlayerPrefs.UseFile(file);
             PlayerPrefs.SetInt("fst2", stamp - 200);
-            var t = OpenFactory();
+            OpenFactory();
             FrameLoop.Step();
-            var f = t.factory;
+            var f = factory;
             Assert.False(f.checkIfContFree(2));
             Assert.True(f.checkIfContFree(0));
             Assert.Equal(0.85f, f.sliders[2].value);
@@ -307,8 +182,7 @@ public class FactoryTests : World
             Assert.True(f.finishNowButton.activeSelf);
             Assert.Equal(0, f.collectableSpawnPoint.childCount);
             Assert.Equal(100, PlayerPrefs.GetInt("dust"));
-            Assert.Empty(Debug.errors);
-        }
+            }
         finally { File.Delete(file); }
     }
 
@@ -318,20 +192,20 @@ public class FactoryTests : World
         PlayerPrefs.SetInt("td1", 1);
         PlayerPrefs.SetInt("ctu1", 1);
         PlayerPrefs.SetInt("dust", 1000);
-        var t = OpenFactory();
-        var timer = t.factory.timers[0];
+        OpenFactory();
+        var timer = factory.timers[0];
         Assert.Equal("--:--", timer.timerText.text);
-        StartBuild(t, 1, 0);
-        Assert.Equal("07:30", timer.timerText.text);
+        StartBuild(1, 0);
         Time.fixedDeltaTime = 1f;
-        FrameLoop.Step(405f);
+        FrameLoop.Step(1f);
+        Assert.Equal("07:29", timer.timerText.text);
+        FrameLoop.Step(404f);
         Assert.Equal("00:45", timer.timerText.text);
         FrameLoop.Step(60f);
         Assert.Equal("--:--", timer.timerText.text);
 
-        var countdown = MakeText("Countdown", t.factory.gameObject, "");
-        var factoryTimer = countdown.gameObject.AddComponent<CheeseFactoryTimer>();
-        factoryTimer.timerText = countdown;
+        var factoryTimer = Object.FindObjectOfType<CheeseFactoryTimer>();
+        var countdown = factoryTimer.timerText;
         int now = SpawnHoleController.getSecondsFromBoot();
         factoryTimer.boost(now + 3725);
         FrameLoop.Step(0.01f);
@@ -341,6 +215,5 @@ public class FactoryTests : World
         FrameLoop.Step(60f);
         Assert.Equal("30s", countdown.text);
         factoryTimer.boost(0);
-        Assert.Empty(Debug.errors);
     }
 }

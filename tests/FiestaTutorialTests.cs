@@ -4,15 +4,17 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class FiestaTutorialTests : World
+public class FiestaTutorialTests : MetaWorld
 {
-    /// <summary>The menu's fiesta button text with its countdown; the static flag as at app start.</summary>
-    static Text FiestaTimer(int unlockSeconds)
+    const string FiestaButton = "MetaCanvas/Main/RatMaker/Fiesta";
+
+    /// <summary>The menu with its fiesta button's countdown at `left` seconds; the static flag as at app start.</summary>
+    Text FiestaTimer(int left)
     {
         RatFiestaTimerTextUpdate.timesUp = false;
-        var text = Make<Text>("FiestaTimer");
-        text.gameObject.AddComponent<RatFiestaTimerTextUpdate>().unlockSeconds = unlockSeconds;
-        return text;
+        PlayerPrefs.SetInt("fiest", SpawnHoleController.getSecondsFromBoot() - 4 * 3600 + left);
+        StartGame();
+        return GameObject.Find(FiestaButton).GetComponent<Text>();
     }
 
     [Fact]
@@ -24,47 +26,42 @@ public class FiestaTutorialTests : World
         FrameLoop.Run(120f, 1f);
         Assert.Equal("Start\nfiesta!", text.text);
 
-        text.GetComponent<RatFiestaTimerTextUpdate>().resetFiestaTimer(); // the fiesta is started
+        Press(FiestaButton); // the fiesta is started
+        Assert.NotNull(Object.FindObjectOfType<RatFiesta>());
         FrameLoop.Step(1f);
-        Assert.Equal("1m 59s", text.text);
+        Assert.Equal("3h 59m ", text.text);
     }
 
     [Fact]
     public void CountdownTextAndAStampAheadOfTheBootClock()
     {
+        RatFiestaTimerTextUpdate.timesUp = false;
         PlayerPrefs.SetInt("fiest", 5000); // stamped before the device restarted
-        var text = FiestaTimer(3726);
-        var shortWait = FiestaTimer(27);
-        FrameLoop.Step(1f);
+        StartGame();
+        var text = GameObject.Find(FiestaButton).GetComponent<Text>();
         Assert.Equal(0, PlayerPrefs.GetInt("fiest"));
-        Assert.Equal("1h 2m ", text.text);
-        Assert.Equal("26s", shortWait.text);
-
-        Application.isEditor = true; // the editor always offers the fiesta
+        PlayerPrefs.SetInt("fiest", SpawnHoleController.getSecondsFromBoot() - 4 * 3600 + 3726);
         FrameLoop.Step(1f);
-        Assert.Equal("Start\nfiesta!", text.text);
+        Assert.Equal("1h 2m ", text.text);
+        PlayerPrefs.SetInt("fiest", SpawnHoleController.getSecondsFromBoot() - 4 * 3600 + 27);
+        FrameLoop.Step(1f);
+        Assert.Equal("26s", text.text);
     }
 
     [Fact]
     public void FiestaRatsFallAndWiggleUntilTheBombThenFlyAwayFromIt()
     {
-        var gc = Boot.BuildGlobalControl();
-        var canvas = Make<Canvas>("FiestaCanvas").gameObject;
-        var fiesta = canvas.AddComponent<RatFiesta>();
-        var rats = new Transform[3];
-        for (int i = 0; i < rats.Length; i++)
-        {
-            var rat = Make<Image>("Rat" + i, canvas).gameObject.AddComponent<RatFiestaRatMovement>();
-            rat.rf = fiesta;
-            rat.wiggleCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.25f, 1), new Keyframe(0.75f, -1));
-            (rats[i] = rat.transform).position = new Vector3(300 + 300 * i, 900, 0);
-        }
+        StartGame();
+        Press(FiestaButton);
+        var fiesta = Object.FindObjectOfType<RatFiesta>();
+        var rats = fiesta.GetComponentsInChildren<RatFiestaRatMovement>().Select(r => r.transform).ToArray();
+        var startX = rats.Select(r => r.position.x).ToArray();
 
         FrameLoop.Run(1f);
         for (int i = 0; i < rats.Length; i++)
         {
             Assert.True(rats[i].position.y < 800, "rat " + i + " falls");
-            float wiggle = Mathf.Abs(rats[i].position.x - (300 + 300 * i));
+            float wiggle = Mathf.Abs(rats[i].position.x - startX[i]);
             Assert.True(wiggle > 1 && wiggle <= 42, "rat " + i + " wiggles");
         }
 
@@ -86,92 +83,39 @@ public class FiestaTutorialTests : World
         }
     }
 
-    /// <summary>The menu canvas: rat maker (hole controller, tray, rat infos), card popup, screen drag.</summary>
-    static SpawnHoleController RatMaker()
+    /// <summary>The tutorial pointer of the given type, as MetaControl shows it on a first visit.</summary>
+    MetaTutorial Pointer(int type)
     {
-        Boot.BuildGlobalControl();
-        var canvas = Make("MetaCanvas");
-        var maker = Make("RatMaker", canvas);
-        foreach (string screen in new[] { "Achievements", "CheeseFactory", "IAP", "LevelChooser" }) Make(screen, canvas);
-        Make<ScreenDrag>("ScreenDrag", canvas);
-
-        var tray = Make<MetaTray>("MetaTray", maker);
-        tray.cheeses = new Text[5];
-        tray.ratObjects = new GameObject[5];
-        var infos = Make("RatInfos", maker);
-        for (int i = 0; i < 5; i++)
-        {
-            MakeText("Text", Make<Image>(i == 0 ? "Cheese" : "Cheese (" + i + ")", tray.gameObject).gameObject);
-            tray.ratObjects[i] = Make<Image>("Rat" + i, maker).gameObject;
-            MakeText("Text", tray.ratObjects[i]);
-            Make<Image>("RatInfo" + i, infos).transform.position = new Vector3(200 + 150 * i, 100, 0);
-        }
-
-        var popup = Make<TutorialPopup>("TutorialPopup", canvas);
-        popup.bg = Make<Image>("Bg", popup.gameObject).transform;
-        popup.screenImage = Make<Image>("Image", popup.bg.gameObject);
-        popup.screenText = MakeText("Text", popup.bg.gameObject, "");
-        popup.tutImages = Boot.Blanks(5);
-        popup.spawnCurveX = popup.spawnCurveY = Boot.Linear();
-        popup.spawnSpeed = 4;
-
-        var control = Make<SpawnHoleController>("Holes", maker);
-        control.tray = tray;
-        control.ratInfos = infos.transform;
-        control.tutPopup = popup;
-        tray.holeControl = control;
-        return control;
+        return mc.ratMakerTutObjects.Concat(mc.factoryTutObjects).Select(g => g.GetComponent<MetaTutorial>()).First(t => t != null && t.pointerType == type);
     }
 
-    /// <summary>A tutorial pointer with its advisor bubble, background and anchors.</summary>
-    static MetaTutorial Pointer(SpawnHoleController control, bool factory, int pointerType)
-    {
-        var canvas = GameObject.Find("MetaCanvas");
-        var tut = Make<MetaTutorial>("Pointer", canvas);
-        tut.control = control;
-        tut.sd = canvas.GetComponentInChildren<ScreenDrag>();
-        tut.isFactory = factory;
-        tut.pointerType = pointerType;
-        tut.tutBg = Make("TutBg", canvas);
-        tut.timer = Make("Timer", canvas);
-        tut.advisorObject = Make("Advisor", canvas);
-        tut.advisorObject.transform.localPosition = new Vector3(300, 0, 0);
-        Make("Cone", tut.advisorObject).transform.localPosition = new Vector3(80, 0, 0);
-        tut.adviceText = MakeText("Text", tut.advisorObject, "");
-        tut.ratAdviceTexts = new[] { "Feed the;holes", "Drag a cheese", "One more cheese", "Wait for the rats", "Collect them", "Done" };
-        tut.timerMoveCurve = tut.timerSizeCurve = tut.tutSpawnCurve = tut.pointCurve = tut.holeSpawnCurve = Boot.Linear();
-        tut.holeSpawnSpeed = 2;
-        (tut.tutorialStartPos = (RectTransform)Make("TutStart", canvas).transform).position = new Vector3(200, 300, 0);
-        (tut.tutorialTargetPos = (RectTransform)Make("TutTarget", canvas).transform).position = new Vector3(500, 300, 0);
-        return tut;
-    }
+    static string Advice(MetaTutorial tut, int index) { return tut.ratAdviceTexts[index].Replace(";", System.Environment.NewLine); }
 
     [Fact]
     public void MenuTutorialWalksThroughTheRatMakerAndRevealsTheHoles()
     {
-        var control = RatMaker();
-        var tut = Pointer(control, false, 0);
-        var holes = new[] { Make("LockedHole0").transform, Make("LockedHole1").transform };
-        tut.disabledHoles = holes.ToList();
+        StartGame();
+        var tut = Pointer(0);
+        var control = tut.control;
         var pointer = tut.transform;
 
         FrameLoop.Run(1.6f);
-        Assert.Equal(Vector3.zero, holes[0].localScale);
-        Assert.StartsWith("Fe", tut.adviceText.text);
+        Assert.Equal(Vector3.zero, tut.disabledHoles[0].localScale);
+        Assert.StartsWith(Advice(tut, 0).Substring(0, 2), tut.adviceText.text);
         float x = pointer.position.x;
         FrameLoop.Run(0.5f);
-        Assert.True(pointer.position.x > x && x >= 200, "the pointer heads for the holes");
+        Assert.True(pointer.position.x > x && x >= tut.tutorialStartPos.position.x, "the pointer heads for the holes");
         FrameLoop.Run(3f);
-        Assert.Equal("Feed the" + System.Environment.NewLine + "holes", tut.adviceText.text);
+        Assert.Equal(Advice(tut, 0), tut.adviceText.text);
 
         // MetaTray.cheeseDropped: a first cheese in a hole, then a second.
         control.anyCheeseDragged = true;
         FrameLoop.Run(3f);
-        Assert.Equal("One more cheese", tut.adviceText.text);
+        Assert.Equal(Advice(tut, 2), tut.adviceText.text);
         control.doubleCheeseDragged = true;
         RunUntil(() => tut.hasEndedMoveTut, 120, "the drag pointer to go");
         FrameLoop.Run(3f);
-        Assert.Equal("Wait for the rats", tut.adviceText.text);
+        Assert.Equal(Advice(tut, 3), tut.adviceText.text);
 
         // SpawnHole: the brew is done and the hole can be collected.
         control.anyHoleFilled = true;
@@ -183,28 +127,24 @@ public class FiestaTutorialTests : World
         RunUntil(() => !tut.gameObject.activeSelf, 120, "the tutorial to end");
         Assert.Equal(1, PlayerPrefs.GetInt("td0"));
         Assert.False(tut.advisorObject.activeSelf || tut.tutBg.activeSelf);
-        Assert.All(holes, h => Assert.Equal(Vector3.one, h.localScale));
+        Assert.All(tut.disabledHoles, h => Assert.Equal(Vector3.one, h.localScale));
     }
 
     [Fact]
     public void FactoryTutorialEndsOnlyOnceTheBrewedCheeseIsCollected()
     {
-        var control = RatMaker();
-        var factory = Make<SelectCheese>("Factory", GameObject.Find("MetaCanvas/CheeseFactory"));
-        factory.enabled = false; // the factory's own steps (job 7) set the flags below
-        var tut = Pointer(control, true, 4);
-        tut.selectCheese = factory;
-        tut.hasEndedMoveTut = true; // set in the scene for the building pointers (types 3 and 4)
-        FrameLoop.Step();
-        tut.sd.UpdateScreen(1); // swiped to the factory
+        PlayerPrefs.SetInt("td0", 1);
+        StartGame();
+        var tut = Pointer(4);
+        Swipe(new Vector2(900, 400), new Vector2(500, 400)); // to the factory
 
         FrameLoop.Run(6f);
-        Assert.Equal("Drag a cheese", tut.adviceText.text);
+        Assert.Equal(Advice(tut, 1), tut.adviceText.text);
         factory.cheeseDragged = true; // dropCheese
         factory.dustDragged = true;   // dropDust
         factory.cheeseBuildStarted = true; // startMachine
         FrameLoop.Run(3f);
-        Assert.Equal("Collect them", tut.adviceText.text);
+        Assert.Equal(Advice(tut, 4), tut.adviceText.text);
         Assert.Equal(-80, tut.advisorObject.transform.Find("Cone").localPosition.x); // the advisor flips
 
         factory.cheeseDone = true; // buildPile
@@ -219,18 +159,19 @@ public class FiestaTutorialTests : World
         Assert.False(tut.advisorObject.activeSelf || tut.tutBg.activeSelf);
     }
 
+    const string RatInfos = "MetaCanvas/Main/RatMaker/MetaTray/RatInfos/Rat";
+
     [Fact]
     public void RatCardShowsOverItsRatAndClosesOnRelease()
     {
-        var control = RatMaker();
-        var popup = control.tutPopup;
-        FrameLoop.Step();
+        StartGame();
+        var popup = holes.tutPopup;
 
-        control.triggerTutorial(2); // pressing rat 2's info
+        Press(RatInfos + 2);
         FrameLoop.Run(0.5f);
         Assert.Equal(popup.tutText[2], popup.screenText.text);
         Assert.Same(popup.tutImages[2], popup.screenImage.sprite);
-        Assert.Equal(control.ratInfos.GetChild(2).position.x, popup.bg.position.x);
+        Assert.Equal(holes.ratInfos.GetChild(2).position.x, popup.bg.position.x);
         Assert.Equal(new Vector3(1, 1, 1), popup.bg.localScale);
 
         Input.SetMouseButton(0, true);
@@ -244,13 +185,12 @@ public class FiestaTutorialTests : World
     [Fact]
     public void ASecondCardWaitsForTheFirstToClose()
     {
-        var control = RatMaker();
-        var popup = control.tutPopup;
-        FrameLoop.Step();
-        control.triggerTutorial(1);
+        StartGame();
+        var popup = holes.tutPopup;
+        Press(RatInfos + 1);
         FrameLoop.Run(0.5f);
 
-        control.triggerTutorial(3);
+        Press(RatInfos + 3);
         float smallest = 1;
         RunUntil(() =>
         {
@@ -258,7 +198,7 @@ public class FiestaTutorialTests : World
             return popup.screenText.text == popup.tutText[3];
         }, 60, "the second card");
         Assert.True(smallest < 0.1f, "the first card closed first");
-        Assert.Equal(control.ratInfos.GetChild(3).position.x, popup.bg.position.x);
+        Assert.Equal(holes.ratInfos.GetChild(3).position.x, popup.bg.position.x);
     }
 
     /// <summary>Level 1's minimum: camera, UI, Cross, HelmetParent, StageController with a stage

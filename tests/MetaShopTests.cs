@@ -27,7 +27,7 @@ public class MetaShopTests : MetaWorld
         var claim = levels.transform.Find("Claim").GetComponent<Button>();
         Assert.True(claim.gameObject.activeSelf);
 
-        levels.claim();
+        claim.OnPointerClick(Pointer(claim.transform.position));
         Assert.False(claim.interactable);
         Assert.Equal(350, PlayerPrefs.GetInt("dust"));
         Assert.Equal(-1, PlayerPrefs.GetInt("ap0-0"));
@@ -66,19 +66,19 @@ public class MetaShopTests : MetaWorld
         Assert.Equal("1500", store.dustText[1].text);
         Assert.Equal(Color.yellow, shop.normi.Find("Price").GetComponent<Text>().color);
         Assert.Equal(Color.red, shop.dubbel.Find("Price").GetComponent<Text>().color);
-        shop.buy(2);
+        Press("MetaCanvas/Main/IAP/Boosters/Gravity");
         Assert.False(shop.confirmation.activeSelf);
-        shop.buy(1);
+        Press("MetaCanvas/Main/IAP/Boosters/Super");
         Assert.True(shop.confirmation.activeSelf);
         Assert.Equal("1000", shop.costText.text);
-        shop.confirm();
+        Press("MetaCanvas/Main/IAP/Boosters/Confirmation/Yes");
         Assert.Equal(500, PlayerPrefs.GetInt("dust"));
         Assert.Equal(1, PlayerPrefs.GetInt("ebt"));
         Assert.False(shop.gameObject.activeSelf);
         Assert.Single(Object.FindObjectsOfType<Reward>());
 
         Stores.Store.paid = true;
-        store.BuyButtonClick(1000);
+        Press("MetaCanvas/Main/IAP/Store/Dust1000");
         FrameLoop.Step();
         Assert.Equal(new[] { "dust1000" }, Stores.Store.requestedPurchases);
         Assert.Equal(1500, PlayerPrefs.GetInt("dust"));
@@ -104,7 +104,7 @@ public class MetaShopTests : MetaWorld
     {
         PlayerPrefs.SetInt("dust", 100);
         StartGame();
-        store.BuyButtonClick(500);
+        Press("MetaCanvas/Main/IAP/Store/Dust500");
         FrameLoop.Step();
         Assert.Equal(new[] { "dust500" }, Stores.Store.requestedPurchases);
         Assert.Equal(100, PlayerPrefs.GetInt("dust"));
@@ -131,7 +131,7 @@ public class MetaShopTests : MetaWorld
         Tap(levels.GetChild(5).position);
         Assert.True(shop.claimable.activeSelf);
         Assert.Equal("New juice!", shop.claimTitle.text);
-        rewards.collectReward();
+        Press("MetaCanvas/Main/LevelChooser/Claim/Collect");
         Assert.False(shop.claimable.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("lrc0"));
         Assert.Equal(1, PlayerPrefs.GetInt("ctu1"));
@@ -151,7 +151,7 @@ public class MetaShopTests : MetaWorld
         ToLevels();
         Tap(levels.GetChild(3).position);
         Assert.Equal("Super booster", shop.claimTitle.text);
-        rewards.collectReward();
+        Press("MetaCanvas/Main/LevelChooser/Claim/Collect");
         Assert.Equal(1, PlayerPrefs.GetInt("neu"));
         Assert.True(shop.normi.gameObject.activeSelf);
 

@@ -27,10 +27,10 @@ public class ProfileTests : MetaWorld
         proximity.nameInput.text = "ann";
         FrameLoop.Step();
         Assert.True(proximity.typerContinue.activeSelf);
-        proximity.StartIconChooser();
+        Press("MetaCanvas/Main/LevelChooser/Proximity/Naming/Continue");
         Assert.True(chooser.gameObject.activeSelf);
         FrameLoop.Run(0.3f); // the chooser grows in
-        chooser.chooseIcon(1);
+        Press("MetaCanvas/Main/LevelChooser/Proximity/Icons/Icon1");
         RunUntil(() => !proximity.gameObject.activeSelf && rewards.stickerObjects.Count == 3, 120, "the stickers");
         FrameLoop.Run(3f); // the stickers hop to their levels
 
@@ -50,7 +50,8 @@ public class ProfileTests : MetaWorld
         Assert.Same(rewards.stickerSprites[0], mine.GetComponent<SpriteRenderer>().sprite);
         Assert.Same(profile.iconSprites[0], profile.icon.sprite);
 
-        profile.moveToSticker(3);
+        Press("MetaCanvas/Main/LevelChooser/Profile");
+        Press("MetaCanvas/Main/LevelChooser/ProfileInfo/Me");
         Assert.True(profile.profileInfo.activeSelf);
         FrameLoop.Run(1f);
         Assert.Equal(mine.transform.position.x, tracker.transform.position.x, 3);
@@ -90,9 +91,10 @@ public class ProfileTests : MetaWorld
         RunUntil(() => rewards.stickerObjects.Count == 2, 10, "the stickers");
         Assert.Equal("ANN", profile.nameText.text);
 
-        profile.ChangeName();
+        Press("MetaCanvas/Main/LevelChooser/Profile");
+        Press("MetaCanvas/Main/LevelChooser/ProfileInfo/ChangeName");
         Assert.True(proximity.naming.activeSelf);
-        proximity.Cancel();
+        Press("MetaCanvas/Main/LevelChooser/Proximity/Naming/Cancel");
         Assert.Equal("", PlayerPrefs.GetString("username"));
         Assert.Equal(0, PlayerPrefs.GetInt("pi"));
         Assert.Equal("---", profile.nameText.text);
@@ -101,7 +103,7 @@ public class ProfileTests : MetaWorld
         Assert.Empty(near.users);
         Assert.Empty(rewards.stickerObjects);
 
-        profile.EnableInfo();
+        Press("MetaCanvas/Main/LevelChooser/Profile");
         Assert.True(proximity.choosing);
         Assert.True(proximity.naming.activeSelf);
         Assert.False(profile.profileInfo.activeSelf);

@@ -118,7 +118,7 @@ namespace UnityEngine
         {
             foreach (var f in InstanceFields(from.GetType()))
             {
-                if (f.DeclaringType == typeof(Behaviour) || f.DeclaringType == typeof(MonoBehaviour)) { if (f.Name.Contains("enabled")) f.SetValue(to, f.GetValue(from)); continue; }
+                if (f.DeclaringType == typeof(Behaviour) || f.DeclaringType == typeof(MonoBehaviour)) { if (f.Name == "isEnabled") f.SetValue(to, f.GetValue(from)); continue; }
                 if (!allFields && !IsSerialized(f)) continue;
                 if (allFields && typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                 f.SetValue(to, CopyValue(f.GetValue(from), map, 1));
