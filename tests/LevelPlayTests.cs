@@ -84,6 +84,17 @@ public class LevelPlayTests : World
     }
 
     [Fact]
+    public void AMoverBlockSlidesTowardItsEnd()
+    {
+        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,8,-3,0,0,1,1", 1);
+        Transform mover = stage.currentStage.transform.GetChild(5);
+        float start = Time.time;
+        FrameLoop.Run(1f);
+        Assert.Equal(-3 + (Time.time - start), mover.position.x, 1); // moveSpeed 1 toward its end 2 units to the right
+        Assert.Equal(0f, mover.position.y, 3);
+    }
+
+    [Fact]
     public void TheLevelIsLostOnlyOnceEveryRatRests()
     {
         StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,5,-5,1,0,1,1", 2);

@@ -131,6 +131,8 @@ namespace UnityEngine
         {
             foreach (var rb in FrameLoop.Objects().SelectMany(g => g.components.OfType<Rigidbody2D>()).ToList())
             {
+                // A kinematic body moves by its velocity alone: no gravity, no forces, and no push-out by contacts.
+                if (rb.isKinematic && rb.simulated && rb.gameObject.activeInHierarchy) rb.transform.position += (Vector3)(rb.velocity * dt);
                 if (!rb.Moves) { rb.force = Vector2.zero; continue; }
                 Vector2 v = rb.velocity + (gravity * rb.gravityScale + rb.force / rb.mass) * dt;
                 v *= 1f / (1f + rb.drag * dt);
