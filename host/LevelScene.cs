@@ -256,7 +256,7 @@ public static class LevelScene
     }
 
     // Child 0 of a spike or saw: the loader moves it under HelmetParent and turns it on. A trigger with no tag here
-    // (the stand-in has no layer matrix to let only the helmet rat hit it).
+    // (the host sets no layer matrix entry that would let only the helmet rat hit it).
     static void HelmetCollider(GameObject piece)
     {
         Collider<CircleCollider2D>(Boot.Child(piece, "HelmetCollider"), true).enabled = false;
@@ -346,6 +346,7 @@ public static class LevelScene
     {
         var rat = Boot.Child(holder, "Rat");
         rat.tag = "Player";
+        rat.layer = RatLayer; // the helmet rat moves itself to layer 12 (Player.cs)
         rat.AddComponent<Rigidbody2D>();
         rat.AddComponent<CircleCollider2D>().radius = 0.35f;
         var player = rat.AddComponent<Player>();
@@ -386,12 +387,18 @@ public static class LevelScene
         return rat;
     }
 
-    // The aim dummy flies the shot's path; a trigger, so it never stops the rat.
+    const int RatLayer = 8, DummyLayer = 9;
+
+    // The aim dummy flies the shot's path and stops at what it hits (Dummie). It is on its own layer, and the layer
+    // collision matrix (the engine's project settings) keeps it from touching the rats' layers, so it never stops a rat.
     static GameObject Dummy(GameObject holder)
     {
         var dummy = Boot.Child(holder, "Dummy");
+        dummy.layer = DummyLayer;
+        Physics2D.IgnoreLayerCollision(DummyLayer, RatLayer);
+        Physics2D.IgnoreLayerCollision(DummyLayer, 12);
         dummy.AddComponent<Rigidbody2D>();
-        Collider<CircleCollider2D>(dummy, true).radius = 0.35f;
+        Collider<CircleCollider2D>(dummy, false).radius = 0.35f;
         dummy.AddComponent<Dummie>();
         Boot.Child(dummy, "Trail").AddComponent<Trail>();
         return dummy;

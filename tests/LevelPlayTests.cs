@@ -95,6 +95,22 @@ public class LevelPlayTests : World
     }
 
     [Fact]
+    public void TheAimDummyStopsOnTheBrickItHitsAndTheRatPassesIt()
+    {
+        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,0,0,0,0,1,1", 1);
+        Program.ChooseRats(stage, 0);
+        RunUntil(() => Object.FindObjectOfType<Dummie>() != null, 10, "the aim dummy");
+        Transform trail = Object.FindObjectOfType<Dummie>().transform.Find("Trail");
+        Program.Shoot(stage);
+        var rat = Object.FindObjectOfType<Player>().GetComponent<Rigidbody2D>();
+        RunUntil(() => rat.velocity.y > -1, 120, "the rat's landing");
+
+        Assert.True(trail.gameObject.activeInHierarchy); // the dummy still lies on the brick (top at 0.5)
+        Assert.InRange(trail.position.y, 0.83f, 0.87f);
+        Assert.InRange(rat.position.y, 0.83f, 0.87f); // the rat lands on the brick, not on the dummy
+    }
+
+    [Fact]
     public void TheLevelIsLostOnlyOnceEveryRatRests()
     {
         StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,5,-5,1,0,1,1", 2);

@@ -118,8 +118,16 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~4;
         public const int AllLayers = ~0;
         static Dictionary<(Collider2D, Collider2D), bool> touching = new Dictionary<(Collider2D, Collider2D), bool>();
+        // The layer collision matrix (the project settings): pairs of layers whose colliders neither collide nor trigger.
+        static HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
 
-        internal static void Reset() { gravity = new Vector2(0, -9.81f); touching.Clear(); }
+        internal static void Reset() { gravity = new Vector2(0, -9.81f); touching.Clear(); ignoredLayers.Clear(); }
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            var pairs = new[] { (layer1, layer2), (layer2, layer1) };
+            if (ignore) ignoredLayers.UnionWith(pairs); else ignoredLayers.ExceptWith(pairs);
+        }
 
         static List<Collider2D> Colliders()
         {
@@ -155,6 +163,7 @@ namespace UnityEngine
                     Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
                     if (ra == null && rb == null || ra == rb) continue;
                     if ((ra == null || !ra.simulated) && (rb == null || !rb.simulated)) continue;
+                    if (ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer))) continue;
                     if (!Overlap(a, b, out Vector2 normal, out float depth, out Vector2 point)) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     var key = (a, b);
