@@ -20,7 +20,8 @@ public static class LevelScene
 
         var controller = new GameObject("StageController");
         var loader = controller.AddComponent<LevelSaveLoader>();
-        loader.stagePrefab = Stage(holder, Pieces(holder));
+        GameObject[] pieces = Pieces(holder);
+        loader.stagePrefab = Stage(holder, pieces);
         loader.levelFileProduction = new TextAsset(levelText ?? DataText("LevelDataProduction.txt"));
         loader.stageFile = new TextAsset(DataText("stagesData.txt"));
         loader.helmetParent = new GameObject("HelmetParent").transform;
@@ -34,7 +35,7 @@ public static class LevelScene
         new GameObject("Cross");
         new GameObject("Backgrounds");
         MainCamera();
-        UI(holder, rat);
+        UI(holder, rat, pieces);
         WinCanvas(holder);
         LoseCanvas();
         return stageCtrl;
@@ -416,8 +417,9 @@ public static class LevelScene
         zoom.zoomSpeed = 1;
     }
 
-    // UI: RatType, RatChooser (its close button hides it), Play (shoots), BallsTotal, Stars, Black, the advisor's text.
-    static void UI(GameObject holder, GameObject rat)
+    // UI: RatType, RatChooser (its close button hides it), Play (shoots), BallsTotal, Stars, Black, the advisor's text,
+    // the bought-booster widget.
+    static void UI(GameObject holder, GameObject rat, GameObject[] pieces)
     {
         var ui = new GameObject("UI");
         var display = Boot.Child(ui, "RatType").AddComponent<RatTypeDisplay>();
@@ -470,5 +472,15 @@ public static class LevelScene
         for (int i = 0; i < 3; i++) stars.stars[i] = Boot.Child(stars.gameObject, "Star" + i).AddComponent<Slider>();
         Boot.Child(ui, "Black").AddComponent<Image>();
         Boot.Child(Boot.Child(Boot.Child(ui, "Bubble"), "Advisor"), "Text").AddComponent<Text>();
+
+        // ExtraBooster: the booster bought in the shop ("ebt" - 1: the super and the gravity booster, tray pieces 6 and
+        // 11), its icon at child 1 and its background. Its pointer calls come from the widget's event triggers.
+        var extra = Boot.Child(ui, "ExtraBooster").AddComponent<ExtraBooster>();
+        Boot.Child(extra.gameObject, "Frame");
+        Boot.Child(extra.gameObject, "Icon").AddComponent<Image>();
+        extra.bg = Boot.Child(extra.gameObject, "Bg").AddComponent<Image>();
+        extra.boosterPrefabs = new[] { pieces[6], pieces[11] };
+        extra.boosterIcons = Boot.Blanks(2);
+        extra.bgs = Boot.Blanks(2);
     }
 }

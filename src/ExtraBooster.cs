@@ -52,6 +52,7 @@ public class ExtraBooster : MonoBehaviour
         {
             currentTray.extraIsToBeRemoved = false;
             currentTray.extraInMix = false;
+            currentTray.draggingExtra = false;
             cancelDrag();
         }
     }

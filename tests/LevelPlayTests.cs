@@ -151,18 +151,14 @@ public class LevelPlayTests : World
     }
 
     [Fact]
-    public void TheBoughtExtraBoosterIsDraggedIntoTheTrayAndAnIllegalDropGivesItBack()
+    public void TheBoughtExtraBoosterIsDraggedIntoTheTrayAndAnIllegalDropGivesItBackThenTheTraysOwnReturns()
     {
         PlayerPrefs.SetInt("ebt", 1);
-        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,5,0,1,0,1,1", 1);
-        var extra = Make<ExtraBooster>("ExtraBooster", GameObject.Find("UI"));
-        Make("Frame", extra.gameObject);
-        Make<UnityEngine.UI.Image>("Icon", extra.gameObject);
-        extra.bg = Make<UnityEngine.UI.Image>("Bg", extra.gameObject);
-        extra.boosterPrefabs = new[] { stage.currentStage.GetComponent<StageSaveLoader>().prefabs[6] };
-        extra.boosterIcons = extra.bgs = Boot.Blanks(1);
+        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,5,0,1,0,1,1,6,-4,1,0,1,1", 1);
+        var extra = Object.FindObjectOfType<ExtraBooster>();
         Program.ChooseRats(stage, 0);
         var tray = stage.currentStage.boosters.GetComponent<PlaceableTray>();
+        Transform own = tray.placeables[0];
 
         Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(3, 2));
         extra.pointerDown();
@@ -171,17 +167,26 @@ public class LevelPlayTests : World
         Mouse(new Vector3(3, 2), true);
         Mouse(new Vector3(3, 2), false);
         Transform added = tray.placeables.Last();
-        Assert.Single(tray.placeables);
+        Assert.Equal(2, tray.placeables.Count);
         At(new Vector3(3, 2), added.position);
 
         Mouse(new Vector3(3, 2), true);
         Mouse(new Vector3(6, -1.5f), true);
         Mouse(new Vector3(6, -1.5f), false);
         FrameLoop.Step();
-        Assert.Empty(tray.placeables);
+        Assert.Equal(new[] { own }, tray.placeables);
         Assert.False(added);
         Assert.Equal(1, PlayerPrefs.GetInt("ebt"));
         Assert.True(extra.bg.gameObject.activeSelf);
+
+        // The tray's own booster, dropped illegally next, goes back to its place.
+        Vector3 start = own.position;
+        Mouse(start, true);
+        Mouse(new Vector3(6, -1.5f), true);
+        Mouse(new Vector3(6, -1.5f), false);
+        FrameLoop.Step();
+        Assert.True(own);
+        At(start, own.position);
     }
 
     [Fact]
