@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using Anima2D;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class LevelScene
@@ -38,6 +39,7 @@ public static class LevelScene
         UI(holder, rat, pieces);
         WinCanvas(holder);
         LoseCanvas();
+        new GameObject("EventSystem").AddComponent<EventSystem>();
         return stageCtrl;
     }
 

@@ -1,6 +1,8 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class LevelPlayTests : World
@@ -124,6 +126,17 @@ public class LevelPlayTests : World
         FrameLoop.Step();
         Assert.True(stage.readyForLoseScreen);
         Assert.False(stage.readyForWinScreen);
+    }
+
+    [Fact]
+    public void ATapOnARatTypeIconSwitchesToThatType()
+    {
+        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,5,0,1,0,1,1", 1, 1);
+        Program.ChooseRats(stage, 0, 1);
+        var display = GameObject.Find("UI/RatType").GetComponent<RatTypeDisplay>();
+        Assert.Equal(0, stage.currentType);
+        display.iconObjects[display.iconTypes.IndexOf(1)].GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+        Assert.Equal(1, stage.currentType);
     }
 
     [Fact]
