@@ -34,7 +34,7 @@ public static class LevelScene
         stageCtrl.swapSpeed = 1;
 
         new GameObject("Cross");
-        new GameObject("Backgrounds");
+        Backgrounds();
         MainCamera();
         UI(holder, rat, pieces);
         WinCanvas(holder);
@@ -405,6 +405,25 @@ public static class LevelScene
         dummy.AddComponent<Dummie>();
         Boot.Child(dummy, "Trail").AddComponent<Trail>();
         return dummy;
+    }
+
+    // BGControl on "Backgrounds": a background and sides per stage (the shipped levels have up to two stages, 22 units
+    // apart), off until BGControl turns on one per stage; seven background variations and three side colours for its schemes.
+    static void Backgrounds()
+    {
+        var bg = new GameObject("Backgrounds").AddComponent<BGControl>();
+        bg.sideColors = new[] { Color.white, Color.grey, Color.yellow };
+        bg.backgroundVariations = Boot.Blanks(7);
+        bg.backgrounds = new GameObject[2];
+        bg.sides = new GameObject[2];
+        for (int i = 0; i < 2; i++)
+        {
+            bg.backgrounds[i] = Piece(bg.gameObject, "Background" + i);
+            bg.sides[i] = Piece(bg.gameObject, "Sides" + i);
+            bg.backgrounds[i].transform.position = bg.sides[i].transform.position = Vector3.right * 22 * i;
+            bg.backgrounds[i].SetActive(false);
+            bg.sides[i].SetActive(false);
+        }
     }
 
     static void MainCamera()

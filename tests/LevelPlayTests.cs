@@ -80,6 +80,7 @@ public class LevelPlayTests : World
         Assert.Equal(0, stage.ratTypesInGoal[0]);
         Assert.False(stage.readyForWinScreen);
         Assert.Equal(22f, Camera.main.transform.position.x, 3);
+        Assert.NotNull(GameObject.Find("Backgrounds/Background1")); // BGControl turns on a background per stage
 
         Assert.True(Program.PlayToEnd(stage, 900));
         Assert.Equal(2, stage.starsCollected);
