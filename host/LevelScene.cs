@@ -254,8 +254,18 @@ public static class LevelScene
         steamBox.size = new Vector2(1, 4);
         steamBox.offset = new Vector2(0, 2);
         steam.SetActive(false);
+        // A door: the holder's button (3 units above it) slides its door 3 units to the right once a rat hits it (DoorOpen).
+        var door = Boot.Child(holder, "Door");
+        var doorButton = Piece(door, "Button", "TriggerButton");
+        doorButton.transform.localPosition = Vector3.up * 3;
+        Collider<CircleCollider2D>(doorButton, true);
+        var slab = Piece(door, "DoorSlab", "Brick");
+        Collider<BoxCollider2D>(slab, false).size = new Vector2(1.2f, 0.4f);
+        var doorOpen = slab.AddComponent<DoorOpen>();
+        doorOpen.collision = doorButton.AddComponent<TriggerButton>();
+        doorOpen.endMarker = Vector3.right * 3;
         return new[] { brick, spike, poison, saw, valve, snack, Booster(holder, "Booster", 1), domino, mover, arrows,
-            button, Booster(holder, "DoubleBooster", 2), portalOut, Booster(holder, "PortalBooster", 3), metal, nozzle };
+            button, Booster(holder, "DoubleBooster", 2), portalOut, Booster(holder, "PortalBooster", 3), metal, nozzle, door };
     }
 
     // Child 0 of a spike or saw: the loader moves it under HelmetParent and turns it on. A trigger with no tag here

@@ -114,6 +114,22 @@ public class LevelPlayTests : World
     }
 
     [Fact]
+    public void OnLevel20TheRatHitsTheDoorsButtonAndTheDoorSlidesOpenOnItsWayToTheGoal()
+    {
+        StageCtrl stage = Open(19, null, 1);
+        Transform door = stage.currentStage.transform.Find("Door(Clone)"), slab = door.Find("DoorSlab");
+        Vector3 closed = slab.position;
+        Program.ChooseRats(stage, 0);
+        Program.Shoot(stage);
+        RunUntil(() => stage.readyForWinScreen || stage.readyForLoseScreen, 900, "the level's end");
+
+        Assert.True(stage.readyForWinScreen);
+        Assert.True(door.Find("Button").GetComponent<TriggerButton>().hasCollided);
+        RunUntil(() => slab.position.x > closed.x + 2.95f, 300, "the open door"); // 3 units to the right
+        Assert.Equal(closed.y, slab.position.y, 3);
+    }
+
+    [Fact]
     public void TheLevelIsLostOnlyOnceEveryRatRests()
     {
         StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,5,-5,1,0,1,1", 2);
