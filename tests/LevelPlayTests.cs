@@ -11,18 +11,27 @@ public class LevelPlayTests : World
     // A spawn at angle 0 shoots straight down.
 
     [Fact]
-    public void AShotOnTheFirstLevelTakesTheSnackReachesTheGoalAndWins()
+    public void AShotOnTheFirstLevelTakesItsFourSnacksWithTheSnackTutorialReachesTheGoalAndWins()
     {
         StageCtrl stage = Open(0, null, 1);
         Program.ChooseRats(stage, 0);
+        var tray = stage.currentStage.boosters.GetComponent<PlaceableTray>();
+        Mouse(new Vector3(-4, 1), true); // the tray tutorial: the booster moved aside, then the advice to shoot
+        Mouse(new Vector3(-4, 3), true);
+        Mouse(new Vector3(-4, 3), false);
+        FrameLoop.Run(1.5f);
         Program.Shoot(stage);
+        RunUntil(() => stage.starsCollected == 4, 300, "the fourth snack");
+        Assert.Equal(0.033f, Time.timeScale); // more than three snacks: slow motion for 3.1 s and the snack advice
+        RunUntil(() => Time.timeScale == 0.875f, 300, "the end of the slow motion");
+        Assert.StartsWith("Snacks earns you dust", tray.adviceText.text);
         RunUntil(() => stage.readyForWinScreen || stage.readyForLoseScreen, 900, "the level's end");
 
         Assert.True(stage.readyForWinScreen);
         Assert.False(stage.readyForLoseScreen);
         Assert.True(stage.playerInGoal);
-        Assert.Equal(1, stage.allStarsInLevel);
-        Assert.Equal(1, stage.starsCollected);
+        Assert.Equal(4, stage.allStarsInLevel);
+        Assert.Equal(4, stage.starsCollected);
         Assert.All(stage.starControl.stars, s => Assert.Equal(1f, s.value));
         Assert.Empty(stage.deadRatTypes);
         Assert.Equal(1, PlayerPrefs.GetInt("rs0"));

@@ -31,10 +31,10 @@ public class WinLoseTests : World, IDisposable
         WinScreen ws = Counted();
 
         Assert.True(ws.GetComponent<Canvas>().enabled);
-        Assert.Equal("1", ws.cheeseText.text);
+        Assert.Equal("4", ws.cheeseText.text);
         Assert.Equal(3, PlayerPrefs.GetInt("sgl0"));
         int dust = PlayerPrefs.GetInt("dust");
-        Assert.InRange(dust, 21, 29); // 1 snack, 3 stars: 1 x 3 x 7 to 9.5
+        Assert.InRange(dust, 84, 114); // 4 snacks, 3 stars: 4 x 3 x 7 to 9.5
 
         // One card per achievement this level advances: a level cleared (done), stars earned, a level with no loss.
         Achievement[] cards = Cards(ws);
