@@ -1,6 +1,7 @@
-// The engine's part at start: the boot scene's objects (GlobalControl and its services), built in code.
+// The engine's part at start: the boot scene's objects (GlobalControl and its services, the splash), built in code.
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class Boot
 {
@@ -28,10 +29,29 @@ public static class Boot
         return go;
     }
 
-    /// <summary>The boot scene (build index 0).</summary>
+    /// <summary>The boot scene (build index 0): GlobalControl and the splash.</summary>
     public static void Build()
     {
-        BuildGlobalControl();
+        GameObject gc = BuildGlobalControl();
+        Splash(gc.transform.Find("SoundControl").GetComponent<SoundControl>());
+    }
+
+    /// <summary>
+    /// The splash canvas, not kept across scenes: the logo (its Image, Animator and Logobounce with its curves) and the
+    /// rat logo beside it. SceneControl opens the menu once the rat logo has faded out.
+    /// </summary>
+    static void Splash(SoundControl sound)
+    {
+        var canvas = new GameObject("SplashCanvas");
+        canvas.AddComponent<Canvas>();
+        var logo = Child(canvas, "Logo");
+        logo.AddComponent<Image>();
+        logo.AddComponent<Animator>();
+        var bounce = logo.AddComponent<Logobounce>();
+        bounce.sc = sound;
+        bounce.dance = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1.1f), new Keyframe(1, 1));
+        bounce.fadeOut = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 0));
+        bounce.ratLogo = Child(canvas, "RatLogo").AddComponent<Image>();
     }
 
     /// <summary>GlobalControl: scene changes, shared sprites, sounds, nearby users, notifications and Firebase, kept across scenes.</summary>

@@ -181,19 +181,16 @@ public class BootTests : World
     [Fact]
     public void TheSplashRunsItsTimedStepsThenSceneControlOpensTheMenu()
     {
-        SceneManager.sceneBuilder = name => new GameObject("SceneObject-" + name);
-        SceneManager.LoadScene("Start");
-        var gc = Boot.BuildGlobalControl();
-        var sound = Sound(gc);
-        var logo = Make<Image>("Logo", gc);
-        var animator = logo.gameObject.AddComponent<Animator>();
-        var splash = logo.gameObject.AddComponent<Logobounce>();
-        splash.sc = sound;
-        splash.dance = Boot.Linear();
-        splash.ratLogo = Make<Image>("RatLogo", logo.gameObject);
-        var sc = gc.GetComponent<SceneControl>();
+        Program.RegisterScenes();
+        SceneManager.LoadScene("Boot");
+        var sc = GameObject.Find("GlobalControl").GetComponent<SceneControl>();
+        var sound = Sound(sc.gameObject);
+        var splash = Object.FindObjectOfType<Logobounce>();
+        var logo = splash.GetComponent<Image>();
+        var animator = splash.GetComponent<Animator>();
 
         FrameLoop.Step();
+        Assert.Equal(0, Application.loadedLevel);
         Assert.True(sound.dinoRoar.isPlaying);
         Assert.Equal(0f, logo.canvasRenderer.GetAlpha());
         Assert.Equal(0f, splash.ratLogo.canvasRenderer.GetAlpha());
@@ -219,17 +216,16 @@ public class BootTests : World
 
         RunTo(5.95f); // the rat logo fades out from 5.5 s to 6 s, then the menu opens
         Assert.InRange(splash.ratLogo.canvasRenderer.GetAlpha(), 0.01f, 0.2f);
-        Assert.Equal("Start", sc.currentScene);
+        Assert.Equal("Boot", sc.currentScene);
         RunUntil(() => sc.currentScene == "Meta", 30, "the menu");
-        Assert.Equal(0f, splash.ratLogo.canvasRenderer.GetAlpha());
-        Assert.NotNull(GameObject.Find("SceneObject-Meta"));
+        FrameLoop.Step();
+        Assert.Equal(1, Application.loadedLevel);
+        Assert.False(splash); // the splash went with the boot scene
         Assert.True(sound.menuMusic.isPlaying);
         FrameLoop.Run(0.1f);
         Assert.Null(Object.FindObjectOfType<LoadingSceneManager>());
-        Assert.False(sound.dinoRoar.isPlaying); // the splash, kept on GlobalControl, does not start again
-        var menu = GameObject.Find("SceneObject-Meta");
         FrameLoop.Run(7f, 0.25f);
-        Assert.Same(menu, GameObject.Find("SceneObject-Meta"));
+        Assert.True(Time.timeSinceLevelLoad > 7); // the menu is not opened again
     }
 
     static SoundControl Sound(GameObject gc) { return gc.transform.Find("SoundControl").GetComponent<SoundControl>(); }
