@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using Anima2D;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class LevelScene
@@ -20,7 +21,8 @@ public static class LevelScene
 
         var controller = new GameObject("StageController");
         var loader = controller.AddComponent<LevelSaveLoader>();
-        loader.stagePrefab = Stage(holder, Pieces(holder));
+        GameObject[] pieces = Pieces(holder);
+        loader.stagePrefab = Stage(holder, pieces);
         loader.levelFileProduction = new TextAsset(levelText ?? DataText("LevelDataProduction.txt"));
         loader.stageFile = new TextAsset(DataText("stagesData.txt"));
         loader.helmetParent = new GameObject("HelmetParent").transform;
@@ -32,11 +34,12 @@ public static class LevelScene
         stageCtrl.swapSpeed = 1;
 
         new GameObject("Cross");
-        new GameObject("Backgrounds");
+        Backgrounds();
         MainCamera();
-        UI(holder, rat);
+        UI(holder, rat, pieces);
         WinCanvas(holder);
         LoseCanvas();
+        new GameObject("EventSystem").AddComponent<EventSystem>();
         return stageCtrl;
     }
 
@@ -251,12 +254,22 @@ public static class LevelScene
         steamBox.size = new Vector2(1, 4);
         steamBox.offset = new Vector2(0, 2);
         steam.SetActive(false);
+        // A door: the holder's button (3 units above it) slides its door 3 units to the right once a rat hits it (DoorOpen).
+        var door = Boot.Child(holder, "Door");
+        var doorButton = Piece(door, "Button", "TriggerButton");
+        doorButton.transform.localPosition = Vector3.up * 3;
+        Collider<CircleCollider2D>(doorButton, true);
+        var slab = Piece(door, "DoorSlab", "Brick");
+        Collider<BoxCollider2D>(slab, false).size = new Vector2(1.2f, 0.4f);
+        var doorOpen = slab.AddComponent<DoorOpen>();
+        doorOpen.collision = doorButton.AddComponent<TriggerButton>();
+        doorOpen.endMarker = Vector3.right * 3;
         return new[] { brick, spike, poison, saw, valve, snack, Booster(holder, "Booster", 1), domino, mover, arrows,
-            button, Booster(holder, "DoubleBooster", 2), portalOut, Booster(holder, "PortalBooster", 3), metal, nozzle };
+            button, Booster(holder, "DoubleBooster", 2), portalOut, Booster(holder, "PortalBooster", 3), metal, nozzle, door };
     }
 
     // Child 0 of a spike or saw: the loader moves it under HelmetParent and turns it on. A trigger with no tag here
-    // (the stand-in has no layer matrix to let only the helmet rat hit it).
+    // (the host sets no layer matrix entry that would let only the helmet rat hit it).
     static void HelmetCollider(GameObject piece)
     {
         Collider<CircleCollider2D>(Boot.Child(piece, "HelmetCollider"), true).enabled = false;
@@ -346,6 +359,7 @@ public static class LevelScene
     {
         var rat = Boot.Child(holder, "Rat");
         rat.tag = "Player";
+        rat.layer = RatLayer; // the helmet rat moves itself to layer 12 (Player.cs)
         rat.AddComponent<Rigidbody2D>();
         rat.AddComponent<CircleCollider2D>().radius = 0.35f;
         var player = rat.AddComponent<Player>();
@@ -386,15 +400,40 @@ public static class LevelScene
         return rat;
     }
 
-    // The aim dummy flies the shot's path; a trigger, so it never stops the rat.
+    const int RatLayer = 8, DummyLayer = 9;
+
+    // The aim dummy flies the shot's path and stops at what it hits (Dummie). It is on its own layer, and the layer
+    // collision matrix (the engine's project settings) keeps it from touching the rats' layers, so it never stops a rat.
     static GameObject Dummy(GameObject holder)
     {
         var dummy = Boot.Child(holder, "Dummy");
+        dummy.layer = DummyLayer;
+        Physics2D.IgnoreLayerCollision(DummyLayer, RatLayer);
+        Physics2D.IgnoreLayerCollision(DummyLayer, 12);
         dummy.AddComponent<Rigidbody2D>();
-        Collider<CircleCollider2D>(dummy, true).radius = 0.35f;
+        Collider<CircleCollider2D>(dummy, false).radius = 0.35f;
         dummy.AddComponent<Dummie>();
         Boot.Child(dummy, "Trail").AddComponent<Trail>();
         return dummy;
+    }
+
+    // BGControl on "Backgrounds": a background and sides per stage (the shipped levels have up to two stages, 22 units
+    // apart), off until BGControl turns on one per stage; seven background variations and three side colours for its schemes.
+    static void Backgrounds()
+    {
+        var bg = new GameObject("Backgrounds").AddComponent<BGControl>();
+        bg.sideColors = new[] { Color.white, Color.grey, Color.yellow };
+        bg.backgroundVariations = Boot.Blanks(7);
+        bg.backgrounds = new GameObject[2];
+        bg.sides = new GameObject[2];
+        for (int i = 0; i < 2; i++)
+        {
+            bg.backgrounds[i] = Piece(bg.gameObject, "Background" + i);
+            bg.sides[i] = Piece(bg.gameObject, "Sides" + i);
+            bg.backgrounds[i].transform.position = bg.sides[i].transform.position = Vector3.right * 22 * i;
+            bg.backgrounds[i].SetActive(false);
+            bg.sides[i].SetActive(false);
+        }
     }
 
     static void MainCamera()
@@ -409,8 +448,9 @@ public static class LevelScene
         zoom.zoomSpeed = 1;
     }
 
-    // UI: RatType, RatChooser (its close button hides it), Play (shoots), BallsTotal, Stars, Black, the advisor's text.
-    static void UI(GameObject holder, GameObject rat)
+    // UI: RatType, RatChooser (its close button hides it), Play (shoots), BallsTotal, Stars, Black, the advisor's text,
+    // the bought-booster widget.
+    static void UI(GameObject holder, GameObject rat, GameObject[] pieces)
     {
         var ui = new GameObject("UI");
         var display = Boot.Child(ui, "RatType").AddComponent<RatTypeDisplay>();
@@ -463,5 +503,15 @@ public static class LevelScene
         for (int i = 0; i < 3; i++) stars.stars[i] = Boot.Child(stars.gameObject, "Star" + i).AddComponent<Slider>();
         Boot.Child(ui, "Black").AddComponent<Image>();
         Boot.Child(Boot.Child(Boot.Child(ui, "Bubble"), "Advisor"), "Text").AddComponent<Text>();
+
+        // ExtraBooster: the booster bought in the shop ("ebt" - 1: the super and the gravity booster, tray pieces 6 and
+        // 11), its icon at child 1 and its background. Its pointer calls come from the widget's event triggers.
+        var extra = Boot.Child(ui, "ExtraBooster").AddComponent<ExtraBooster>();
+        Boot.Child(extra.gameObject, "Frame");
+        Boot.Child(extra.gameObject, "Icon").AddComponent<Image>();
+        extra.bg = Boot.Child(extra.gameObject, "Bg").AddComponent<Image>();
+        extra.boosterPrefabs = new[] { pieces[6], pieces[11] };
+        extra.boosterIcons = Boot.Blanks(2);
+        extra.bgs = Boot.Blanks(2);
     }
 }

@@ -1,6 +1,8 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class LevelPlayTests : World
@@ -9,18 +11,27 @@ public class LevelPlayTests : World
     // A spawn at angle 0 shoots straight down.
 
     [Fact]
-    public void AShotOnTheFirstLevelTakesTheSnackReachesTheGoalAndWins()
+    public void AShotOnTheFirstLevelTakesItsFourSnacksWithTheSnackTutorialReachesTheGoalAndWins()
     {
         StageCtrl stage = Open(0, null, 1);
         Program.ChooseRats(stage, 0);
+        var tray = stage.currentStage.boosters.GetComponent<PlaceableTray>();
+        Mouse(new Vector3(-4, 1), true); // the tray tutorial: the booster moved aside, then the advice to shoot
+        Mouse(new Vector3(-4, 3), true);
+        Mouse(new Vector3(-4, 3), false);
+        FrameLoop.Run(1.5f);
         Program.Shoot(stage);
+        RunUntil(() => stage.starsCollected == 4, 300, "the fourth snack");
+        Assert.Equal(0.033f, Time.timeScale); // more than three snacks: slow motion for 3.1 s and the snack advice
+        RunUntil(() => Time.timeScale == 0.875f, 300, "the end of the slow motion");
+        Assert.StartsWith("Snacks earns you dust", tray.adviceText.text);
         RunUntil(() => stage.readyForWinScreen || stage.readyForLoseScreen, 900, "the level's end");
 
         Assert.True(stage.readyForWinScreen);
         Assert.False(stage.readyForLoseScreen);
         Assert.True(stage.playerInGoal);
-        Assert.Equal(1, stage.allStarsInLevel);
-        Assert.Equal(1, stage.starsCollected);
+        Assert.Equal(4, stage.allStarsInLevel);
+        Assert.Equal(4, stage.starsCollected);
         Assert.All(stage.starControl.stars, s => Assert.Equal(1f, s.value));
         Assert.Empty(stage.deadRatTypes);
         Assert.Equal(1, PlayerPrefs.GetInt("rs0"));
@@ -78,9 +89,53 @@ public class LevelPlayTests : World
         Assert.Equal(0, stage.ratTypesInGoal[0]);
         Assert.False(stage.readyForWinScreen);
         Assert.Equal(22f, Camera.main.transform.position.x, 3);
+        Assert.NotNull(GameObject.Find("Backgrounds/Background1")); // BGControl turns on a background per stage
 
         Assert.True(Program.PlayToEnd(stage, 900));
         Assert.Equal(2, stage.starsCollected);
+    }
+
+    [Fact]
+    public void AMoverBlockSlidesTowardItsEnd()
+    {
+        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,8,-3,0,0,1,1", 1);
+        Transform mover = stage.currentStage.transform.GetChild(5);
+        float start = Time.time;
+        FrameLoop.Run(1f);
+        Assert.Equal(-3 + (Time.time - start), mover.position.x, 1); // moveSpeed 1 toward its end 2 units to the right
+        Assert.Equal(0f, mover.position.y, 3);
+    }
+
+    [Fact]
+    public void TheAimDummyStopsOnTheBrickItHitsAndTheRatPassesIt()
+    {
+        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,0,0,0,0,1,1", 1);
+        Program.ChooseRats(stage, 0);
+        RunUntil(() => Object.FindObjectOfType<Dummie>() != null, 10, "the aim dummy");
+        Transform trail = Object.FindObjectOfType<Dummie>().transform.Find("Trail");
+        Program.Shoot(stage);
+        var rat = Object.FindObjectOfType<Player>().GetComponent<Rigidbody2D>();
+        RunUntil(() => rat.velocity.y > -1, 120, "the rat's landing");
+
+        Assert.True(trail.gameObject.activeInHierarchy); // the dummy still lies on the brick (top at 0.5)
+        Assert.InRange(trail.position.y, 0.83f, 0.87f);
+        Assert.InRange(rat.position.y, 0.83f, 0.87f); // the rat lands on the brick, not on the dummy
+    }
+
+    [Fact]
+    public void OnLevel20TheRatHitsTheDoorsButtonAndTheDoorSlidesOpenOnItsWayToTheGoal()
+    {
+        StageCtrl stage = Open(19, null, 1);
+        Transform door = stage.currentStage.transform.Find("Door(Clone)"), slab = door.Find("DoorSlab");
+        Vector3 closed = slab.position;
+        Program.ChooseRats(stage, 0);
+        Program.Shoot(stage);
+        RunUntil(() => stage.readyForWinScreen || stage.readyForLoseScreen, 900, "the level's end");
+
+        Assert.True(stage.readyForWinScreen);
+        Assert.True(door.Find("Button").GetComponent<TriggerButton>().hasCollided);
+        RunUntil(() => slab.position.x > closed.x + 2.95f, 300, "the open door"); // 3 units to the right
+        Assert.Equal(closed.y, slab.position.y, 3);
     }
 
     [Fact]
@@ -97,6 +152,17 @@ public class LevelPlayTests : World
         FrameLoop.Step();
         Assert.True(stage.readyForLoseScreen);
         Assert.False(stage.readyForWinScreen);
+    }
+
+    [Fact]
+    public void ATapOnARatTypeIconSwitchesToThatType()
+    {
+        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,5,0,1,0,1,1", 1, 1);
+        Program.ChooseRats(stage, 0, 1);
+        var display = GameObject.Find("UI/RatType").GetComponent<RatTypeDisplay>();
+        Assert.Equal(0, stage.currentType);
+        display.iconObjects[display.iconTypes.IndexOf(1)].GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+        Assert.Equal(1, stage.currentType);
     }
 
     [Fact]
@@ -124,18 +190,14 @@ public class LevelPlayTests : World
     }
 
     [Fact]
-    public void TheBoughtExtraBoosterIsDraggedIntoTheTrayAndAnIllegalDropGivesItBack()
+    public void TheBoughtExtraBoosterIsDraggedIntoTheTrayAndAnIllegalDropGivesItBackThenTheTraysOwnReturns()
     {
         PlayerPrefs.SetInt("ebt", 1);
-        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,5,0,1,0,1,1", 1);
-        var extra = Make<ExtraBooster>("ExtraBooster", GameObject.Find("UI"));
-        Make("Frame", extra.gameObject);
-        Make<UnityEngine.UI.Image>("Icon", extra.gameObject);
-        extra.bg = Make<UnityEngine.UI.Image>("Bg", extra.gameObject);
-        extra.boosterPrefabs = new[] { stage.currentStage.GetComponent<StageSaveLoader>().prefabs[6] };
-        extra.boosterIcons = extra.bgs = Boot.Blanks(1);
+        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,5,0,1,0,1,1,6,-4,1,0,1,1", 1);
+        var extra = Object.FindObjectOfType<ExtraBooster>();
         Program.ChooseRats(stage, 0);
         var tray = stage.currentStage.boosters.GetComponent<PlaceableTray>();
+        Transform own = tray.placeables[0];
 
         Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(3, 2));
         extra.pointerDown();
@@ -144,17 +206,26 @@ public class LevelPlayTests : World
         Mouse(new Vector3(3, 2), true);
         Mouse(new Vector3(3, 2), false);
         Transform added = tray.placeables.Last();
-        Assert.Single(tray.placeables);
+        Assert.Equal(2, tray.placeables.Count);
         At(new Vector3(3, 2), added.position);
 
         Mouse(new Vector3(3, 2), true);
         Mouse(new Vector3(6, -1.5f), true);
         Mouse(new Vector3(6, -1.5f), false);
         FrameLoop.Step();
-        Assert.Empty(tray.placeables);
+        Assert.Equal(new[] { own }, tray.placeables);
         Assert.False(added);
         Assert.Equal(1, PlayerPrefs.GetInt("ebt"));
         Assert.True(extra.bg.gameObject.activeSelf);
+
+        // The tray's own booster, dropped illegally next, goes back to its place.
+        Vector3 start = own.position;
+        Mouse(start, true);
+        Mouse(new Vector3(6, -1.5f), true);
+        Mouse(new Vector3(6, -1.5f), false);
+        FrameLoop.Step();
+        Assert.True(own);
+        At(start, own.position);
     }
 
     [Fact]

@@ -118,8 +118,16 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~4;
         public const int AllLayers = ~0;
         static Dictionary<(Collider2D, Collider2D), bool> touching = new Dictionary<(Collider2D, Collider2D), bool>();
+        // The layer collision matrix (the project settings): pairs of layers whose colliders neither collide nor trigger.
+        static HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
 
-        internal static void Reset() { gravity = new Vector2(0, -9.81f); touching.Clear(); }
+        internal static void Reset() { gravity = new Vector2(0, -9.81f); touching.Clear(); ignoredLayers.Clear(); }
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            var pairs = new[] { (layer1, layer2), (layer2, layer1) };
+            if (ignore) ignoredLayers.UnionWith(pairs); else ignoredLayers.ExceptWith(pairs);
+        }
 
         static List<Collider2D> Colliders()
         {
@@ -131,6 +139,8 @@ namespace UnityEngine
         {
             foreach (var rb in FrameLoop.Objects().SelectMany(g => g.components.OfType<Rigidbody2D>()).ToList())
             {
+                // A kinematic body moves by its velocity alone: no gravity, no forces, and no push-out by contacts.
+                if (rb.isKinematic && rb.simulated && rb.gameObject.activeInHierarchy) rb.transform.position += (Vector3)(rb.velocity * dt);
                 if (!rb.Moves) { rb.force = Vector2.zero; continue; }
                 Vector2 v = rb.velocity + (gravity * rb.gravityScale + rb.force / rb.mass) * dt;
                 v *= 1f / (1f + rb.drag * dt);
@@ -153,6 +163,7 @@ namespace UnityEngine
                     Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
                     if (ra == null && rb == null || ra == rb) continue;
                     if ((ra == null || !ra.simulated) && (rb == null || !rb.simulated)) continue;
+                    if (ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer))) continue;
                     if (!Overlap(a, b, out Vector2 normal, out float depth, out Vector2 point)) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     var key = (a, b);
