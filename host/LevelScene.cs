@@ -336,6 +336,7 @@ public static class LevelScene
         tray.tutSpawnCurve = Boot.Linear();
         tray.pointCurve = Arc();
         tray.tutorialTargetPos = new Vector3(0, 2, 0);
+        tray.fingerIcon = Boot.Blank("finger");
         Boot.Child(stage, "Snacks");
 
         stage.AddComponent<StageSaveLoader>().prefabs = pieces;

@@ -1,4 +1,4 @@
-// The start: does the engine's part for one run: boot objects, the level scene's builder, scripted play, a report.
+// The start: does the engine's part for one run: the scenes' builders, the boot scene, the menu, scripted play, a report.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,15 +16,19 @@ public static class Program
         PlayerPrefs.UseFile(Environment.GetEnvironmentVariable("PREFS_FILE") ?? "playerprefs.txt");
         RegisterScenes();
         SceneManager.LoadScene("Boot");
-        GameObject gc = GameObject.Find("GlobalControl");
+        // The splash plays, then SceneControl opens the menu.
+        FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Meta", 1200);
         FrameLoop.Step();
+        Console.WriteLine("Menu opened");
 
-        // The level to play goes through "ltbl", as the level map passes it (LevelChooser).
-        if (args.Length > 0) PlayerPrefs.SetInt("ltbl", int.Parse(args[0], CultureInfo.InvariantCulture));
-        // Rats come from the menu's rat maker, which this host does not run: an empty stock gets three plain rats.
+        // Rats come from the menu's rat maker, whose brews take minutes: an empty stock gets three plain rats.
         if (Player.getTotalAmountOfRats() == 0) PlayerPrefs.SetInt("rs0", 3);
-        int level = PlayerPrefs.GetInt("ltbl");
-        gc.GetComponent<SceneControl>().loadScene("LevelBase");
+        // The level opens as the level map opens it (LevelChooser), behind the loading screen.
+        LevelChooser chooser = UnityEngine.Object.FindObjectOfType<LevelChooser>();
+        chooser.levelToBeLoaded = args.Length > 0 ? int.Parse(args[0], CultureInfo.InvariantCulture) : PlayerPrefs.GetInt("ltbl");
+        int level = chooser.levelToBeLoaded;
+        chooser.loadLevel();
+        FrameLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<StageCtrl>() != null, 10);
         FrameLoop.Step();
 
         StageCtrl stage = UnityEngine.Object.FindObjectOfType<StageCtrl>();

@@ -228,6 +228,24 @@ public class BootTests : World
         Assert.True(Time.timeSinceLevelLoad > 7); // the menu is not opened again
     }
 
+    [Fact]
+    public void TheHostOpensTheMenuAfterTheSplashThenPlaysTheLevelFromTheMap()
+    {
+        string file = System.IO.Path.GetTempFileName();
+        var output = new System.IO.StringWriter();
+        var console = System.Console.Out;
+        try
+        {
+            System.Environment.SetEnvironmentVariable("PREFS_FILE", file);
+            System.Console.SetOut(output);
+            Assert.Equal(0, Program.Main(new[] { "5" }));
+        }
+        finally { System.Console.SetOut(console); System.Environment.SetEnvironmentVariable("PREFS_FILE", null); System.IO.File.Delete(file); }
+        Assert.Equal(new[] { "Menu opened", "Level 6: won", "Stages passed: 1/1", "Snacks: 1/1", "Stars: 3/3", "Rats lost: 0" },
+            output.ToString().Split('\n').Take(6).Select(l => l.Trim()));
+        Assert.Equal(5, PlayerPrefs.GetInt("ltbl"));
+    }
+
     static SoundControl Sound(GameObject gc) { return gc.transform.Find("SoundControl").GetComponent<SoundControl>(); }
 
     static int Playing(params AudioSource[] sources) { return sources.Count(s => s.isPlaying); }

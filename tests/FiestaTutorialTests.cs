@@ -201,71 +201,15 @@ public class FiestaTutorialTests : MetaWorld
         Assert.Equal(holes.ratInfos.GetChild(3).position.x, popup.bg.position.x);
     }
 
-    /// <summary>Level 1's minimum: camera, UI, Cross, HelmetParent, StageController with a stage
-    /// (SpawnAnimated, Goal, LevelSides, PlaceableTray with a booster, Snacks); the loader sets enableTutorial.</summary>
-    static PlaceableTray FirstLevel()
-    {
-        Boot.BuildGlobalControl();
-        var cam = Make<Camera>("Main Camera");
-        cam.tag = "MainCamera";
-        cam.orthographicSize = 5.76f;
-        cam.transform.position = new Vector3(0, 1, -10);
-        var ui = Make("UI");
-        foreach (string name in new[] { "RatChooser", "Play", "BallsTotal", "Stars" }) Make(name, ui);
-        Make("Cross");
-        Make("HelmetParent");
-        Make<RatTypeDisplay>("RatType", ui).circle = Make("Circle", ui);
-        MakeText("Text", Make("Advisor", Make("Bubble", ui)), "");
-
-        var prefabs = Make("Prefabs"); // inactive holder, as prefabs stay out of the scene
-        prefabs.SetActive(false);
-        var dummy = Make<Rigidbody2D>("AimDummy", prefabs).gameObject;
-        dummy.AddComponent<Dummie>();
-        Make<Trail>("Trail", dummy);
-
-        var control = Make<StageCtrl>("StageController");
-        control.dummyPrefab = dummy;
-        var stage = Make<StageInstance>("Stage", control.gameObject);
-        (stage.spawn = Make<Animator>("SpawnAnimated", stage.gameObject).transform).localPosition = new Vector3(0, 4, 0);
-        (stage.goal = Make<SpriteRenderer>("Goal", stage.gameObject).transform).localPosition = new Vector3(0, -2, 0);
-        stage.sides = Make("LevelSides", stage.gameObject).transform;
-        Make("Collider", stage.sides.gameObject).SetActive(false);
-
-        var tray = Make<PlaceableTray>("PlaceableTray", stage.gameObject);
-        stage.boosters = tray.transform;
-        tray.spawnCurve = tray.tutSpawnCurve = tray.pointCurve = Boot.Linear();
-        tray.spawnSpeed = 2;
-        tray.tutorialTargetPos = new Vector3(0, 2, 0);
-        tray.fingerIcon = Boot.Blank("finger");
-        tray.enableTutorial = true;
-        Make("Snacks", stage.gameObject);
-
-        var booster = Make<SpriteRenderer>("Booster", tray.gameObject).gameObject;
-        booster.tag = "Booster";
-        booster.transform.localPosition = new Vector3(-4, 1, 0);
-        booster.AddComponent<Animator>();
-        booster.AddComponent<CircleCollider2D>().isTrigger = true;
-        booster.AddComponent<CollisionCheck>();
-        var b = booster.AddComponent<Booster>();
-        b.boosterType = 1;
-        b.rotatable = true;
-        Make<SpriteRenderer>("Glow", booster).enabled = false;
-        Make("Rot", booster);
-        Make<TrailRenderer>("Trail", booster);
-        b.smoke = Make<Animator>("Smoke", booster);
-        return tray;
-    }
-
     static SpriteRenderer Finger(PlaceableTray tray) => Object.FindObjectsOfType<SpriteRenderer>().FirstOrDefault(r => r.sprite == tray.fingerIcon);
 
     [Fact]
     public void FirstLevelFingerShowsTheDragThenTheShot()
     {
-        var tray = FirstLevel();
-        var control = GameObject.Find("StageController").GetComponent<StageCtrl>();
+        StageCtrl control = LevelPlayTests.Open(0, null, 1);
+        Program.ChooseRats(control, 0);
+        var tray = control.currentStage.boosters.GetComponent<PlaceableTray>();
         var booster = tray.transform.GetChild(0);
-        FrameLoop.Step();
-        control.choosingRats = false; // the rat chooser has closed
 
         FrameLoop.Run(1f);
         var finger = Finger(tray);
@@ -287,7 +231,7 @@ public class FiestaTutorialTests : MetaWorld
         Assert.False(finger.gameObject.activeSelf);
         Assert.Equal(180, point.transform.eulerAngles.z, 2);
 
-        control.shot(control.currentType); // Shooter.spawnBall, fired by the spawn animation
+        Program.Shoot(control);
         RunUntil(() => !point.gameObject.activeSelf, 120, "the pointing finger to go");
         Assert.Null(Finger(tray));
     }
