@@ -9,9 +9,9 @@ public class BootTests : World
     [Fact]
     public void GlobalControlSurvivesSceneChangesAndSceneObjectsGo()
     {
-        SceneManager.sceneBuilder = name => new GameObject("SceneObject-" + name);
-        SceneManager.LoadScene("Start");
-        var gc = Boot.BuildGlobalControl();
+        Program.RegisterScenes();
+        SceneManager.LoadScene("Boot");
+        var gc = GameObject.Find("GlobalControl");
         FrameLoop.Step();
         var sc = gc.GetComponent<SceneControl>();
 
@@ -20,8 +20,8 @@ public class BootTests : World
         Assert.Equal("Meta", SceneManager.GetActiveScene().name);
         Assert.Equal("Meta", Application.loadedLevelName);
         Assert.Equal("Meta", sc.currentScene);
-        Assert.NotNull(GameObject.Find("SceneObject-Meta"));
-        Assert.Null(GameObject.Find("SceneObject-Start"));
+        Assert.NotNull(GameObject.Find("MetaCanvas"));
+        Assert.Null(GameObject.Find("SplashCanvas"));
         Assert.True(gc);
 
         sc.loadSceneWithLoadingScreen("LevelBase");
@@ -29,15 +29,15 @@ public class BootTests : World
         Assert.NotNull(Object.FindObjectOfType<LoadingSceneManager>());
         FrameLoop.Run(0.1f);
         Assert.Equal("LevelBase", sc.currentScene);
-        Assert.Null(GameObject.Find("SceneObject-Meta"));
+        Assert.Null(GameObject.Find("MetaCanvas"));
         Assert.Null(Object.FindObjectOfType<LoadingSceneManager>());
         Assert.Same(gc, GameObject.Find("GlobalControl"));
 
-        var level = GameObject.Find("SceneObject-LevelBase");
+        var level = GameObject.Find("StageController");
         sc.reloadCurrent();
         FrameLoop.Step();
         Assert.False(level);
-        Assert.NotNull(GameObject.Find("SceneObject-LevelBase"));
+        Assert.NotNull(GameObject.Find("StageController"));
         Assert.Equal("LevelBase", sc.currentScene);
     }
 
