@@ -156,8 +156,7 @@ public class FactoryTests : MetaWorld
         string file = Path.GetTempFileName();
         try
         {
-            Application.platform = RuntimePlatform.Android;
-            PlayerPrefs.UseFile(file);
+            OnDevice(file);
             PlayerPrefs.SetInt("td1", 1);
             PlayerPrefs.SetInt("ctu1", 1);
             PlayerPrefs.SetInt("dust", 1000);
@@ -167,9 +166,7 @@ public class FactoryTests : MetaWorld
             PlayerPrefs.Save();
 
             // The game closes; 200 seconds later it starts again.
-            FrameLoop.Reset();
-            Application.platform = RuntimePlatform.Android;
-            PlayerPrefs.UseFile(file);
+            Restart(file);
             PlayerPrefs.SetInt("fst2", stamp - 200);
             OpenFactory();
             FrameLoop.Step();
@@ -182,7 +179,7 @@ public class FactoryTests : MetaWorld
             Assert.True(f.finishNowButton.activeSelf);
             Assert.Equal(0, f.collectableSpawnPoint.childCount);
             Assert.Equal(100, PlayerPrefs.GetInt("dust"));
-            }
+        }
         finally { File.Delete(file); }
     }
 

@@ -8,19 +8,26 @@ public class FiestaTutorialTests : MetaWorld
 {
     const string FiestaButton = "MetaCanvas/Main/RatMaker/Fiesta";
 
-    /// <summary>The menu with its fiesta button's countdown at `left` seconds; the static flag as at app start.</summary>
-    Text FiestaTimer(int left)
+    /// <summary>The menu, with the static flag as at app start; its fiesta button's text.</summary>
+    Text FiestaTimer()
     {
         RatFiestaTimerTextUpdate.timesUp = false;
-        PlayerPrefs.SetInt("fiest", SpawnHoleController.getSecondsFromBoot() - 4 * 3600 + left);
         StartGame();
         return GameObject.Find(FiestaButton).GetComponent<Text>();
+    }
+
+    /// <summary>Stamps the last fiesta so that the countdown has `left` seconds to go.</summary>
+    static void FiestaIn(int left)
+    {
+        int wait = GameObject.Find(FiestaButton).GetComponent<RatFiestaTimerTextUpdate>().unlockSeconds;
+        PlayerPrefs.SetInt("fiest", SpawnHoleController.getSecondsFromBoot() - wait + left);
     }
 
     [Fact]
     public void FiestaCountsDownOffersAStartAndCountsDownAgainAfterOne()
     {
-        var text = FiestaTimer(120);
+        var text = FiestaTimer();
+        FiestaIn(120);
         FrameLoop.Step(1f);
         Assert.Equal("1m 59s", text.text);
         FrameLoop.Run(120f, 1f);
@@ -35,15 +42,13 @@ public class FiestaTutorialTests : MetaWorld
     [Fact]
     public void CountdownTextAndAStampAheadOfTheBootClock()
     {
-        RatFiestaTimerTextUpdate.timesUp = false;
         PlayerPrefs.SetInt("fiest", 5000); // stamped before the device restarted
-        StartGame();
-        var text = GameObject.Find(FiestaButton).GetComponent<Text>();
+        var text = FiestaTimer();
         Assert.Equal(0, PlayerPrefs.GetInt("fiest"));
-        PlayerPrefs.SetInt("fiest", SpawnHoleController.getSecondsFromBoot() - 4 * 3600 + 3726);
+        FiestaIn(3726);
         FrameLoop.Step(1f);
         Assert.Equal("1h 2m ", text.text);
-        PlayerPrefs.SetInt("fiest", SpawnHoleController.getSecondsFromBoot() - 4 * 3600 + 27);
+        FiestaIn(27);
         FrameLoop.Step(1f);
         Assert.Equal("26s", text.text);
     }

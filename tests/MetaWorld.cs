@@ -43,6 +43,20 @@ public abstract class MetaWorld : World, IDisposable
         LoadMeta(levelSelect);
     }
 
+    /// <summary>A device, whose boot clock runs on across restarts, with its saved prefs in this file.</summary>
+    protected static void OnDevice(string prefsFile)
+    {
+        Application.platform = RuntimePlatform.Android;
+        PlayerPrefs.UseFile(prefsFile);
+    }
+
+    /// <summary>The game closes and starts afresh on the same device, reading its saved prefs back.</summary>
+    protected static void Restart(string prefsFile)
+    {
+        FrameLoop.Reset();
+        OnDevice(prefsFile);
+    }
+
     /// <summary>Opens the menu as SceneControl does (on its level map, as after a level, when asked); one frame run.</summary>
     protected void LoadMeta(bool levelSelect = false)
     {

@@ -97,8 +97,7 @@ public class RatMakerTests : MetaWorld
         string file = Path.GetTempFileName();
         try
         {
-            Application.platform = RuntimePlatform.Android;
-            PlayerPrefs.UseFile(file);
+            OnDevice(file);
             PlayerPrefs.SetInt("cs1", 2);
             StartGame();
             DropCheese(1, 2);
@@ -107,9 +106,7 @@ public class RatMakerTests : MetaWorld
             PlayerPrefs.Save();
 
             // The game closes; 1000 seconds later it starts again.
-            FrameLoop.Reset();
-            Application.platform = RuntimePlatform.Android;
-            PlayerPrefs.UseFile(file);
+            Restart(file);
             PlayerPrefs.SetInt("rht2", stamp - 1000);
             StartGame();
             FrameLoop.Step();
@@ -124,13 +121,11 @@ public class RatMakerTests : MetaWorld
             // A stamp later than the boot clock means the device rebooted: the brew counts from boot.
             PlayerPrefs.SetInt("rht2", SpawnHoleController.getSecondsFromBoot() + 5000);
             PlayerPrefs.Save();
-            FrameLoop.Reset();
-            Application.platform = RuntimePlatform.Android;
-            PlayerPrefs.UseFile(file);
+            Restart(file);
             StartGame();
             Assert.Equal(0, holes.holes[2].startedBrewTime);
             Assert.Equal(0, PlayerPrefs.GetInt("rht2"));
-            }
+        }
         finally { File.Delete(file); }
     }
 
