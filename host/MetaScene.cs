@@ -402,8 +402,9 @@ public static class MetaScene
         shop.dubbel = Button(shop.gameObject, "Gravity", 880, 450, () => shop.buy(2)).transform;
         foreach (var (item, price) in new[] { (shop.normi, "1000"), (shop.dubbel, "2000") })
         {
-            LevelScene.Label(item.gameObject, "Price").text = price;
-            item.Find("Price").gameObject.AddComponent<PriceColor>();
+            var label = LevelScene.Label(item.gameObject, "Price");
+            label.text = price;
+            label.gameObject.AddComponent<PriceColor>();
         }
         shop.img1 = Image(shop.normi.gameObject, "Img").transform;
         shop.img2 = Image(shop.dubbel.gameObject, "Img").transform;
