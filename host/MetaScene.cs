@@ -49,11 +49,19 @@ public static class MetaScene
         // The level map: node 0 is the start, then a node per level the menu counts (MetaControl.levelAmount), each
         // with its button, three stars and a lid (children 0 to 4).
         var levels = new GameObject("LevelVisuals");
+        var chooser = Boot.Child(levelChooser, "Chooser").AddComponent<LevelChooser>();
         int levelAmount = mc.levelFileProduction.text.Split('\n').Length + Mathf.RoundToInt(mc.stageFile.text.Split('\n').Length * 0.5f) - 2;
         for (int i = 0; i <= levelAmount; i++)
         {
             var node = At(levels, i == 0 ? "Start" : "Level" + i, 1.5f * (i - 1), 0);
-            Boot.Child(node, "Button");
+            var button = Boot.Child(node, "Button");
+            if (i > 0)
+            {
+                // The level's button (UILevelButton): its Text is the level as "ltbl" holds it, zero-based.
+                button.AddComponent<Button>();
+                button.AddComponent<Text>().text = "" + (i - 1);
+                button.AddComponent<UILevelButton>().levelChooser = chooser;
+            }
             for (int j = 1; j <= 3; j++) Boot.Child(node, "Star" + j).SetActive(false);
             Sprite(node, "Lid");
         }
@@ -63,7 +71,6 @@ public static class MetaScene
         mc.main = (RectTransform)main.transform;
         mc.sd = sd;
 
-        var chooser = Boot.Child(levelChooser, "Chooser").AddComponent<LevelChooser>();
         chooser.progressText = LevelScene.Label(levelChooser, "Progress");
         chooser.ratChooser = RatChooser(holder, levelChooser);
         tracker.infoList = At(levelChooser, "InfoList", 1180, 60).AddComponent<InfoList>();
@@ -370,7 +377,10 @@ public static class MetaScene
         var acm = scroll.AddComponent<AchievementControlMeta>();
         acm.content = Boot.Child(Boot.Child(scroll, "Viewport"), "Content").transform;
         acm.achGeneralProgressText = LevelScene.Label(screen, "Progress");
+        // The menu's card is wide, its rewards off its centre (mirrored on the right column).
         acm.AchPrefab = LevelScene.AchievementCard(holder);
+        acm.AchPrefab.GetComponent<Achievement>().isWide = true;
+        acm.AchPrefab.transform.Find("Rewards").localPosition = new Vector3(50, 0, 0);
         var bling = Image(holder, "Bling").gameObject.AddComponent<Bling>();
         bling.scaleCurve = LevelScene.Arc(); bling.rotateCurve = Boot.Linear(); bling.speed = 2;
         acm.blingPrefab = bling.gameObject;
@@ -497,7 +507,7 @@ public static class MetaScene
             Button(chooser.gameObject, "Icon" + i, 140 + 160 * i, 400, () => chooser.chooseIcon(sticker)).gameObject.AddComponent<Image>();
         }
         proximity.icon = chooser.gameObject;
-        foreach (var panel in new[] { proximity.question, proximity.naming, proximity.icon }) panel.SetActive(false);
+        foreach (var panel in new[] { proximity.naming, proximity.icon }) panel.SetActive(false);
         profile.proximitySettings = proximity;
         return profile;
     }

@@ -52,7 +52,6 @@ public class AchievementControlMeta : MonoBehaviour
                         go.GetComponent<Achievement>().acm = this;
                         achList.Add(go.GetComponent<Achievement>());
                         go.GetComponent<Achievement>().type = i;
-                        go.GetComponent<Achievement>().fastStart();
 
                         // Two cards per row: i is the achievement index, so a row is skipped if an
                         // earlier achievement has everything claimed.
@@ -65,6 +64,8 @@ public class AchievementControlMeta : MonoBehaviour
                         pos.y = -(itemIndex * 420 - 10 + itemIndex * 20);
                         pos.x = xValue * 420 - 200;
                         go.GetComponent<RectTransform>().anchoredPosition = pos;
+                        // After placing, so a wide card right of centre mirrors its reward spot.
+                        go.GetComponent<Achievement>().fastStart();
                         break; //if not done, done is locked so no further
                     }
                     completedAchs++;

@@ -55,6 +55,17 @@ public class MenuTests : MetaWorld
     }
 
     [Fact]
+    public void ALevelButtonOpensItsLevelOnce()
+    {
+        LoadMenu();
+        ToLevels();
+        Press("LevelVisuals/Level4/Button");
+        Press("LevelVisuals/Level6/Button"); // while the first loads: nothing more
+        RunUntil(() => SceneManager.GetActiveScene().name == "LevelBase", 10, "the level to load");
+        Assert.Equal(3, PlayerPrefs.GetInt("ltbl"));
+    }
+
+    [Fact]
     public void LevelsOpenAfterAPlayedLevelAndShowTheirStars()
     {
         PlayerPrefs.SetInt("sgl0", 3);

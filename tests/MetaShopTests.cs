@@ -13,12 +13,13 @@ public class MetaShopTests : MetaWorld
     {
         PlayerPrefs.SetInt("ap0-0", 1);
         PlayerPrefs.SetInt("ap1-0", 2);
+        PlayerPrefs.SetInt("ap3-0", 1);
         StartGame();
         FrameLoop.Step();
 
         var cards = acm.content.GetComponentsInChildren<Achievement>();
         Assert.Equal(10, cards.Length);
-        Assert.Equal("0/28", acm.achGeneralProgressText.text);
+        Assert.Equal("2/28", acm.achGeneralProgressText.text); // done tiers count before they are claimed
         var stars = cards.Single(c => c.type == 1);
         Assert.Equal("Earn 5 stars", Label(stars, "DescText"));
         Assert.Equal("2/5", Label(stars, "BarText"));
@@ -33,8 +34,13 @@ public class MetaShopTests : MetaWorld
         Assert.Equal(-1, PlayerPrefs.GetInt("ap0-0"));
         Assert.True(PlayerPrefs.HasKey("ap0-1"));
         Assert.Equal(2, Object.FindObjectsOfType<Reward>().Length);
+        Assert.Contains(Object.FindObjectsOfType<Reward>(), r => r.checkPointPos == levels.transform.position + Vector3.right * 50);
         RunUntil(() => Object.FindObjectsOfType<Reward>().Length == 0, 120, "the rewards to land");
         Assert.Equal(Vector3.zero, levels.transform.localScale);
+
+        var scientist = cards.Single(c => c.type == 3); // the right column mirrors the reward spot
+        Click(scientist.transform.Find("Claim").GetComponent<Button>());
+        Assert.Contains(Object.FindObjectsOfType<Reward>(), r => r.checkPointPos == scientist.transform.position + Vector3.left * 50);
     }
 
     [Fact]

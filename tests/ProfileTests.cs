@@ -82,6 +82,21 @@ public class ProfileTests : MetaWorld
     }
 
     [Fact]
+    public void AFirstStartAsksAboutTheLeaderboard()
+    {
+        StartGame();
+        Assert.True(proximity.question.activeSelf);
+        Press("MetaCanvas/Main/LevelChooser/Proximity/Question/Yes");
+        Assert.False(proximity.question.activeSelf);
+        Assert.True(proximity.naming.activeSelf);
+
+        LoadMeta();
+        Press("MetaCanvas/Main/LevelChooser/Proximity/Question/No");
+        Assert.Equal("spectator", PlayerPrefs.GetString("username"));
+        Assert.All(new[] { proximity.question, proximity.naming, proximity.icon }, panel => Assert.False(panel.activeSelf));
+    }
+
+    [Fact]
     public void CancelledNamingClearsTheName()
     {
         PlayerPrefs.SetString("username", "ANN");
