@@ -379,8 +379,9 @@ public static class MetaScene
         acm.achGeneralProgressText = LevelScene.Label(screen, "Progress");
         // The menu's card is wide, its rewards off its centre (mirrored on the right column).
         acm.AchPrefab = LevelScene.AchievementCard(holder);
-        acm.AchPrefab.GetComponent<Achievement>().isWide = true;
-        acm.AchPrefab.transform.Find("Rewards").localPosition = new Vector3(50, 0, 0);
+        var card = acm.AchPrefab.GetComponent<Achievement>();
+        card.isWide = true;
+        card.rewardPos.localPosition = new Vector3(50, 0, 0);
         var bling = Image(holder, "Bling").gameObject.AddComponent<Bling>();
         bling.scaleCurve = LevelScene.Arc(); bling.rotateCurve = Boot.Linear(); bling.speed = 2;
         acm.blingPrefab = bling.gameObject;
