@@ -53,10 +53,9 @@ public class AchievementControlMeta : MonoBehaviour
                         achList.Add(go.GetComponent<Achievement>());
                         go.GetComponent<Achievement>().type = i;
 
-                        // Two cards per row: i is the achievement index, so a row is skipped if an
-                        // earlier achievement has everything claimed.
-                        int itemIndex = Mathf.FloorToInt(i / 2f);
-                        int xValue = i % 2;
+                        // Two cards per row, in the order the cards are listed.
+                        int itemIndex = Mathf.FloorToInt((achList.Count - 1) / 2f);
+                        int xValue = (achList.Count - 1) % 2;
 
                         Vector3 pos = go.GetComponent<RectTransform>().anchoredPosition;
                         // Rows are 420 high with a 20 gap; x is -200 for the left column and 220
@@ -73,9 +72,8 @@ public class AchievementControlMeta : MonoBehaviour
             }
         }
 
-        // The height uses floor(count/2) rows, so an odd count leaves the last row out of the
-        // height.
-        float challenge = achList.Count * 10 + Mathf.FloorToInt(achList.Count / 2f) * 420 + 20;
+        // The height counts every row, a last row with one card too.
+        float challenge = achList.Count * 10 + Mathf.CeilToInt(achList.Count / 2f) * 420 + 20;
 
         RectTransform thisRT = content.GetComponent<RectTransform>();
 

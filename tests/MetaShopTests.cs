@@ -59,6 +59,12 @@ public class MetaShopTests : MetaWorld
         Assert.Equal("Clear 25 level(s)", Label(levels, "DescText"));
         Assert.Equal("3/25", Label(levels, "BarText"));
         Assert.Equal("3/28", acm.achGeneralProgressText.text);
+
+        // The cards fill the grid in turn, two to a row, and the lone card of the last row is in the list's height.
+        RectTransform Rt(Component c) { return c.GetComponent<RectTransform>(); }
+        for (int k = 0; k < cards.Length; k++)
+            Assert.Equal(new Vector2(k % 2 * 420 - 200, Rt(cards[0]).anchoredPosition.y - k / 2 * 440), Rt(cards[k]).anchoredPosition);
+        Assert.True(Rt(cards[8]).anchoredPosition.y - 420 >= -Rt(acm.content).sizeDelta.y / 2);
     }
 
     [Fact]
