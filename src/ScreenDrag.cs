@@ -136,7 +136,7 @@ public class ScreenDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 
 			bool allowedDir = false;
 
-			// Only horizontal swipes are remapped; up and down pass navDir 0.
+			// A finger moving left, right, up or down asks for MetaControl's position 1, 3, 2 or 4.
 			int navDir = 0;
 
 			if (this.direction == 0)
@@ -147,6 +147,16 @@ public class ScreenDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 			if (this.direction == 2)
 			{
 				navDir = 3;
+			}
+
+			if (this.direction == 1)
+			{
+				navDir = 2;
+			}
+
+			if (this.direction == 3)
+			{
+				navDir = 4;
 			}
 
 

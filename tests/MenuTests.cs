@@ -129,6 +129,20 @@ public class MenuTests : MetaWorld
         FrameLoop.Run(0.6f);
         Assert.Equal("meta", sd.currentScreen);
         Assert.Equal(Vector3.zero, mc.main.position);
+
+        Swipe(new Vector2(640, 600), new Vector2(650, 200)); // down: the map above comes in
+        FrameLoop.Run(0.6f);
+        Assert.Equal("levels", sd.currentScreen);
+        Assert.Equal(Vector3.zero, GameObject.Find("MetaCanvas/Main/LevelChooser").transform.position);
+        Swipe(new Vector2(640, 600), new Vector2(640, 200)); // nothing above the map
+        Assert.False(mc.moving);
+        foreach (var (from, to, screen, shown) in new[] { (200, 600, "meta", "RatMaker"), (200, 600, "achievements", "Achievements"), (600, 200, "meta", "RatMaker") })
+        {
+            Swipe(new Vector2(640, from), new Vector2(640, to));
+            FrameLoop.Run(0.6f);
+            Assert.Equal(screen, sd.currentScreen);
+            Assert.Equal(Vector3.zero, GameObject.Find("MetaCanvas/Main/" + shown).transform.position);
+        }
     }
 
     [Fact]
