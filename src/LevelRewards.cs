@@ -24,6 +24,7 @@ public class LevelRewards : MonoBehaviour
 	public List<int> stickerStacks;
 	List<LevelRewardVisual> rewards;
 	List<int> rewardTypes;
+	List<int> rewardEntries;
 
 	public ProximityOptions iconChooser;
 
@@ -174,6 +175,7 @@ public class LevelRewards : MonoBehaviour
 	{
 		tracker.rewards = new List<int>();
 		rewardTypes = new List<int>();
+		rewardEntries = new List<int>();
 		rewards = new List<LevelRewardVisual>();
         for (int i = 0; i < ValuesGlobal.levelRewards.Length; i++)
         {
@@ -184,6 +186,7 @@ public class LevelRewards : MonoBehaviour
 				int type = int.Parse(parts[1]);
 				tracker.rewards.Add(level);
 				rewardTypes.Add(type);
+				rewardEntries.Add(i);
 				// Child 4 of a level node is its lid. It is swapped to the transparent sprite so
 				// the reward marker shows through.
 				transform.GetChild(level).GetChild(4).GetComponent<SpriteRenderer>().sprite = transparentLid;
@@ -222,10 +225,10 @@ public class LevelRewards : MonoBehaviour
 		extraMeta.claimImg.sprite = sprites[rewardTypes[collecting]];
 		if(rewardTypes[collecting] < 4)
 		{
-			// Juice icons are narrowed to 80% width. The scale is multiplied, so each juice claim
-			// narrows the shared image further.
+			// Juice icons are narrowed to 80% of their height, so the shared image narrows only
+			// once however many juices are claimed.
 			Vector3 scale = extraMeta.claimImg.transform.localScale;
-			scale.x *= 0.8f;
+			scale.x = scale.y * 0.8f;
 			extraMeta.claimImg.transform.localScale = scale;
 			extraMeta.claimTitle.text = "New juice!";
 		}
@@ -246,7 +249,7 @@ public class LevelRewards : MonoBehaviour
 	public void collectReward()
 	{
 		extraMeta.claimable.SetActive(false);
-		PlayerPrefs.SetInt("lrc" + rewardTypes[collecting], 1);
+		PlayerPrefs.SetInt("lrc" + rewardEntries[collecting], 1);
 		if(rewardTypes[collecting] < 4)
 		{
 			PlayerPrefs.SetInt("ctu" + (rewardTypes[collecting] + 1), 1);

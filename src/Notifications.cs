@@ -137,8 +137,9 @@ public class Notifications : MonoBehaviour
         askingForFirstNoti = false;
         if (reqSelfReq.error == null)
         {
-            // checkingSelf is cleared only on success.
+            // An answered check is not asked again in this run.
             checkingSelf = false;
+            readyForFirstCheck = true;
             Debug.Log("IEnumerator: " + reqSelfReq.url + " no error");
             // Only the exact reply "exists" for type 1 writes the flag.
             if (reqSelfReq.text == "exists" && type == 1)
@@ -153,5 +154,11 @@ public class Notifications : MonoBehaviour
             firstNotiTryTimes--;
             Invoke("askNoti", 1.4f);
         }
+    }
+
+    // The retry after a failed check: Update starts it again.
+    void askNoti()
+    {
+        checkingSelf = false;
     }
 }

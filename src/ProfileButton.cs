@@ -160,7 +160,8 @@ public class ProfileButton : MonoBehaviour
             return;
         }
 
-        if (nearUsers.users.Count == 0)
+        // A player with no icon chosen ("pi" 0, as Cancel leaves it) takes no part and keeps "---".
+        if (nearUsers.users.Count == 0 || PlayerPrefs.GetInt("pi") < 1)
         {
             return;
         }
