@@ -41,7 +41,7 @@ public class Achievement : MonoBehaviour
                 rewardIndex = int.Parse(data[i + 1]);
                 rewardAmount = int.Parse(data[i + 2]);
                 rewardAmountText.text = "" + rewardAmount;
-                if (int.Parse(data[i + 2]) >= 0)
+                if (int.Parse(data[i + 3]) >= 0)
                 {
                     reward2Index = int.Parse(data[i + 3]);
                     reward2Amount = int.Parse(data[i + 4]);

@@ -31,13 +31,15 @@ public class LocationGetter : MonoBehaviour {
                 yield return new WaitForSeconds(1);
                 maxWait--;
             }
-            // On timeout or failure this returns without passing anything to NearUsers.
+            // On timeout or failure this stops the service and passes nothing to NearUsers.
             if (maxWait < 1) {
                 print("Timed out");
+                Input.location.Stop();
                 yield break;
             }
             if (Input.location.status == LocationServiceStatus.Failed) {
                 print("Unable to determine device location");
+                Input.location.Stop();
                 yield break;
             }
             latitude = Input.location.lastData.latitude;
