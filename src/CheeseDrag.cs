@@ -55,6 +55,7 @@ public class CheeseDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 				Destroy (dragObj);
 				dragObj = null;
 			}
+			jumpTime = -1f;
 
 			GameObject canvas = GameObject.Find ("Main");
 
@@ -68,10 +69,16 @@ public class CheeseDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 	}
 
 	public void OnDrag(PointerEventData pointerdata){
+		if (dragObj == null) {
+			return;
+		}
 		dragObj.transform.position = (Vector3)pointerdata.position;
 	}
 
 	public void OnEndDrag(PointerEventData pointerdata){
+		if (dragObj == null) {
+			return;
+		}
 		jumpTime = 0f;
 		endPos = dragObj.transform.position;
 		}

@@ -46,14 +46,14 @@ public class CheeseFactoryTimer : MonoBehaviour
 
         float secondsLeft2 = secondsLeft;
 
-        if ((secondsLeft2 / 3600) > 1)
+        if ((secondsLeft2 / 3600) >= 1)
         {
             timeLeftText += Mathf.FloorToInt(secondsLeft2 / 3600) + "h ";
             secondsLeft2 -= Mathf.FloorToInt(secondsLeft2 / 3600) * 3600;
             onlyS = false;
         }
 
-        if ((secondsLeft / 60) > 1)
+        if ((secondsLeft2 / 60) >= 1)
         {
             timeLeftText += Mathf.FloorToInt(secondsLeft2 / 60) + "m ";
             secondsLeft2 -= Mathf.FloorToInt(secondsLeft2 / 60) * 60;

@@ -47,6 +47,12 @@ public class DustDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 	public void OnBeginDrag(PointerEventData pointerdata){
 		GameObject canvas = GameObject.Find ("Main");
 
+		// A copy still flying back from a missed drop goes, and its animation stops.
+		if (dragObj != null) {
+			Destroy (dragObj);
+		}
+		jumpTime = -1f;
+
 		dragObj = GameObject.Instantiate (dustObj, canvas.transform)as GameObject;
 
 		// The copy is shown at three times size while dragging.

@@ -51,6 +51,12 @@ public class JuiceDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
     public void OnBeginDrag(PointerEventData pointerdata)
     {
         GameObject main = GameObject.Find("Main");
+        // A copy still flying back from a missed drop goes, and its animation stops.
+        if (dragObj != null)
+        {
+            Destroy(dragObj);
+        }
+        jumpTime = -1;
         dragObj = Instantiate(juiceObj, main.transform);
         dragObj.transform.localScale *= 2;
         dragObj.transform.position = pointerdata.position;

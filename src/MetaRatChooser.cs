@@ -40,7 +40,7 @@ public class MetaRatChooser : MonoBehaviour
 
     public void pickRat(int type)
     {
-        if(index == 0)
+        if(index == 0 && ratAvailable[type] > 0)
         {
             playButton.enabled = true;
         }
@@ -59,6 +59,12 @@ public class MetaRatChooser : MonoBehaviour
     /// </summary>
     public void resetRatInfo()
     {
+        index = 0;
+        playButton.enabled = false;
+        for (int i = 0; i < chosenRatIcons.Length; i++)
+        {
+            chosenRatIcons[i].enabled = false;
+        }
         ratAvailable = new int[ratTexts.Length];
         for (int i = 0; i < ratAvailable.Length; i++)
         {

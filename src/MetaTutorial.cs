@@ -436,7 +436,7 @@ public class MetaTutorial : MonoBehaviour
                         if (tutTime < 0f)
                         {
                             shrinkingFinger = false;
-                            transform.position = tutorialStartPos.position;
+                            transform.position = tutorialStartPos.position + Vector3.down * 40f;
                         }
                     }
                     else if(!selectCheese.cheeseDragged && pointerType == 1)

@@ -272,6 +272,9 @@ public class SelectCheese : MonoBehaviour {
 		}
 
 		cheesesBuilding[index]=-1;
+		// The finish-now fee drops to what is still building.
+		boostCost=Mathf.RoundToInt(getTotalBuildingCost()*0.6f);
+		finishCost.text=""+boostCost;
 		sliders[index].value=0;
 		// Persisted so a restart does not resume this slot's build.
 		PlayerPrefs.SetInt("fct"+index,-1);
@@ -292,7 +295,7 @@ public class SelectCheese : MonoBehaviour {
 	public void dropDust(){
 
 		//a check to avoid dragging dust if its used to make another meal
-		if (PlayerPrefs.GetInt("td1")==1 && int.Parse(dustCost.text)>PlayerPrefs.GetInt("dust")) {
+		if (PlayerPrefs.GetInt("td1")==1 && getTotalCost()>PlayerPrefs.GetInt("dust")) {
 			clearWaitingGoos();//if not enough powder, call off everything
 			dustCost.text="";
 			return;
@@ -453,6 +456,7 @@ public class SelectCheese : MonoBehaviour {
 		soundControl.playButtonSound();
 		confirm.SetActive(false);
 		whatStage=3;
+		int cost=getTotalCost();
 		//fill in all sliders and catch state
 		for (int i = 0; i < containerCount; i++) {
 			if(cheesesWaiting[i]>=0){
@@ -476,7 +480,7 @@ public class SelectCheese : MonoBehaviour {
 		cheeseBuildStarted=true;
 
 		if(PlayerPrefs.GetInt("td1")==1){
-			PlayerPrefs.SetInt("dust",PlayerPrefs.GetInt("dust")-finishCostTemp);
+			PlayerPrefs.SetInt("dust",PlayerPrefs.GetInt("dust")-cost);
 		}
 	}
 

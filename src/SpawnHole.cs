@@ -193,7 +193,7 @@ public class SpawnHole : MonoBehaviour
 	public void wasClicked()
 	{
 		// Only finished, filled holes report a click; the controller acts on it next Update.
-		if (secondsLeft < 0 && brewingRatType >= 0)
+		if (secondsLeft <= 0 && brewingRatType >= 0)
 		{
 			control.wasClickedIndex = index;
 		}
@@ -221,7 +221,7 @@ public class SpawnHole : MonoBehaviour
 
 		float secondsLeft = this.secondsLeft;
 
-		if (secondsLeft / 3600 > 1)
+		if (secondsLeft / 3600 >= 1)
 		{
 			timeLeft += Mathf.FloorToInt(secondsLeft / 3600) + "h ";
 
@@ -230,7 +230,7 @@ public class SpawnHole : MonoBehaviour
 			secondsLocked = false;
 		}
 
-		if (secondsLeft / 60 > 1)
+		if (secondsLeft / 60 >= 1)
 		{
 			timeLeft += Mathf.FloorToInt(secondsLeft / 60) + "m ";
 

@@ -406,9 +406,10 @@ public class SpawnHoleController : MonoBehaviour
 		// get realtime since device boot
 		if (Application.platform == RuntimePlatform.Android)
 		{
-			AndroidJavaClass SystemClock = new AndroidJavaClass("android.os.SystemClock");
-
-			return Mathf.RoundToInt(SystemClock.CallStatic<long>("elapsedRealtime") / 1000f);
+			using (AndroidJavaClass SystemClock = new AndroidJavaClass("android.os.SystemClock"))
+			{
+				return Mathf.RoundToInt(SystemClock.CallStatic<long>("elapsedRealtime") / 1000f);
+			}
 		}
 		else if (Application.platform == RuntimePlatform.IPhonePlayer)
 		{

@@ -1,5 +1,6 @@
 // Tests of the cheese factory on the menu (issue 11): juice into containers, paying dust, brewing, collecting cheeses.
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -87,6 +88,10 @@ public class FactoryTests : MetaWorld
         OpenFactory();
         var f = factory;
 
+        // The pot dragged while no juice waits: nothing to pay, nothing to build.
+        DragDust();
+        Assert.False(f.buildCheeseButton.activeSelf);
+
         DragJuice(1, 0);
         DragDust();
         Assert.False(f.dustIcon.activeSelf);
@@ -109,7 +114,7 @@ public class FactoryTests : MetaWorld
     }
 
     [Fact]
-    public void BusyContainerRefusesAJuice()
+    public void BusyContainerRefusesAJuiceAndABuildBesideItCostsItsOwnJuice()
     {
         PlayerPrefs.SetInt("td1", 1);
         PlayerPrefs.SetInt("ctu1", 1);
@@ -123,6 +128,34 @@ public class FactoryTests : MetaWorld
         Assert.Equal(1, PlayerPrefs.GetInt("fct0"));
         DragJuice(2, 1);
         Assert.Equal("500", factory.dustCost.text);
+        DragDust();
+        Click(Button("ShowContentInMachine/Build"));
+        Click(Button("Confirm/Yes"));
+        Assert.Equal(2000 - 900 - 500, PlayerPrefs.GetInt("dust"));
+        Assert.Equal("840", factory.finishCost.text);
+    }
+
+    [Fact]
+    public void AJuiceOrDustDragStartedWhileTheLastFliesBackKeepsItsCopy()
+    {
+        PlayerPrefs.SetInt("td1", 1);
+        PlayerPrefs.SetInt("dust", 1000);
+        OpenFactory();
+        var main = GameObject.Find("MetaCanvas/Main").transform;
+        var dust = Object.FindObjectOfType<DustDrag>();
+        Vector3 away = dust.target.position + Vector3.up * 500;
+        foreach (var (drag, copyName) in new (IBeginDragHandler, string)[] { (Juice(0), "JuiceIcon(Clone)"), (dust, "DustIcon(Clone)") })
+        {
+            Vector3 from = ((Component)drag).transform.position;
+            Drag(drag, from, away);
+            drag.OnBeginDrag(Pointer(from));
+            ((IDragHandler)drag).OnDrag(Pointer(away));
+            FrameLoop.Run(0.5f);
+            Assert.Equal(away, Assert.Single(main.Cast<Transform>(), t => t.name == copyName).position);
+            ((IEndDragHandler)drag).OnEndDrag(Pointer(away));
+            FrameLoop.Run(0.5f);
+            Assert.DoesNotContain(main.Cast<Transform>(), t => t.name == copyName);
+        }
     }
 
     [Fact]
@@ -148,6 +181,24 @@ public class FactoryTests : MetaWorld
         Assert.Equal(60, PlayerPrefs.GetInt("dust"));
         Assert.Equal(-1, PlayerPrefs.GetInt("fct0"));
         Assert.False(f.finishNowButton.activeSelf);
+    }
+
+    [Fact]
+    public void FinishNowCostsOnlyWhatIsStillBuilding()
+    {
+        PlayerPrefs.SetInt("td1", 1);
+        PlayerPrefs.SetInt("ctu1", 1);
+        PlayerPrefs.SetInt("dust", 2000);
+        OpenFactory();
+        DragJuice(1, 0);
+        StartBuild(0, 1);
+        Assert.Equal(810, factory.boostCost);
+
+        Time.fixedDeltaTime = 1f;
+        Assert.True(FrameLoop.RunUntil(() => factory.checkIfContFree(1), 400, 1f), "the first cheese never finished");
+        Assert.Equal("540", factory.finishCost.text);
+        Click(Button("ShowContentInMachine/FinishNow"));
+        Assert.Equal(2000 - 1350 - 540, PlayerPrefs.GetInt("dust"));
     }
 
     [Fact]

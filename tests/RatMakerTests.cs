@@ -65,6 +65,46 @@ public class RatMakerTests : MetaWorld
     }
 
     [Fact]
+    public void ACheeseDragKeepsOneCopyAndACheeseOutOfStockDragsNone()
+    {
+        PlayerPrefs.SetInt("cs0", 1);
+        StartGame();
+        var main = GameObject.Find("MetaCanvas/Main").transform;
+        var drag = holes.tray.transform.GetChild(0).GetComponent<CheeseDrag>();
+        Vector3 from = drag.transform.position, away = new Vector3(640, 700, 0);
+
+        // A drop beside the holes flies back; a new drag at once keeps its own copy under the finger.
+        Input.SetMouseButton(0, true);
+        holes.tray.cheesePressedDown(0);
+        drag.OnBeginDrag(Pointer(from));
+        drag.OnDrag(Pointer(away));
+        Input.SetMouseButton(0, false);
+        drag.OnEndDrag(Pointer(away));
+        FrameLoop.Step();
+        Input.SetMouseButton(0, true);
+        holes.tray.cheesePressedDown(0);
+        drag.OnBeginDrag(Pointer(from));
+        drag.OnDrag(Pointer(away));
+        FrameLoop.Run(0.5f);
+        var copy = Assert.Single(main.Cast<Transform>(), t => t.name == "CheeseIcon(Clone)");
+        Assert.Equal(away, copy.position);
+        Assert.Equal(drag.cheeseobj.transform.localScale, copy.localScale);
+        Input.SetMouseButton(0, false);
+        drag.OnEndDrag(Pointer(away));
+        FrameLoop.Run(0.5f);
+
+        // None of this cheese is left: the drag has nothing to move and ends quietly.
+        var empty = holes.tray.transform.GetChild(1).GetComponent<CheeseDrag>();
+        holes.tray.cheesePressedDown(1);
+        empty.OnBeginDrag(Pointer(empty.transform.position));
+        empty.OnDrag(Pointer(away));
+        empty.OnEndDrag(Pointer(away));
+        FrameLoop.Step();
+        Assert.DoesNotContain(main.Cast<Transform>(), t => t.name == "CheeseIcon(Clone)");
+        Assert.Equal(1, PlayerPrefs.GetInt("cs0"));
+    }
+
+    [Fact]
     public void SameCheeseLengthensTheBrewOtherCheeseOrFullHoleIsRefused()
     {
         PlayerPrefs.SetInt("cs0", 6);
@@ -200,5 +240,28 @@ public class RatMakerTests : MetaWorld
         Assert.Equal("3/10", chooser.pickCounter.text);
         Assert.All(chooser.ratTexts, t => Assert.Equal("0", t.text));
         Assert.True(chooser.playButton.enabled);
+    }
+
+    [Fact]
+    public void TheRatChooserResetDropsThePicksAndARatOutOfStockIsNoPick()
+    {
+        PlayerPrefs.SetInt("rs0", 2);
+        StartGame();
+        var chooser = Object.FindObjectOfType<MetaRatChooser>();
+        Press("MetaCanvas/Main/LevelChooser/RatChooser/Rat1");
+        Assert.False(chooser.playButton.enabled);
+        Press("MetaCanvas/Main/LevelChooser/RatChooser/Rat0");
+        Press("MetaCanvas/Main/LevelChooser/RatChooser/Rat0");
+
+        chooser.resetRatInfo();
+        FrameLoop.Step();
+        Assert.Equal("0/10", chooser.pickCounter.text);
+        Assert.Equal("2", chooser.ratTexts[0].text);
+        Assert.DoesNotContain(chooser.chosenRatIcons, i => i.enabled);
+        Assert.False(chooser.playButton.enabled);
+        for (int i = 0; i < 3; i++) Press("MetaCanvas/Main/LevelChooser/RatChooser/Rat0");
+        FrameLoop.Step();
+        Assert.Equal("2/10", chooser.pickCounter.text);
+        Assert.True(chooser.chosenRatIcons[1].enabled);
     }
 }
