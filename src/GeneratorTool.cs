@@ -3,6 +3,7 @@ using System.IO;
 using UnityEngine;
 using Stores;
 using System.Collections.Generic;
+using System.Globalization;
 
 [ExecuteInEditMode]
 public class GeneratorTool : MonoBehaviour
@@ -128,7 +129,7 @@ public class GeneratorTool : MonoBehaviour
         Vector3 anchorPos = transform.Find("Anchor").localPosition;
         // Line format: alignment, anchor x, anchor y, then six values per object: type, offset x,
         // offset y, z rotation, scale x, scale y.
-        string lineToSave = string.Empty + alignment + "," + anchorPos.x + "," + anchorPos.y;
+        string lineToSave = string.Empty + alignment + "," + anchorPos.x.ToString(CultureInfo.InvariantCulture) + "," + anchorPos.y.ToString(CultureInfo.InvariantCulture);
 
         for (int i = 0; i < transform.childCount; i++)
         {
@@ -145,7 +146,7 @@ public class GeneratorTool : MonoBehaviour
                 // Children whose name matches no prefab are left out of the line.
                 if (objectType >= 0)
                 {
-                    lineToSave += "," + objectType + "," + offsetPosition.x + "," + offsetPosition.y + "," + current.transform.eulerAngles.z + "," + current.transform.localScale.x + "," + current.transform.localScale.y;
+                    lineToSave += "," + objectType + "," + offsetPosition.x.ToString(CultureInfo.InvariantCulture) + "," + offsetPosition.y.ToString(CultureInfo.InvariantCulture) + "," + current.transform.eulerAngles.z.ToString(CultureInfo.InvariantCulture) + "," + current.transform.localScale.x.ToString(CultureInfo.InvariantCulture) + "," + current.transform.localScale.y.ToString(CultureInfo.InvariantCulture);
                 }
 
             }
@@ -157,14 +158,13 @@ public class GeneratorTool : MonoBehaviour
 
     private void setStructure(string infoLine)
     {
-        // float.Parse uses the current culture, so the file must use the same decimal separator it
-        // was written with.
+        // Lines are written and read with '.' decimals whatever the machine's culture.
         string[] splitLine = infoLine.Split(","[0]);
         float[] values = new float[splitLine.Length];
 
         for (int i = 0; i < splitLine.Length; i++)
         {
-            values[i] = float.Parse(splitLine[i]);
+            values[i] = float.Parse(splitLine[i], CultureInfo.InvariantCulture);
         }
 
         //Set Alignment

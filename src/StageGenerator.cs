@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.IO;
+using System.Globalization;
 using UnityEngine.UI;
 
 /// <summary>
@@ -501,6 +502,7 @@ public class StageGenerator : MonoBehaviour
         useCheckPoint = false;
         allowSteam = false;
         usedSteam = false;
+        usePortal = false;
         objects = 0;
         dummiesInGoal = 0;
         indexCheckPoint = 0;
@@ -1430,7 +1432,7 @@ public class StageGenerator : MonoBehaviour
             tInfo = new float[sp.Length];
             for (int i = 0; i < sp.Length; i++)
             {
-                tInfo[i] = float.Parse(sp[i]);
+                tInfo[i] = float.Parse(sp[i], CultureInfo.InvariantCulture);
             }
         }
         else
@@ -1444,12 +1446,13 @@ public class StageGenerator : MonoBehaviour
 
                 for (int j = 0; j < fTInfo.Length; j++)
                 {
-                    tasks[j] = float.Parse(fTInfo[j]);
+                    tasks[j] = float.Parse(fTInfo[j], CultureInfo.InvariantCulture);
                 }
                 int localObjects = Mathf.RoundToInt(fTInfo.Length / 6f);
                 // Acceptance odds fall as objects grows toward amountOfStuff * 130, so fewer extra
-                // parts are placed later.
-                if (Random.Range(0f, 1f) * amountOfStuff * 130 > objects)
+                // parts are placed later. Below minimunAmountOfStuff parts every roll passes, so
+                // startGenerating's filler loop can end.
+                if (Random.Range(0f, 1f) * amountOfStuff * 130 > objects || transform.childCount - 5 < minimunAmountOfStuff)
                 {
                     // Non-floating records are skipped with chance preferFloatingStuff, and the
                     // loop is extended by one try.
@@ -1464,7 +1467,7 @@ public class StageGenerator : MonoBehaviour
                         tInfo = new float[fTInfo.Length];
                         for (int j = 0; j < fTInfo.Length; j++)
                         {
-                            tInfo[j] = float.Parse(fTInfo[j]);
+                            tInfo[j] = float.Parse(fTInfo[j], CultureInfo.InvariantCulture);
                         }
                         break;
                     }
@@ -1611,7 +1614,7 @@ public class StageGenerator : MonoBehaviour
             string[] parts = fileContents[target].Split(","[0]);
             for (int i = 3; i < parts.Length; i += 6)
             {
-                if (Mathf.RoundToInt(float.Parse(parts[i])) == 10 || Mathf.RoundToInt(float.Parse(parts[i])) == 12 || Mathf.RoundToInt(float.Parse(parts[i])) == 15)
+                if (Mathf.RoundToInt(float.Parse(parts[i], CultureInfo.InvariantCulture)) == 10 || Mathf.RoundToInt(float.Parse(parts[i], CultureInfo.InvariantCulture)) == 12 || Mathf.RoundToInt(float.Parse(parts[i], CultureInfo.InvariantCulture)) == 15)
                 {
                     failedSpecial = true;
                     break;

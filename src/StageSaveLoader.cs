@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.IO;
+using System.Globalization;
 
 /// <summary>
 /// Runs in edit mode so the save, replace and browse calls can be made in the editor.
@@ -62,8 +63,9 @@ public class StageSaveLoader : MonoBehaviour
     {
         spawn.transform.SetSiblingIndex(0);
         goal.transform.SetSiblingIndex(1);
-        // Once the sides have been detached (parent null) they are not at slot 2.
-        if(levelSides.transform.parent != null)
+        // Once the sides have been detached (parent null, or no longer found under this stage) they
+        // are not at slot 2.
+        if(levelSides != null && levelSides.transform.parent != null)
             levelSides.transform.SetSiblingIndex(2);
 
         boosterParent.SetSiblingIndex(3);
@@ -153,7 +155,7 @@ public class StageSaveLoader : MonoBehaviour
         clearStage();
         boosterParent = transform.Find("PlaceableTray");
         snackParent = transform.Find("Snacks");
-        helmetParent = GameObject.Find("HelmetParent").transform;
+        if (!isGeneration) { helmetParent = GameObject.Find("HelmetParent").transform; }
         if (boosterParent == null || snackParent == null)
             return;
 
@@ -163,18 +165,17 @@ public class StageSaveLoader : MonoBehaviour
         float[] param = new float[coords.Length];
         for (int i = 0; i < coords.Length; i++)
         {
-            // float.Parse follows the current culture, so a line written with comma decimals would
-            // not split into the same fields.
-            param[i] = float.Parse(coords[i]);
+            // Lines are written and read with '.' decimals whatever the machine's culture.
+            param[i] = float.Parse(coords[i], CultureInfo.InvariantCulture);
         }
         Transform spawn = GetComponent<StageInstance>().spawn;
         Transform goal = GetComponent<StageInstance>().goal;
 
-        spawn.localPosition = Vector3.right * float.Parse(coords[0]) + Vector3.up * float.Parse(coords[1]);
-        spawn.localEulerAngles = Vector3.forward * float.Parse(coords[2]);
+        spawn.localPosition = Vector3.right * float.Parse(coords[0], CultureInfo.InvariantCulture) + Vector3.up * float.Parse(coords[1], CultureInfo.InvariantCulture);
+        spawn.localEulerAngles = Vector3.forward * float.Parse(coords[2], CultureInfo.InvariantCulture);
 
-        goal.localPosition = Vector3.right * float.Parse(coords[3]) + Vector3.up * float.Parse(coords[4]);
-        goal.localEulerAngles = Vector3.forward * float.Parse(coords[5]);
+        goal.localPosition = Vector3.right * float.Parse(coords[3], CultureInfo.InvariantCulture) + Vector3.up * float.Parse(coords[4], CultureInfo.InvariantCulture);
+        goal.localEulerAngles = Vector3.forward * float.Parse(coords[5], CultureInfo.InvariantCulture);
 
         for (int i = 6; i < coords.Length; i += 6)
         {
@@ -267,16 +268,16 @@ public class StageSaveLoader : MonoBehaviour
         float[] param = new float[coords.Length];
         for (int i = 0; i < coords.Length; i++)
         {
-            param[i] = float.Parse(coords[i]);
+            param[i] = float.Parse(coords[i], CultureInfo.InvariantCulture);
         }
         Transform spawn = GetComponent<StageInstance>().spawn;
         Transform goal = GetComponent<StageInstance>().goal;
 
-        spawn.localPosition = Vector3.right * float.Parse(coords[0]) + Vector3.up * float.Parse(coords[1]);
-        spawn.localEulerAngles = Vector3.forward * float.Parse(coords[2]);
+        spawn.localPosition = Vector3.right * float.Parse(coords[0], CultureInfo.InvariantCulture) + Vector3.up * float.Parse(coords[1], CultureInfo.InvariantCulture);
+        spawn.localEulerAngles = Vector3.forward * float.Parse(coords[2], CultureInfo.InvariantCulture);
 
-        goal.localPosition = Vector3.right * float.Parse(coords[3]) + Vector3.up * float.Parse(coords[4]);
-        goal.localEulerAngles = Vector3.forward * float.Parse(coords[5]);
+        goal.localPosition = Vector3.right * float.Parse(coords[3], CultureInfo.InvariantCulture) + Vector3.up * float.Parse(coords[4], CultureInfo.InvariantCulture);
+        goal.localEulerAngles = Vector3.forward * float.Parse(coords[5], CultureInfo.InvariantCulture);
 
         for (int i = 6; i < coords.Length; i += 6)
         {
@@ -392,12 +393,12 @@ public class StageSaveLoader : MonoBehaviour
 
     /// <summary>
     /// Gathers the targets first and destroys them after, because destroying inside the index loops
-    /// would shift the child indices. Slots 0 to 4 are kept. If there are five children or fewer,
-    /// the tray and snacks are not emptied either.
+    /// would shift the child indices. Slots 0 to 4 are kept. A fresh stage whose tray and snacks
+    /// are not looked up yet has nothing to clear.
     /// </summary>
     public void clearStage()
     {
-        if (transform.childCount <= 5)
+        if (transform.childCount <= 5 && snackParent == null)
             return;
         List<Transform> instances = new List<Transform>();
         for (int i = 5; i < transform.childCount; i++)
@@ -464,28 +465,33 @@ public class StageSaveLoader : MonoBehaviour
             }
         }
 
-        line += spawn.localPosition.x + "," + spawn.localPosition.y + "," + spawn.localEulerAngles.z + "," + goal.localPosition.x + "," + goal.localPosition.y + "," + goal.localEulerAngles.z + ",";
+        line += spawn.localPosition.x.ToString(CultureInfo.InvariantCulture) + "," + spawn.localPosition.y.ToString(CultureInfo.InvariantCulture) + "," + spawn.localEulerAngles.z.ToString(CultureInfo.InvariantCulture) + "," + goal.localPosition.x.ToString(CultureInfo.InvariantCulture) + "," + goal.localPosition.y.ToString(CultureInfo.InvariantCulture) + "," + goal.localEulerAngles.z.ToString(CultureInfo.InvariantCulture) + ",";
         
         for (int i = 5; i < this.transform.childCount; i++)
         {
             GameObject instance = transform.GetChild(i).gameObject;
-            // Pieces whose prefab is not recognized (-1) are left out of the line.
+            // Pieces whose prefab is not recognized (-1) are left out of the line, here and in the
+            // tray and snacks.
             if (getObjectType(instance) >= 0)
             {
-                line += getObjectType(instance) + "," + instance.transform.localPosition.x + "," + instance.transform.localPosition.y + "," + instance.transform.localEulerAngles.z + "," + instance.transform.localScale.x + "," + instance.transform.localScale.y;
+                line += getObjectType(instance) + "," + instance.transform.localPosition.x.ToString(CultureInfo.InvariantCulture) + "," + instance.transform.localPosition.y.ToString(CultureInfo.InvariantCulture) + "," + instance.transform.localEulerAngles.z.ToString(CultureInfo.InvariantCulture) + "," + instance.transform.localScale.x.ToString(CultureInfo.InvariantCulture) + "," + instance.transform.localScale.y.ToString(CultureInfo.InvariantCulture);
                 line += ",";
             }
         }
         for (int i = 0; i < boosterParent.childCount; i++)
         {
             GameObject instance = boosterParent.GetChild(i).gameObject;
-            line += getObjectType(instance) + "," + instance.transform.localPosition.x + "," + instance.transform.localPosition.y + "," + instance.transform.localEulerAngles.z + "," + instance.transform.localScale.x + "," + instance.transform.localScale.y;
+            if (getObjectType(instance) < 0)
+                continue;
+            line += getObjectType(instance) + "," + instance.transform.localPosition.x.ToString(CultureInfo.InvariantCulture) + "," + instance.transform.localPosition.y.ToString(CultureInfo.InvariantCulture) + "," + instance.transform.localEulerAngles.z.ToString(CultureInfo.InvariantCulture) + "," + instance.transform.localScale.x.ToString(CultureInfo.InvariantCulture) + "," + instance.transform.localScale.y.ToString(CultureInfo.InvariantCulture);
             line += ",";
         }
         for (int i = 0; i < snackParent.childCount; i++)
         {
             GameObject instance = snackParent.GetChild(i).gameObject;
-            line += getObjectType(instance) + "," + instance.transform.localPosition.x + "," + instance.transform.localPosition.y + "," + instance.transform.localEulerAngles.z + "," + instance.transform.localScale.x + "," + instance.transform.localScale.y;
+            if (getObjectType(instance) < 0)
+                continue;
+            line += getObjectType(instance) + "," + instance.transform.localPosition.x.ToString(CultureInfo.InvariantCulture) + "," + instance.transform.localPosition.y.ToString(CultureInfo.InvariantCulture) + "," + instance.transform.localEulerAngles.z.ToString(CultureInfo.InvariantCulture) + "," + instance.transform.localScale.x.ToString(CultureInfo.InvariantCulture) + "," + instance.transform.localScale.y.ToString(CultureInfo.InvariantCulture);
             line += ",";
         }
         //remove last comma
@@ -525,8 +531,8 @@ public class StageSaveLoader : MonoBehaviour
         if(Application.isEditor)
             return File.ReadAllLines(StageSaveLoader.stageFile);
         // Outside the editor the bundled asset is split on '\n' only, so a '\r' from Windows line
-        // endings stays at the end of each line.
-        return stageFileAsset.text.Split("\n"[0]);
+        // endings stays at the end of each line; its last newline ends a line and starts none.
+        return stageFileAsset.text.TrimEnd("\n"[0]).Split("\n"[0]);
     }
 
     /// <summary>

@@ -87,6 +87,20 @@ public class LevelLoadTests : World
     }
 
     [Fact]
+    public void AStageLoadsALineAfterItsSideWallsAreDetached()
+    {
+        StageCtrl ctrl = LevelPlayTests.Open(12, null);
+        FrameLoop.Step();
+        // StageInstance has taken the side walls out of the stage; stage 1 then loads stage 0's line.
+        Transform s1 = Stage(ctrl.GetComponent<LevelSaveLoader>(), 1);
+        Assert.Null(s1.Find("LevelSides"));
+        s1.GetComponent<StageSaveLoader>().loadStageFromString(LevelScene.DataText("LevelDataProduction.txt").Split('\n')[12].Split(' ')[0], 12);
+        Assert.Equal(new Vector3(1, 5, 0), s1.GetComponent<StageInstance>().spawn.localPosition);
+        Assert.Equal(2, s1.Find("Snacks").childCount);
+        Assert.Empty(Debug.errors);
+    }
+
+    [Fact]
     public void LevelTargetPastTheMergedListBuildsNoStage()
     {
         PlayerPrefs.SetInt("ltbl", 36);
