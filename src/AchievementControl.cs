@@ -103,9 +103,10 @@ public class AchievementControl : MonoBehaviour
                         if (ValuesGlobal.achievements[i].Split(';').Length >= (j + 1) * 5)
                         {
                             int maxProgress = int.Parse(ValuesGlobal.achievements[i].Split(';')[2 + j * 5]);
-                            // A tier that is already claimed is stored as -1, so with a small
-                            // increment it falls below the target and is skipped here.
-                            if (PlayerPrefs.GetInt("ap" + i + "-" + j) + getAchIncrement(i) >= maxProgress) //not done yet but will be
+                            // A tier that is already claimed is stored as -1 and skipped, as is a
+                            // tier whose tier before is not claimed yet (a card shows the first
+                            // tier not claimed).
+                            if (PlayerPrefs.GetInt("ap" + i + "-" + j) + getAchIncrement(i) >= maxProgress && PlayerPrefs.GetInt("ap" + i + "-" + j) >= 0 && (j == 0 || PlayerPrefs.GetInt("ap" + i + "-" + (j - 1)) < 0)) //not done yet but will be
                             {
 
                                 GameObject go = Instantiate(AchPrefab, content);

@@ -43,10 +43,10 @@ public class ArrowEffect : MonoBehaviour
             if (arrows[i].localPosition.y > maxDist+1)
             {
                 // The alpha is reset on wrap so an arrow back at the bottom does not flash at its
-                // old opacity.
+                // old opacity; without a StageController nothing raises it again, so it is kept.
                 arrows[i].localPosition = Vector3.zero;
                 col = arrows[i].GetComponent<SpriteRenderer>().color;
-                col.a = 0;
+                if (stageControl != null) col.a = 0;
                 arrows[i].GetComponent<SpriteRenderer>().color = col;
             }
         }

@@ -76,6 +76,8 @@ public class Domino : MonoBehaviour {
             transform.localScale = defScale;
             collision.gameObject.GetComponent<BoxCollider2D>().enabled = false;
             GetComponent<Rigidbody2D>().isKinematic = true;
+            GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+            GetComponent<Rigidbody2D>().angularVelocity = 0;
             stuck = true;
             falling = false;
         }

@@ -297,7 +297,7 @@ public class PlaceableTray : MonoBehaviour {
                     // A rotatable booster released within 0.5 units of its start counts as a tap.
                     // It turns 90 degrees and its "Rot" child turns the opposite way, so the
                     // child's net angle stays the same.
-                    if (dragged.GetComponent<Booster>().rotatable && Vector3.Distance(dragged.transform.localPosition, dragStartPos) < 0.5f) {
+                    if (dragged.GetComponent<Booster>() && dragged.GetComponent<Booster>().rotatable && Vector3.Distance(dragged.transform.localPosition, dragStartPos) < 0.5f) {
                         dragged.transform.localEulerAngles -= Vector3.back * 90;
                         dragged.transform.Find("Rot").localEulerAngles -= Vector3.forward * 90;
                     }
@@ -324,12 +324,11 @@ public class PlaceableTray : MonoBehaviour {
             Vector3 pwp = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             pwp.z = 0;
             if (dragged == null) {
-                // The loop continues after a hit, but startDragging returns early once dragged is
-                // set.
+                // The loop continues after a hit, but skips the later hits once dragged is set.
                 for (int i = 0; i < placeables.Count; i++) {
                     Transform currentObject = placeables[i];
                     Booster booster = currentObject.GetComponent<Booster>();
-                    if (Vector3.Distance(currentObject.position, pwp) < 1) {
+                    if (Vector3.Distance(currentObject.position, pwp) < 1 && dragged == null) {
                         if (extraInMix) {
                             // With extraInMix, the last placeable counts as the extra one.
                             if (i == placeables.Count - 1) {

@@ -280,7 +280,7 @@ public class Player : MonoBehaviour
             if (hashJumpTime > 1)
             {
                 stageControl.ratTypeDisplay.addonRat(type);
-                if (resting)
+                if (hasRested)
                 {
                     stageControl.restingBalls--;
                 }
@@ -1021,11 +1021,8 @@ public class Player : MonoBehaviour
                     {
                         squeezable.startSqueezing((rb.position - collision.contacts[0].point).normalized);
                         squeezeVel = rb.velocity * 1.025f;
-                        rb.velocity = Vector3.zero;
-
-                        // Because the velocity is zeroed the line before, this always sets
-                        // screenShakeTime to zero.
                         stageControl.screenShakeTime = rb.velocity.magnitude * 0.2f;
+                        rb.velocity = Vector3.zero;
 
                         rb.constraints = RigidbodyConstraints2D.FreezeAll;
                         playSound("wall");
@@ -1472,7 +1469,10 @@ public class Player : MonoBehaviour
             if (!lastLevel)
             {
                 stageControl.goalReached(type);
-                
+                if (hasRested)
+                {
+                    stageControl.restingBalls--;
+                }
             }
             gameObject.SetActive(false);
             

@@ -175,7 +175,7 @@ public class RatChooser : MonoBehaviour {
                     Vector3.Lerp(startPositions[flyingTypes[undoIndexes[i]]].position,
                                  ratTypeDisp.iconObjects[ratTypeDisp.getOrCreateTypeIndex(flyingTypes[undoIndexes[i]])].GetComponent<RectTransform>().position,
                                  undoTimes[i]) +
-                                 Vector3.up * flyCurve.Evaluate(flyingTimes[undoIndexes[i]]) * 5;
+                                 Vector3.up * flyCurve.Evaluate(undoTimes[i]) * 5;
             chosenRatIcons[undoIndexes[i]].transform.localScale = Vector3.one * (flyCurve.Evaluate(undoTimes[i]) + 0.7f);
             undoTimes[i] -= Time.deltaTime * flySpeed * 1.25f;
             if (undoTimes[i] < 0) {
@@ -196,14 +196,12 @@ public class RatChooser : MonoBehaviour {
     public void undo() {
         for (int i = max-1; i >= 0; i--) {
             if (flyingTimes[i] != 1 && !isUndoed(i)) {
-                undoIndexes.Add(i);
                 if (flyingTimes[i] == 2) {
                     if (stageCtrl.typeCounts[flyingTypes[i]] > 0) {
                         ratTypeDisp.deleteRat(flyingTypes[i]);
                     }
                     else {
-                        // This leaves without adding an undo time even though the slot index was
-                        // already queued.
+                        // Leaves before the slot is queued, so no index waits without an undo time.
                         return;
                     }
                     undoTimes.Add(1);
@@ -212,7 +210,9 @@ public class RatChooser : MonoBehaviour {
                 }
                 else {
                     undoTimes.Add(flyingTimes[i]);
+                    flyers--;
                 }
+                undoIndexes.Add(i);
                 flyingTimes[i] = 1;
                 picked--;
                 break;
@@ -230,17 +230,18 @@ public class RatChooser : MonoBehaviour {
     }
 
     /// <summary>
-    /// Looks for a free slot from index up to max, then wraps around; -1 means every slot is taken.
+    /// Looks for a free slot that is not still being undone from index up to max, then wraps around;
+    /// -1 means every slot is taken.
     /// </summary>
     void setNextIndex() {
         for (int i = index; i < max; i++) {
-            if (flyingTimes[i] == 1) {
+            if (flyingTimes[i] == 1 && !isUndoed(i)) {
                 index = i;
                 return;
             }
         }
         for (int i = 0; i < index; i++) {
-            if (flyingTimes[i] == 1) {
+            if (flyingTimes[i] == 1 && !isUndoed(i)) {
                 index = i;
                 return;
             }

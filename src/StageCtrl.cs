@@ -412,8 +412,8 @@ public class StageCtrl : MonoBehaviour {
 					break;
 				}
 			}
-			//Now check types before currentType
-			for (int i = 0; i < terStart; i++) {
+			//Now check types before currentType, only if none after it has stock
+			for (int i = 0; i < terStart && typeCounts [currentType] <= 0; i++) {
 				if (typeCounts [i] > 0) {
 					currentType = i;
 					break;
@@ -441,9 +441,9 @@ public class StageCtrl : MonoBehaviour {
 
 		swapTime = 0;
 		swapStartPos = Camera.main.transform.position;
-		// The target is the offset between the two stages' local positions, plus 10 back and 1 up,
-		// so stages must be placed so that this offset equals the camera move.
-		swapEndPos = stages [stageIndex].transform.localPosition - stages  [stageIndex - 1].transform.localPosition + (Vector3.back * 10f) + (Vector3.up);
+		// The target is the stage's offset from the first stage's local position, plus 10 back and
+		// 1 up, so the first stage must sit where the camera starts.
+		swapEndPos = stages [stageIndex].transform.localPosition - stages  [0].transform.localPosition + (Vector3.back * 10f) + (Vector3.up);
 
 		//Update the ratamount and shit
 		shooter.dotReset();

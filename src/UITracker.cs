@@ -405,6 +405,7 @@ public class UITracker : MonoBehaviour
         forcing = true;
         forceTime = 0;
         lidToOpen = lid;
+        lidOpened = false;
         if (lid==null)
         {
             metaCtrl.soundControl.playSound(metaCtrl.soundControl.woosh);

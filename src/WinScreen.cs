@@ -247,10 +247,10 @@ public class WinScreen : MonoBehaviour
             // gives 1.875, so 2; 1 of 6 gives 0.5, so 0.
             starCount = Mathf.RoundToInt(((float)stageControl.starsCollected / (float)stageControl.allStarsInLevel) * 3);
 
-            // The "sgl" key for this level holds its best stars, so 0 means it was never won
-            // before. This check and the one below must run before the best is raised further
-            // down.
-            if (PlayerPrefs.GetInt("sgl" + PlayerPrefs.GetInt("ltbl")) == 0)
+            // The "sgl" key for this level holds its best stars and is saved on the first win,
+            // even one with no stars, so a missing key means it was never won before. This check
+            // and the one below must run before the best is raised further down.
+            if (!PlayerPrefs.HasKey("sgl" + PlayerPrefs.GetInt("ltbl")))
             {
                 int toAdd = 2;
 
@@ -288,7 +288,7 @@ public class WinScreen : MonoBehaviour
                 }
             }
             
-			if(starCount > PlayerPrefs.GetInt("sgl" + PlayerPrefs.GetInt("ltbl")))
+			if(starCount > PlayerPrefs.GetInt("sgl" + PlayerPrefs.GetInt("ltbl")) || !playedAlready)
 			{
 				PlayerPrefs.SetInt ("sgl" + PlayerPrefs.GetInt("ltbl"), starCount);
 			}
@@ -598,7 +598,7 @@ public class WinScreen : MonoBehaviour
 
 		if (visualMultiplier == 3) 
 		{
-			mulText.text = "4";
+			mulText.text = "3";
 		}
 		else if (visualMultiplier == 2) {
 			mulText.text = "2";

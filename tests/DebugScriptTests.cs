@@ -172,6 +172,16 @@ public class DebugScriptTests : World
     }
 
     [Fact]
+    public void WithoutAStageControllerAnArrowKeepsItsAlphaAfterItWraps()
+    {
+        var arrows = Object.Instantiate(Kit.Pieces()[9]); // the level's arrow piece, as the editor's stages hold it
+        var arrow = arrows.transform.GetChild(0).GetComponent<SpriteRenderer>();
+        FrameLoop.Run(1.5f); // 1 unit up at speed 1, it wraps past 2
+        Assert.InRange(arrow.transform.localPosition.y, 0f, 1f);
+        Assert.Equal(1f, arrow.color.a);
+    }
+
+    [Fact]
     public void ATapOnTheResetButtonReloadsTheScene()
     {
         SceneManager.sceneBuilder = name =>

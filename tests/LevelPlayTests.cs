@@ -79,7 +79,7 @@ public class LevelPlayTests : World
     public void ARatInTheGoalOfAStageIsCarriedOverToTheNextStage()
     {
         string line = "0,4,0,0,-2,0,5,0,1,0,1,1";
-        StageCtrl stage = Open(1, "\n" + line + " " + line, 2);
+        StageCtrl stage = Open(1, "\n" + line + " " + line + " " + line, 2);
         Program.ChooseRats(stage, 0, 0);
         Program.Shoot(stage);
         RunUntil(() => stage.stageIndex == 1 && stage.swapTime >= 1, 900, "the next stage");
@@ -91,8 +91,49 @@ public class LevelPlayTests : World
         Assert.Equal(22f, Camera.main.transform.position.x, 3);
         Assert.NotNull(GameObject.Find("Backgrounds/Background1")); // BGControl turns on a background per stage
 
+        Program.Shoot(stage);
+        RunUntil(() => stage.stageIndex == 2 && stage.swapTime >= 1, 900, "the third stage");
+        Assert.Equal(44f, Camera.main.transform.position.x, 3);
+
         Assert.True(Program.PlayToEnd(stage, 900));
-        Assert.Equal(2, stage.starsCollected);
+        Assert.Equal(3, stage.starsCollected);
+    }
+
+    // Stage 1 ends with the first rat, which rested, moving again: blown about by the steam until it hops to the stash
+    // as the second rat, launched right by the booster dragged under the spawn, opens the valve on its way to the goal;
+    // or falling into the goal as the wide mover block slides away from under it. Stage 2: a shot rests, a rat is left.
+    [Theory]
+    [InlineData("0,5,0,6,1.9,0,0,0,-1,0,1,1,4,2,3.9,0,1,1,15,0,-3.07,0,1,1,6,-4,-2,-90,1,1")]
+    [InlineData("0,4,0,0,-2.5,0,8,2,1,180,3,1")]
+    public void ARatThatRestedThenMovedAgainLeavesNoRestingCountForTheNextStage(string first)
+    {
+        StageCtrl stage = Open(1, "\n" + first + " 0,4,0,6,-2,0,5,-5,1,0,1,1", 2);
+        Program.ChooseRats(stage, 0, 0);
+        ShootAndSettle(stage, 0);
+        if (stage.currentStage.boosters.childCount > 0)
+        {
+            Mouse(stage.currentStage.boosters.GetChild(0).position, true);
+            Mouse(new Vector3(0, 3.9f), true);
+            Mouse(new Vector3(0, 3.9f), false);
+            Program.Shoot(stage);
+        }
+        RunUntil(() => stage.stageIndex == 1 && stage.swapTime >= 1, 900, "the next stage");
+        Assert.Equal(0, stage.restingBalls);
+
+        ShootAndSettle(stage, 0);
+        FrameLoop.Step();
+        Assert.False(stage.readyForLoseScreen);
+    }
+
+    [Fact]
+    public void ADominoFallingFastOntoASpikeStaysPinnedOnIt()
+    {
+        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,7,3,4,0,1,1,1,3,0,0,1,1", 1);
+        Transform domino = stage.currentStage.transform.GetChild(5);
+        RunUntil(() => domino.GetComponent<Rigidbody2D>().isKinematic, 120, "the spike");
+        FrameLoop.Run(0.5f);
+        At(new Vector3(3, 0.5f), domino.position); // on the spike's tip
+        Assert.Equal(90f, domino.eulerAngles.z, 2);
     }
 
     [Fact]
@@ -155,14 +196,18 @@ public class LevelPlayTests : World
     }
 
     [Fact]
-    public void ATapOnARatTypeIconSwitchesToThatType()
+    public void ATapOnARatTypeIconSwitchesToThatTypeAndWhenItRunsOutTheTypeAfterItIsNext()
     {
-        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,5,0,1,0,1,1", 1, 1);
-        Program.ChooseRats(stage, 0, 1);
+        StageCtrl stage = Open(1, "\n0,4,0,6,-2,0,5,0,1,0,1,1", 1, 1, 1);
+        Program.ChooseRats(stage, 0, 1, 2);
         var display = GameObject.Find("UI/RatType").GetComponent<RatTypeDisplay>();
         Assert.Equal(0, stage.currentType);
         display.iconObjects[display.iconTypes.IndexOf(1)].GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
         Assert.Equal(1, stage.currentType);
+
+        Program.Shoot(stage);
+        Assert.Equal(0, stage.typeCounts[1]);
+        Assert.Equal(2, stage.currentType); // before type 0
     }
 
     [Fact]

@@ -32,6 +32,7 @@ public class WinLoseTests : World, IDisposable
 
         Assert.True(ws.GetComponent<Canvas>().enabled);
         Assert.Equal("4", ws.cheeseText.text);
+        Assert.Equal("3", ws.mulText.text); // the third star's step: 3x
         Assert.Equal(3, PlayerPrefs.GetInt("sgl0"));
         int dust = PlayerPrefs.GetInt("dust");
         Assert.InRange(dust, 84, 114); // 4 snacks, 3 stars: 4 x 3 x 7 to 9.5
@@ -143,6 +144,52 @@ public class WinLoseTests : World, IDisposable
         Assert.Equal(increments, Enumerable.Range(0, 10).Select(i => PlayerPrefs.GetInt("ap" + i + "-0")));
         // Only the tier in progress gains.
         Assert.False(PlayerPrefs.HasKey("ap4-1"));
+    }
+
+    [Fact]
+    public void AClaimedTierIsNotOfferedAgainWhenTheLevelAddsMoreThanItsTarget()
+    {
+        PlayerPrefs.SetInt("ap4-0", -1); // "Destroy 10 objects" claimed; the next tier asks 25
+        // The bomb rat lands on the brick at 0,1 and blows it up with the ten bricks around it; a plain rat then falls into the goal.
+        string bricks = string.Concat(new[] { "0,1", "-1.5,1", "1.5,1", "-2.5,1", "2.5,1", "-1.5,2.5", "1.5,2.5", "-2.5,2.5", "2.5,2.5", "-1.5,-0.5", "1.5,-0.5" }.Select(p => ",0," + p + ",0,1,1"));
+        StageCtrl stage = LevelPlayTests.Open(1, "\n0,4,0,0,-2,0" + bricks + ",5,-6,3,0,1,1", 1, 0, 0, 1);
+        Program.ChooseRats(stage, 0, 3);
+        stage.swapType(3);
+        Program.Shoot(stage);
+        RunUntil(() => stage.thingsExploded == 11 && !stage.ratActive, 900, "the bomb");
+        Assert.True(Program.PlayToEnd(stage, 900));
+        WinScreen ws = Counted();
+
+        Assert.Equal(-1, PlayerPrefs.GetInt("ap4-0"));
+        Assert.Equal(11, PlayerPrefs.GetInt("ap4-1"));
+        Achievement card = Assert.Single(Cards(ws), c => c.type == 4);
+        Assert.Equal(1, card.achLevel);
+        Assert.False(card.isDone());
+    }
+
+    [Fact]
+    public void ALevelWonWithNoStarsCountsAsWonWhenReplayed()
+    {
+        string line = "\n" + Straight + ",5,-6,0,0,1,1,5,-6,1,0,1,1,5,-6,2,0,1,1,5,-6,3,0,1,1,5,-6,4,0,1,1"; // 1 of 6 snacks: no star
+        StageCtrl stage = LevelPlayTests.Open(1, line, 1);
+        Program.ChooseRats(stage, 0);
+        Assert.True(Program.PlayToEnd(stage, 900));
+        Assert.False(Counted().playedAlready);
+        Assert.Equal(3, PlayerPrefs.GetInt("highestlevel"));
+        PlayerPrefs.SetInt("highestlevel", 6); // the next levels played
+        PlayerPrefs.SetInt("ltbl", 1);
+        PlayerPrefs.SetInt("dust", 0);
+
+        SceneManager.LoadScene("LevelBase");
+        FrameLoop.Step();
+        stage = Object.FindObjectOfType<StageCtrl>();
+        Program.ChooseRats(stage, 0);
+        Assert.True(Program.PlayToEnd(stage, 900));
+        WinScreen ws = Counted();
+        Assert.True(ws.playedAlready);
+        Assert.Equal(6, PlayerPrefs.GetInt("highestlevel"));
+        Assert.Empty(Cards(ws));
+        Assert.Equal(1, PlayerPrefs.GetInt("ap0-0"));
     }
 
     // The win screen once it has counted up the snacks and the dust earned (the tests start with no dust).
