@@ -256,7 +256,7 @@ public class NearUsers : MonoBehaviour
 		return true;
 	}
 
-	static bool takesPart()
+	public static bool takesPart()
 	{
 		string name = PlayerPrefs.GetString("username");
 		return name != string.Empty && name != "spectator" && PlayerPrefs.GetInt("pi") >= 1;

@@ -160,8 +160,8 @@ public class ProfileButton : MonoBehaviour
             return;
         }
 
-        // A player with no icon chosen ("pi" 0, as Cancel leaves it) takes no part and keeps "---".
-        if (nearUsers.users.Count == 0 || PlayerPrefs.GetInt("pi") < 1)
+        // A player who takes no part (no icon chosen, "pi" 0 as Cancel leaves it, or a spectator) keeps "---".
+        if (nearUsers.users.Count == 0 || !NearUsers.takesPart())
         {
             return;
         }
