@@ -154,7 +154,7 @@ public class GeneratorDummie : MonoBehaviour
     {
         if (collision.gameObject.tag == "Booster")
         {
-            bool canGo = false;
+            bool alreadyVisited = false;
 
             foreach (GameObject visitedBooster in visitedBoosters)
             {
@@ -162,10 +162,10 @@ public class GeneratorDummie : MonoBehaviour
                 // the dummy cannot loop through one booster.
                 if (Vector3.Distance(visitedBooster.transform.position, collision.gameObject.transform.position) < 0.1f)
                 {
-                    canGo = true;
+                    alreadyVisited = true;
                 }
             }
-            if (!canGo)
+            if (!alreadyVisited)
             {
                 if (starFly)
                 {
