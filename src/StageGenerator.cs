@@ -1442,11 +1442,11 @@ public class StageGenerator : MonoBehaviour
             for (int i = 0; i < trys; i++)
             {
                 string[] fTInfo = contents[target].Split(","[0]);
-                float[] tasks = new float[fTInfo.Length];
+                float[] values = new float[fTInfo.Length];
 
                 for (int j = 0; j < fTInfo.Length; j++)
                 {
-                    tasks[j] = float.Parse(fTInfo[j], CultureInfo.InvariantCulture);
+                    values[j] = float.Parse(fTInfo[j], CultureInfo.InvariantCulture);
                 }
                 int localObjects = Mathf.RoundToInt(fTInfo.Length / 6f);
                 // Acceptance odds fall as objects grows toward amountOfStuff * 130, so fewer extra
@@ -1456,7 +1456,7 @@ public class StageGenerator : MonoBehaviour
                 {
                     // Non-floating records are skipped with chance preferFloatingStuff, and the
                     // loop is extended by one try.
-                    if (Random.Range(0f, 1f) < preferFloatingStuff && tasks[0] != 0)
+                    if (Random.Range(0f, 1f) < preferFloatingStuff && values[0] != 0)
                     {
                         getNewTarget(length, contents);
                         trys++;

@@ -189,18 +189,18 @@ public class StageSaveLoader : MonoBehaviour
             if (typeIndex == 6 || typeIndex == 11 || typeIndex == 13)
                 parent = boosterParent;
 
-            GameObject objectChange = Instantiate(prefabs[typeIndex], parent);
+            GameObject newObject = Instantiate(prefabs[typeIndex], parent);
             // Local z is set to 1 here, and enforceIntegrity later flattens the world z to 0.
-            objectChange.transform.localPosition = Vector3.right * param[i + 1] + Vector3.up * param[i + 2] + Vector3.forward;
-            objectChange.transform.eulerAngles = Vector3.forward * param[i + 3];
-            objectChange.transform.localScale = Vector3.right * param[i + 4] + Vector3.up * param[i + 5] + Vector3.forward;
+            newObject.transform.localPosition = Vector3.right * param[i + 1] + Vector3.up * param[i + 2] + Vector3.forward;
+            newObject.transform.eulerAngles = Vector3.forward * param[i + 3];
+            newObject.transform.localScale = Vector3.right * param[i + 4] + Vector3.up * param[i + 5] + Vector3.forward;
 
             // For index 1, and for index 3 outside generation, the first child is moved to the
             // shared helmet parent, keeping its world position, and its circle collider is
             // enabled.
             if(typeIndex == 1 || (typeIndex == 3 && !isGeneration)) //helmet
             {
-                Transform hel = objectChange.transform.GetChild(0);
+                Transform hel = newObject.transform.GetChild(0);
                 hel.SetParent(helmetParent, true);
                 hel.GetComponent<CircleCollider2D>().enabled = true;
             }
@@ -217,17 +217,17 @@ public class StageSaveLoader : MonoBehaviour
             Transform trayInstance = transform.Find("PlaceableTray");
             for (int i = 0; i < trayInstance.childCount; i++)
             {
-                Transform same = trayInstance.GetChild(i);
+                Transform piece = trayInstance.GetChild(i);
 
-                placeToNewPos(same);
+                placeToNewPos(piece);
                 // Tries at most ten extra random spots. If all of them overlap, the piece stays at
                 // the last spot tried.
                 int circularProtection = 10;
                 while (circularProtection > 0)
                 {
-                    if (singularOverLapCheck(same.transform.position, 1.5f))
+                    if (singularOverLapCheck(piece.transform.position, 1.5f))
                     {
-                        placeToNewPos(same);
+                        placeToNewPos(piece);
                         circularProtection--;
                     }
                     else
@@ -289,25 +289,25 @@ public class StageSaveLoader : MonoBehaviour
             if (typeIndex == 6 || typeIndex == 11 || typeIndex == 13)
                 parent = boosterParent;
 
-            GameObject objectChange = Instantiate(prefabs[typeIndex], parent);
-            objectChange.transform.localPosition = Vector3.right * param[i + 1] + Vector3.up * param[i + 2] + Vector3.forward;
-            objectChange.transform.eulerAngles = Vector3.forward * param[i + 3];
-            objectChange.transform.localScale = Vector3.right * param[i + 4] + Vector3.up * param[i + 5] + Vector3.forward;
+            GameObject newObject = Instantiate(prefabs[typeIndex], parent);
+            newObject.transform.localPosition = Vector3.right * param[i + 1] + Vector3.up * param[i + 2] + Vector3.forward;
+            newObject.transform.eulerAngles = Vector3.forward * param[i + 3];
+            newObject.transform.localScale = Vector3.right * param[i + 4] + Vector3.up * param[i + 5] + Vector3.forward;
         }
         if (shuffle)
         {
             Transform trayInstance = transform.Find("PlaceableTray");
             for (int i = 0; i < trayInstance.childCount; i++)
             {
-                Transform same = trayInstance.GetChild(i);
+                Transform piece = trayInstance.GetChild(i);
 
-                placeToNewPos(same);
+                placeToNewPos(piece);
                 int circularProtection = 10;
                 while (circularProtection > 0)
                 {
-                    if (singularOverLapCheck(same.transform.position, 1.5f))
+                    if (singularOverLapCheck(piece.transform.position, 1.5f))
                     {
-                        placeToNewPos(same);
+                        placeToNewPos(piece);
                         circularProtection--;
                     }
                     else
