@@ -233,8 +233,7 @@ public class GeneratorTool : MonoBehaviour
 
     private string[] readFile()
     {
-        string[] lines = System.IO.File.ReadAllLines(fileName);
-        return lines;
+        return System.IO.File.ReadAllLines(fileName);
     }
 
     public int getObjectType(GameObject target)

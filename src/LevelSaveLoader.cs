@@ -161,8 +161,7 @@ public class LevelSaveLoader : MonoBehaviour {
     }
 
     private string[] readMainFile() {
-        string[] lines = File.ReadAllLines(levelFilePath);
-        return lines;
+        return File.ReadAllLines(levelFilePath);
     }
 
     /// <summary>
@@ -189,8 +188,7 @@ public class LevelSaveLoader : MonoBehaviour {
             // Splitting on '\n' alone leaves any '\r' at the end of each line.
             string[] linesLevel = levelFileProduction.text.Split("\n"[0]);
             string[] linesStages = stageFile.text.Split("\n"[0]);
-            var arrsize = (linesLevel.Length + Mathf.FloorToInt(linesStages.Length / 2f));
-            string[] allLines = new string[arrsize];
+            string[] allLines = new string[linesLevel.Length + Mathf.FloorToInt(linesStages.Length / 2f)];
             for (int i = 0; i < linesLevel.Length; i++) {
                 allLines[i] = linesLevel[i];
             }

@@ -1304,9 +1304,7 @@ public class StageGenerator : MonoBehaviour
     /// </summary>
     void spawnBooster(int variance = 0)
     {
-        GameObject prefab = boosterPrefab;
-        prefab = nextBoosterPrefab;
-        GameObject newBooster = GameObject.Instantiate(prefab, tray.transform);
+        GameObject newBooster = GameObject.Instantiate(nextBoosterPrefab, tray.transform);
         boosters.Add(newBooster);
         if (checkPoints.Count - 1 != indexCheckPoint)
         {
