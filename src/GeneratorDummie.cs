@@ -139,7 +139,7 @@ public class GeneratorDummie : MonoBehaviour
                 
             // Fast impacts, above 8.8 units per second and at least 0.4 s apart, briefly freeze
             // the dummy before releasing it.
-            if (rb.velocity.magnitude > 8.8f && lastSqueeze > 0.4f)
+            if (rb.velocity.magnitude > ValuesGlobal.speedTresholdForSqueeze && lastSqueeze > ValuesGlobal.squeezeCooldown)
             {
                 lastSqueeze = 0;
                 squeezeVel = rb.velocity * 1.05f;

@@ -144,7 +144,7 @@ public class StageGenerator : MonoBehaviour
         }
         else
         {
-            Time.timeScale = 7f / 8f;
+            Time.timeScale = ValuesGlobal.defaultTimeScale;
         }
 
         // endlessTime doubles as a state flag. After a failure it is set to -1, and after a save
@@ -1355,7 +1355,7 @@ public class StageGenerator : MonoBehaviour
         // The dummy starts 0.52 units along the spawn's down axis, moving at 11.5 * 1.05 = 12.075
         // units/s.
         currentTestRat = GameObject.Instantiate(testRatPrefab, spawn.transform.position + spawn.transform.up * -0.52f, new Quaternion(0, 0, 0, 0));
-        currentTestRat.GetComponent<Rigidbody2D>().velocity = -spawn.transform.up * 11.5f * 1.05f;
+        currentTestRat.GetComponent<Rigidbody2D>().velocity = -spawn.transform.up * ValuesGlobal.spawnVelocity * 1.05f;
         currentTestRat.GetComponent<GeneratorDummie>().sg = this;
         // Every dummy gets its own route list. currentRouteIndex always points at the newest one.
         dummyRoutes.Add(new List<Vector3>());
