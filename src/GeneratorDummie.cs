@@ -139,7 +139,7 @@ public class GeneratorDummie : MonoBehaviour
                 
             // Fast impacts, above 8.8 units per second and at least 0.4 s apart, briefly freeze
             // the dummy before releasing it.
-            if (rb.velocity.magnitude > 8.8f && lastSqueeze > 0.4f)
+            if (rb.velocity.magnitude > ValuesGlobal.speedTresholdForSqueeze && lastSqueeze > ValuesGlobal.squeezeCooldown)
             {
                 lastSqueeze = 0;
                 squeezeVel = rb.velocity * 1.05f;
@@ -154,7 +154,7 @@ public class GeneratorDummie : MonoBehaviour
     {
         if (collision.gameObject.tag == "Booster")
         {
-            bool canGo = false;
+            bool alreadyVisited = false;
 
             foreach (GameObject visitedBooster in visitedBoosters)
             {
@@ -162,10 +162,10 @@ public class GeneratorDummie : MonoBehaviour
                 // the dummy cannot loop through one booster.
                 if (Vector3.Distance(visitedBooster.transform.position, collision.gameObject.transform.position) < 0.1f)
                 {
-                    canGo = true;
+                    alreadyVisited = true;
                 }
             }
-            if (!canGo)
+            if (!alreadyVisited)
             {
                 if (starFly)
                 {

@@ -144,7 +144,7 @@ public class StageGenerator : MonoBehaviour
         }
         else
         {
-            Time.timeScale = 7f / 8f;
+            Time.timeScale = ValuesGlobal.defaultTimeScale;
         }
 
         // endlessTime doubles as a state flag. After a failure it is set to -1, and after a save
@@ -1304,9 +1304,7 @@ public class StageGenerator : MonoBehaviour
     /// </summary>
     void spawnBooster(int variance = 0)
     {
-        GameObject prefab = boosterPrefab;
-        prefab = nextBoosterPrefab;
-        GameObject newBooster = GameObject.Instantiate(prefab, tray.transform);
+        GameObject newBooster = GameObject.Instantiate(nextBoosterPrefab, tray.transform);
         boosters.Add(newBooster);
         if (checkPoints.Count - 1 != indexCheckPoint)
         {
@@ -1357,7 +1355,7 @@ public class StageGenerator : MonoBehaviour
         // The dummy starts 0.52 units along the spawn's down axis, moving at 11.5 * 1.05 = 12.075
         // units/s.
         currentTestRat = GameObject.Instantiate(testRatPrefab, spawn.transform.position + spawn.transform.up * -0.52f, new Quaternion(0, 0, 0, 0));
-        currentTestRat.GetComponent<Rigidbody2D>().velocity = -spawn.transform.up * 11.5f * 1.05f;
+        currentTestRat.GetComponent<Rigidbody2D>().velocity = -spawn.transform.up * ValuesGlobal.spawnVelocity * 1.05f;
         currentTestRat.GetComponent<GeneratorDummie>().sg = this;
         // Every dummy gets its own route list. currentRouteIndex always points at the newest one.
         dummyRoutes.Add(new List<Vector3>());
@@ -1442,11 +1440,11 @@ public class StageGenerator : MonoBehaviour
             for (int i = 0; i < trys; i++)
             {
                 string[] fTInfo = contents[target].Split(","[0]);
-                float[] tasks = new float[fTInfo.Length];
+                float[] values = new float[fTInfo.Length];
 
                 for (int j = 0; j < fTInfo.Length; j++)
                 {
-                    tasks[j] = float.Parse(fTInfo[j], CultureInfo.InvariantCulture);
+                    values[j] = float.Parse(fTInfo[j], CultureInfo.InvariantCulture);
                 }
                 int localObjects = Mathf.RoundToInt(fTInfo.Length / 6f);
                 // Acceptance odds fall as objects grows toward amountOfStuff * 130, so fewer extra
@@ -1456,7 +1454,7 @@ public class StageGenerator : MonoBehaviour
                 {
                     // Non-floating records are skipped with chance preferFloatingStuff, and the
                     // loop is extended by one try.
-                    if (Random.Range(0f, 1f) < preferFloatingStuff && tasks[0] != 0)
+                    if (Random.Range(0f, 1f) < preferFloatingStuff && values[0] != 0)
                     {
                         getNewTarget(length, contents);
                         trys++;
