@@ -59,7 +59,7 @@ public class CheeseDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 
 			GameObject canvas = GameObject.Find ("Main");
 
-			dragObj = GameObject.Instantiate (cheeseobj)as GameObject;
+			dragObj = GameObject.Instantiate (cheeseobj);
 			dragObj.transform.position = (Vector3)pointerdata.position;
 			startPos = (Vector3)pointerdata.position;
 			dragObj.transform.SetParent (canvas.transform);

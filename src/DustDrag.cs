@@ -53,7 +53,7 @@ public class DustDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 		}
 		jumpTime = -1f;
 
-		dragObj = GameObject.Instantiate (dustObj, canvas.transform)as GameObject;
+		dragObj = GameObject.Instantiate (dustObj, canvas.transform);
 
 		// The copy is shown at three times size while dragging.
 		dragObj.transform.localScale *= 3f;
