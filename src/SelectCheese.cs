@@ -239,10 +239,9 @@ public class SelectCheese : MonoBehaviour {
 		}
 
 		if (atLeastOne) {
-			int finishCostTemp=getTotalBuildingCost();
 			// Finish-now fee is 60% of the cost of what is building, e.g. prices 10 and 15 give
 			// RoundToInt(15) = 15.
-			boostCost=Mathf.RoundToInt(finishCostTemp*0.6f);
+			boostCost=Mathf.RoundToInt(getTotalBuildingCost()*0.6f);
 			finishCost.text=""+boostCost;
 		}
 	}
@@ -468,10 +467,9 @@ public class SelectCheese : MonoBehaviour {
 			}
 		}
 
-		int finishCostTemp=getTotalBuildingCost();
 		// Fee is worked out before dust is taken, from what is building now, including slots that
 		// were already running.
-		boostCost=Mathf.RoundToInt(finishCostTemp*0.6f);
+		boostCost=Mathf.RoundToInt(getTotalBuildingCost()*0.6f);
 		finishCost.text=""+boostCost;
 
 		dustIcon.SetActive(false);
