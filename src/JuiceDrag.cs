@@ -78,7 +78,7 @@ public class JuiceDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
 
         // Only containers 0 to 3 are checked, so target needs at least four entries. The first
         // free one in range wins.
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < SelectCheese.containerCount; i++)
         {
             if (Vector3.Distance(pointerdata.position, target[i].position) < 80 && factory.checkIfContFree(i))
             {

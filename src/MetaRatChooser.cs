@@ -23,12 +23,12 @@ public class MetaRatChooser : MonoBehaviour
         ratIcons = gt.ratIcons;
         resetRatInfo();
         // Ten icon slots are placed 38 units apart to match the pick limit of 10.
-        chosenRatIcons = new Image[10];
-        for (int i = 0; i < 10; i++)
+        chosenRatIcons = new Image[ValuesGlobal.maxRatLoad];
+        for (int i = 0; i < ValuesGlobal.maxRatLoad; i++)
         {
             GameObject obj = Instantiate(ratIconPrefab);
             obj.transform.SetParent(ratIconParent.transform, false);
-            obj.transform.GetComponent<RectTransform>().anchoredPosition += Vector2.right * 38f * i;
+            obj.transform.GetComponent<RectTransform>().anchoredPosition += Vector2.right * ValuesGlobal.chosenRatDistance * i;
             chosenRatIcons[i] = obj.GetComponent<Image>();
         }
     }
@@ -45,7 +45,7 @@ public class MetaRatChooser : MonoBehaviour
             playButton.enabled = true;
         }
         // Picks are ignored when that rat type has none left or all 10 slots are used.
-        if(ratAvailable[type] > 0 && index < 10)
+        if(ratAvailable[type] > 0 && index < ValuesGlobal.maxRatLoad)
         {
             ratAvailable[type]--;
             chosenRatIcons[index].enabled = true;
@@ -74,7 +74,7 @@ public class MetaRatChooser : MonoBehaviour
 
     void textUpdate()
     {
-        pickCounter.text = "" + index + "/" + 10;
+        pickCounter.text = "" + index + "/" + ValuesGlobal.maxRatLoad;
         for (int i = 0; i < ratAvailable.Length; i++)
         {
             ratTexts[i].text = "" + ratAvailable[i];
