@@ -83,14 +83,14 @@ public class MetaTutorial : MonoBehaviour
     bool illegalPlacing;
     void Update()
     {
-        float spawnSpeed = 1f;
+        float pointerScale = 1f;
         if(pointerType == 1)
         {
-            spawnSpeed = 1f;
+            pointerScale = 1f;
         }
         // This is the curve time per second for the pointer's grow and shrink. At 3.5, a full grow
         // takes about 0.29 seconds.
-        float spawnSpeed2 = 3.5f;
+        float spawnSpeed = 3.5f;
         if (!isFactory && sd.currentScreen == "meta")
         {
             #region advice text
@@ -159,7 +159,7 @@ public class MetaTutorial : MonoBehaviour
             {
                 #region MoveTut start
                 transform.position = tutorialStartPos.position + Vector3.down * 40f;
-                transform.localScale *= spawnSpeed;
+                transform.localScale *= pointerScale;
                 hasStartedMoveTut = true;
                 #endregion
             }
@@ -201,28 +201,28 @@ public class MetaTutorial : MonoBehaviour
             {
                 if (tutTime < 1f && !hasEndedMoveTut && !shrinkingFinger)
                 {
-                    transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(tutTime) * spawnSpeed;
-                    tutTime += Time.unscaledDeltaTime * spawnSpeed2;
+                    transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(tutTime) * pointerScale;
+                    tutTime += Time.unscaledDeltaTime * spawnSpeed;
                 }
                 else if (hasEndedMoveTut)
                 {
-                    transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(tutTime) * spawnSpeed;
-                    tutTime -= Time.unscaledDeltaTime * spawnSpeed2;
+                    transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(tutTime) * pointerScale;
+                    tutTime -= Time.unscaledDeltaTime * spawnSpeed;
                     if (tutTime < 0f)
                     {
                     }
                 }
                 else if (shrinkingFinger)
                 {
-                    transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(tutTime) * spawnSpeed;
-                    tutTime -= Time.unscaledDeltaTime * spawnSpeed2;
+                    transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(tutTime) * pointerScale;
+                    tutTime -= Time.unscaledDeltaTime * spawnSpeed;
                     // After a full shrink the pointer jumps back to the start and grows again.
                     // This loops until two cheeses have been dragged.
                     if (tutTime < 0f)
                     {
                         shrinkingFinger = false;
                         transform.position = tutorialStartPos.position + Vector3.down * 40f;
-                        transform.localScale *= spawnSpeed;
+                        transform.localScale *= pointerScale;
 
                         if (control.doubleCheeseDragged)
                         {
@@ -265,7 +265,7 @@ public class MetaTutorial : MonoBehaviour
                 {
                     hasStartedPlayTut = true;
                     
-                    transform.localScale *= spawnSpeed;
+                    transform.localScale *= pointerScale;
                     // The bob scales with screen height. At 1920 pixels, the pointer rests 96
                     // below the target and dips up to about 137 further, at 2 curve units per
                     // second.
@@ -277,8 +277,8 @@ public class MetaTutorial : MonoBehaviour
                     {
                         if (shrinkingFinger)
                         {
-                            transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(pointSpawnTime) * spawnSpeed;
-                            pointSpawnTime -= Time.unscaledDeltaTime * spawnSpeed2;
+                            transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(pointSpawnTime) * pointerScale;
+                            pointSpawnTime -= Time.unscaledDeltaTime * spawnSpeed;
                             if (pointSpawnTime < 0f)
                             {
                                 hasEndedPlayTut = true;
@@ -286,8 +286,8 @@ public class MetaTutorial : MonoBehaviour
                         }
                         else
                         {
-                            transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(pointSpawnTime) * spawnSpeed;
-                            pointSpawnTime += Time.unscaledDeltaTime * spawnSpeed2;
+                            transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(pointSpawnTime) * pointerScale;
+                            pointSpawnTime += Time.unscaledDeltaTime * spawnSpeed;
                         }
                     }
                     else
@@ -393,7 +393,7 @@ public class MetaTutorial : MonoBehaviour
                     {
                         #region MoveTut start
                         transform.position = tutorialStartPos.position + Vector3.down * 40f;
-                        transform.localScale *= spawnSpeed;
+                        transform.localScale *= pointerScale;
                         hasStartedMoveTut = true;
                         #endregion
                     }
@@ -405,7 +405,7 @@ public class MetaTutorial : MonoBehaviour
                     {
                         #region MoveTut start
                         transform.position = tutorialStartPos.position + Vector3.down * 40f;
-                        transform.localScale *= spawnSpeed;
+                        transform.localScale *= pointerScale;
                         hasStartedMoveTut = true;
                         #endregion
                     }
@@ -415,13 +415,13 @@ public class MetaTutorial : MonoBehaviour
                 {
                     if (tutTime < 1f && !hasEndedMoveTut && !shrinkingFinger)
                     {
-                        transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(tutTime) * spawnSpeed;
-                        tutTime += Time.unscaledDeltaTime * spawnSpeed2;
+                        transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(tutTime) * pointerScale;
+                        tutTime += Time.unscaledDeltaTime * spawnSpeed;
                     }
                     else if (hasEndedMoveTut)
                     {
-                        transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(tutTime) * spawnSpeed;
-                        tutTime -= Time.unscaledDeltaTime * spawnSpeed2;
+                        transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(tutTime) * pointerScale;
+                        tutTime -= Time.unscaledDeltaTime * spawnSpeed;
                         if (tutTime < 0f)
                         {
                             transform.position = tutorialStartPos.position;
@@ -431,8 +431,8 @@ public class MetaTutorial : MonoBehaviour
                     }
                     else if (shrinkingFinger)
                     {
-                        transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(tutTime) * spawnSpeed;
-                        tutTime -= Time.unscaledDeltaTime * spawnSpeed2;
+                        transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(tutTime) * pointerScale;
+                        tutTime -= Time.unscaledDeltaTime * spawnSpeed;
                         if (tutTime < 0f)
                         {
                             shrinkingFinger = false;
@@ -489,7 +489,7 @@ public class MetaTutorial : MonoBehaviour
                     {
                         hasStartedPlayTut = true;
 
-                        transform.localScale *= spawnSpeed;
+                        transform.localScale *= pointerScale;
                         pointStartPos = transform.localPosition;
                     }
                     if (hasStartedPlayTut)
@@ -498,8 +498,8 @@ public class MetaTutorial : MonoBehaviour
                         {
                             if (shrinkingFinger)
                             {
-                                transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(pointSpawnTime) * spawnSpeed;
-                                pointSpawnTime -= Time.unscaledDeltaTime * spawnSpeed2;
+                                transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(pointSpawnTime) * pointerScale;
+                                pointSpawnTime -= Time.unscaledDeltaTime * spawnSpeed;
                                 if (pointSpawnTime < 0f)
                                 {
                                     // Deactivating does not stop this method. The flag below is
@@ -511,8 +511,8 @@ public class MetaTutorial : MonoBehaviour
                             }
                             else
                             {
-                                transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(pointSpawnTime) * spawnSpeed;
-                                pointSpawnTime += Time.unscaledDeltaTime * spawnSpeed2;
+                                transform.localScale = Vector3.one * tutSpawnCurve.Evaluate(pointSpawnTime) * pointerScale;
+                                pointSpawnTime += Time.unscaledDeltaTime * spawnSpeed;
                             }
                         }
                         else
