@@ -73,16 +73,16 @@ public class AchievementControlMeta : MonoBehaviour
         }
 
         // The height counts every row, a last row with one card too.
-        float challenge = achList.Count * 10 + Mathf.CeilToInt(achList.Count / 2f) * 420 + 20;
+        float contentHeight = achList.Count * 10 + Mathf.CeilToInt(achList.Count / 2f) * 420 + 20;
 
         RectTransform thisRT = content.GetComponent<RectTransform>();
 
-        thisRT.sizeDelta = Vector2.right * thisRT.sizeDelta.x + Vector2.up * challenge;
+        thisRT.sizeDelta = Vector2.right * thisRT.sizeDelta.x + Vector2.up * contentHeight;
 
         content.GetComponent<RectTransform>().sizeDelta = thisRT.sizeDelta;
         foreach (Achievement ach in achList) {
             Vector3 pos = ach.GetComponent<RectTransform>().anchoredPosition;
-            pos.y += challenge / 2;
+            pos.y += contentHeight / 2;
             ach.GetComponent<RectTransform>().anchoredPosition = pos;
         }
 
