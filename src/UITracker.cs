@@ -201,7 +201,7 @@ public class UITracker : MonoBehaviour
                         if (PlayerPrefs.GetInt("sgl" + (wentDownOnLevel - 2)) > 0 || wentDownOnLevel == 1)
                         {
                             levelTapped = true;
-                            int currentLevel = -1;
+                            int rewardIndex = -1;
                             // If the level is listed in rewards, it collects that reward instead
                             // of loading. The entry becomes -1 so the reward is asked for only
                             // once.
@@ -209,11 +209,11 @@ public class UITracker : MonoBehaviour
                             {
                                 if (wentDownOnLevel == rewards[i])
                                 {
-                                    currentLevel = i;
+                                    rewardIndex = i;
                                 }
                             }
                             sd.metacontrol.playButtonSound();
-                            if (currentLevel == -1)
+                            if (rewardIndex == -1)
                             {
                                 // Stored zero-based. moveToLastLevelLoaded adds 1 back to find the
                                 // child.
@@ -222,8 +222,8 @@ public class UITracker : MonoBehaviour
                             }
                             else
                             {
-                                levelRewards.askToCollect(currentLevel);
-                                rewards[currentLevel] = -1;
+                                levelRewards.askToCollect(rewardIndex);
+                                rewards[rewardIndex] = -1;
                             }
                         }
                     }
@@ -452,7 +452,7 @@ public class UITracker : MonoBehaviour
     {
         int currentLevel = -1;
         Vector3 viewPos1 = currentMousePos;
-        bool firstOger = false;
+        bool skippedFirst = false;
         for(int i = 0; i < levelRewards.stickerObjects.Count; i++)
         {
 
@@ -460,9 +460,9 @@ public class UITracker : MonoBehaviour
             viewPosi.z = 0;
             if (Vector3.Distance(viewPosi, currentMousePos) < 50)
             {
-                if (!firstOger)
+                if (!skippedFirst)
                 {
-                    firstOger = true;
+                    skippedFirst = true;
                     continue;
                 }
                 return levelRewards.stickerObjects[i].GetComponent<PlayerIcon>().position;
