@@ -165,8 +165,7 @@ public class UITracker : MonoBehaviour
 
         // Maps main's y to world units, e.g. -800 gives 0 and 0 gives 10. It is the negative of
         // the camera y set at the end of Update, so these children keep a fixed world height.
-        Vector3 yTarget = Vector3.up * ((800 + main.anchoredPosition3D.y) / 80);
-        yParent.transform.localPosition = yTarget;
+        yParent.transform.localPosition = Vector3.up * ((800 + main.anchoredPosition3D.y) / 80);
 
         // Input, lights and parallax run only on the levels screen while metaCtrl is not moving.
         if (sd.currentScreen == "levels" && !metaCtrl.moving)
