@@ -165,8 +165,7 @@ public class UITracker : MonoBehaviour
 
         // Maps main's y to world units, e.g. -800 gives 0 and 0 gives 10. It is the negative of
         // the camera y set at the end of Update, so these children keep a fixed world height.
-        Vector3 yTarget = Vector3.up * ((800 + main.anchoredPosition3D.y) / 80);
-        yParent.transform.localPosition = yTarget;
+        yParent.transform.localPosition = Vector3.up * ((800 + main.anchoredPosition3D.y) / 80);
 
         // Input, lights and parallax run only on the levels screen while metaCtrl is not moving.
         if (sd.currentScreen == "levels" && !metaCtrl.moving)
@@ -201,7 +200,7 @@ public class UITracker : MonoBehaviour
                         if (PlayerPrefs.GetInt("sgl" + (wentDownOnLevel - 2)) > 0 || wentDownOnLevel == 1)
                         {
                             levelTapped = true;
-                            int currentLevel = -1;
+                            int rewardIndex = -1;
                             // If the level is listed in rewards, it collects that reward instead
                             // of loading. The entry becomes -1 so the reward is asked for only
                             // once.
@@ -209,11 +208,11 @@ public class UITracker : MonoBehaviour
                             {
                                 if (wentDownOnLevel == rewards[i])
                                 {
-                                    currentLevel = i;
+                                    rewardIndex = i;
                                 }
                             }
                             sd.metacontrol.playButtonSound();
-                            if (currentLevel == -1)
+                            if (rewardIndex == -1)
                             {
                                 // Stored zero-based. moveToLastLevelLoaded adds 1 back to find the
                                 // child.
@@ -222,8 +221,8 @@ public class UITracker : MonoBehaviour
                             }
                             else
                             {
-                                levelRewards.askToCollect(currentLevel);
-                                rewards[currentLevel] = -1;
+                                levelRewards.askToCollect(rewardIndex);
+                                rewards[rewardIndex] = -1;
                             }
                         }
                     }
@@ -452,7 +451,7 @@ public class UITracker : MonoBehaviour
     {
         int currentLevel = -1;
         Vector3 viewPos1 = currentMousePos;
-        bool firstOger = false;
+        bool skippedFirst = false;
         for(int i = 0; i < levelRewards.stickerObjects.Count; i++)
         {
 
@@ -460,9 +459,9 @@ public class UITracker : MonoBehaviour
             viewPosi.z = 0;
             if (Vector3.Distance(viewPosi, currentMousePos) < 50)
             {
-                if (!firstOger)
+                if (!skippedFirst)
                 {
-                    firstOger = true;
+                    skippedFirst = true;
                     continue;
                 }
                 return levelRewards.stickerObjects[i].GetComponent<PlayerIcon>().position;
