@@ -39,8 +39,7 @@ public class BasicPainting : MonoBehaviour
          // The pixels only reach the GPU after Apply.
          tmpTexture.Apply();
 
-         Sprite sprite = Sprite.Create(tmpTexture, new Rect(0, 0, tmpTexture.width, tmpTexture.height), Vector2.right*0.5f + Vector2.up*0.5f);
-        GetComponent<SpriteRenderer>().sprite = sprite;
+         GetComponent<SpriteRenderer>().sprite = Sprite.Create(tmpTexture, new Rect(0, 0, tmpTexture.width, tmpTexture.height), Vector2.right*0.5f + Vector2.up*0.5f);
 
     }
 }

@@ -186,10 +186,9 @@ public class CameraZoomWin : MonoBehaviour
 
     void zoom(float moveSpeed, float zoomPlus)
     {
-        // t is 0 at 2.2 units from the goal and rises as the player nears it; it is capped at 0.81
+        // zoomTime is 0 at 2.2 units from the goal and rises as the player nears it; it is capped at 0.81
         // so the camera never lands fully on the goal.
-        float t = (2.2f - stageControl.distanceToWin) / 2.2f;
-        zoomTime = t;
+        zoomTime = (2.2f - stageControl.distanceToWin) / 2.2f;
         if (zoomTime > 0.81f)
         {
             zoomTime = 0.81f;

@@ -43,8 +43,7 @@ public class Glow : MonoBehaviour {
                 if (sc.playerSucked || sc.playerSuckedNotLast) {
                     if (sc.currentStage == si) {
                         startedBrighten = true;
-                        Color c = sprite.color;
-                        alphaStart = c.a;
+                        alphaStart = sprite.color.a;
                     }
                 }
             }

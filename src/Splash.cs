@@ -19,8 +19,7 @@ public class Splash : MonoBehaviour {
         transform.SetParent(target.transform, true);
         // The mask uses the target's whole texture, with the pivot taken from this object's local
         // position and x scaled by 1.8.
-        Sprite newSprite = Sprite.Create(maskTex, new Rect(0, 0, maskTex.width, maskTex.height), Vector2.right * transform.localPosition.x * 1.8f + Vector2.up * transform.localPosition.y);
-        mask.sprite = newSprite;
+        mask.sprite = Sprite.Create(maskTex, new Rect(0, 0, maskTex.width, maskTex.height), Vector2.right * transform.localPosition.x * 1.8f + Vector2.up * transform.localPosition.y);
     }
 
     void Update () {
