@@ -59,18 +59,18 @@ public class CameraZoomWin : MonoBehaviour
         {
             // The slow-motion zoom starts within 2.2 units of the goal, and only on the last
             // stage.
-            if (stageControl.distanceToWin < 2.2f)
+            if (stageControl.distanceToWin < ValuesGlobal.winEffectStartDistance)
             {
                 if (stageControl.currentStage == stageControl.stages[stageControl.stages.Length - 1])
                 {
                     zoom(0.7f, 0);
 
-                    preRotTime = (2.2f - stageControl.distanceToWin) / 2.2f;
+                    preRotTime = (ValuesGlobal.winEffectStartDistance - stageControl.distanceToWin) / ValuesGlobal.winEffectStartDistance;
 
                     // The time scale falls quickly as the player closes in and is floored at
                     // 0.115; at distance 2.0 this gives 0.875 - 0.0909 * 20, about -0.94, so the
                     // floor applies.
-                    float zoomT = 0.875f - (2.2f - stageControl.distanceToWin) / 2.2f * 20;
+                    float zoomT = ValuesGlobal.defaultTimeScale - (ValuesGlobal.winEffectStartDistance - stageControl.distanceToWin) / ValuesGlobal.winEffectStartDistance * 20;
                     if (zoomT < 0.115f)
                     {
                         zoomT = 0.115f;
@@ -88,7 +88,7 @@ public class CameraZoomWin : MonoBehaviour
             // A scale at or below 0.1 is left alone, so a paused game stays paused.
             if (Time.timeScale > 0.1f)
             {
-                Time.timeScale = 0.875f;
+                Time.timeScale = ValuesGlobal.defaultTimeScale;
             }
 
             //Reset Normal
@@ -119,7 +119,7 @@ public class CameraZoomWin : MonoBehaviour
 
         if (stageControl.playerSucked && !stageControl.playerInGoal)
         {
-            if (Time.timeScale < 0.875f)
+            if (Time.timeScale < ValuesGlobal.defaultTimeScale)
             {
                 Time.timeScale += Time.unscaledDeltaTime * 4;
             }
@@ -136,7 +136,7 @@ public class CameraZoomWin : MonoBehaviour
 
         if (stageControl.playerInGoal && !hasStartedWinSpawn)
         {
-            goalPos = Vector3.right * stageControl.currentStage.goal.position.x + Vector3.up * stageControl.currentStage.goal.position.y + stageControl.currentStage.goal.up * -0.52f + Vector3.back * 10;
+            goalPos = Vector3.right * stageControl.currentStage.goal.position.x + Vector3.up * stageControl.currentStage.goal.position.y + stageControl.currentStage.goal.up * ValuesGlobal.goalTargetLift + Vector3.back * 10;
 
             transform.Rotate(Vector3.forward * suckTime * 46);
 
@@ -150,9 +150,9 @@ public class CameraZoomWin : MonoBehaviour
 
             if (suckTime > 1)
             {
-                if (Time.timeScale < 0.875f)
+                if (Time.timeScale < ValuesGlobal.defaultTimeScale)
                 {
-                    Time.timeScale = 0.875f;
+                    Time.timeScale = ValuesGlobal.defaultTimeScale;
                 }
 
                 stageControl.disableStages();
@@ -188,7 +188,7 @@ public class CameraZoomWin : MonoBehaviour
     {
         // zoomTime is 0 at 2.2 units from the goal and rises as the player nears it; it is capped at 0.81
         // so the camera never lands fully on the goal.
-        zoomTime = (2.2f - stageControl.distanceToWin) / 2.2f;
+        zoomTime = (ValuesGlobal.winEffectStartDistance - stageControl.distanceToWin) / ValuesGlobal.winEffectStartDistance;
         if (zoomTime > 0.81f)
         {
             zoomTime = 0.81f;

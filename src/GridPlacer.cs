@@ -16,7 +16,7 @@ public class GridPlacer : MonoBehaviour {
     /// </summary>
     private void Update() {
         count++;
-        if (!Application.isPlaying && count == 10) {
+        if (!Application.isPlaying && count == ValuesGlobal.gridUpdateInterval) {
             count = 0;
             setObjectsToGrid();
         }

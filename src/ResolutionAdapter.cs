@@ -92,7 +92,7 @@ public class ResolutionAdapter : MonoBehaviour
 	{
 		Vector2 res = getResolution();
 
-		return (800f / res.y);
+		return (ValuesGlobal.screenHeight / res.y);
 	}
 
 	/// <summary>

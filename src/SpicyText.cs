@@ -28,7 +28,7 @@ public class SpicyText : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
         // Forces a global time scale of 0.875 every frame while this text exists.
-        Time.timeScale = 0.875f;
+        Time.timeScale = ValuesGlobal.defaultTimeScale;
         // Unscaled time, so the text keeps cycling at about every 0.5 seconds whatever the time
         // scale.
         lastTextChange += Time.unscaledDeltaTime * 0.6f;
