@@ -330,7 +330,7 @@ public class StageCtrl : MonoBehaviour {
 
 		// The dummy starts 0.8 units along the spawn's down side at the shot speed of 11.5, so its
 		// trail draws the path a shot would take.
-		GameObject newDummy = (GameObject)Instantiate(dummyPrefab, currentStage.spawn.transform.position - (currentStage.spawn.transform.up*0.8f),  dummyPrefab.transform.rotation);
+		GameObject newDummy = Instantiate(dummyPrefab, currentStage.spawn.transform.position - (currentStage.spawn.transform.up*0.8f),  dummyPrefab.transform.rotation);
 		lastTrail.Add( newDummy.transform.Find("Trail").GetComponent<Trail>());
 		newDummy.GetComponent<Rigidbody2D>().velocity = (-currentStage.spawn.transform.up*11.5f);
 

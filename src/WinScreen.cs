@@ -245,7 +245,7 @@ public class WinScreen : MonoBehaviour
 
             // Stars out of three from the share of snacks collected, rounded half to even: 5 of 8
             // gives 1.875, so 2; 1 of 6 gives 0.5, so 0.
-            starCount = Mathf.RoundToInt(((float)stageControl.starsCollected / (float)stageControl.allStarsInLevel) * 3);
+            starCount = Mathf.RoundToInt(((float)stageControl.starsCollected / stageControl.allStarsInLevel) * 3);
 
             // The "sgl" key for this level holds its best stars and is saved on the first win,
             // even one with no stars, so a missing key means it was never won before. This check
@@ -345,13 +345,13 @@ public class WinScreen : MonoBehaviour
 				grave.transform.localScale = Vector3.zero;
 				grave.transform.SetParent (graveParent.transform);
 				// Graves sit 30 apart and are moved left by half the total width of all graves.
-				grave.GetComponent<RectTransform> ().anchoredPosition = positionModifier + (Vector2.right * (float)i * graveInterval) - (Vector2.right*stageControl.deadRatTypes.Count*graveInterval/2);
+				grave.GetComponent<RectTransform> ().anchoredPosition = positionModifier + (Vector2.right * i * graveInterval) - (Vector2.right*stageControl.deadRatTypes.Count*graveInterval/2);
 				// Each dead rat type indexes the grave sprites and must be within their range.
 				grave.GetComponent<Image> ().sprite = ratGraves[stageControl.deadRatTypes[i]];
 				graves.Add (grave);
 				// Each grave starts a third of a unit later than the one before, so grave 3 waits
 				// from -1 until 0 before it grows.
-				graveTimes.Add((-(float)i/(float)3));
+				graveTimes.Add((-(float)i/3));
 
 			}
 
