@@ -24,12 +24,8 @@ public class CollisionCheck : MonoBehaviour
     /// </summary>
     public Vector3 solvePosition()
     {
-        Vector3 solved;
-
         Vector3 placeablePos = stageControl.currentStage.transform.GetChild(closestBlock).position;
-        solved = placeablePos + (transform.position - placeablePos).normalized * 0.85f * 1.1f;
-
-        return solved;
+        return placeablePos + (transform.position - placeablePos).normalized * 0.85f * 1.1f;
     }
 
     /// <summary>

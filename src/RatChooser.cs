@@ -115,8 +115,7 @@ public class RatChooser : MonoBehaviour {
                     startPos = new Vector3(transform.position.x, transform.position.y, transform.position.z);
                 }
                 Quaternion target = Quaternion.Euler(Vector3.back * 40);
-                Vector3 dir = Vector3.up;
-                Vector3 result = target * dir;
+                Vector3 result = target * Vector3.up;
                 transform.position = Vector3.Lerp(startPos, startPos + result * 10, 1 - squeezeTime);
                 transform.eulerAngles = Vector3.forward * rotCurve.Evaluate(1 - squeezeTime) * 130;
                 transform.localScale = Vector3.one * squeezeCurve.Evaluate(squeezeTime);
