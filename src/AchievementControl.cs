@@ -178,17 +178,17 @@ public class AchievementControl : MonoBehaviour
 
                 // The content height covers every card plus gaps; the shift by half of it below
                 // moves the cards from centre-relative to top-relative positions.
-                float challenge = achList.Count * 20 + achList.Count * 300 + 20;
+                float contentHeight = achList.Count * 20 + achList.Count * 300 + 20;
 
-                RectTransform thisRT = content.GetComponent<RectTransform>();
+                RectTransform contentRT = content.GetComponent<RectTransform>();
 
-                thisRT.sizeDelta = Vector2.right * thisRT.sizeDelta.x + Vector2.up * challenge;
+                contentRT.sizeDelta = Vector2.right * contentRT.sizeDelta.x + Vector2.up * contentHeight;
 
-                content.GetComponent<RectTransform>().sizeDelta = thisRT.sizeDelta;
+                content.GetComponent<RectTransform>().sizeDelta = contentRT.sizeDelta;
                 foreach (Achievement ach in achList)
                 {
                     Vector3 pos = ach.GetComponent<RectTransform>().anchoredPosition;
-                    pos.y += challenge / 2;
+                    pos.y += contentHeight / 2;
                     ach.GetComponent<RectTransform>().anchoredPosition = pos;
                 }
             }

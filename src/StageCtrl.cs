@@ -399,21 +399,21 @@ public class StageCtrl : MonoBehaviour {
 
 			// Searches from the type after the current one up to 4, then wraps to 0; with no stock
 			// anywhere currentType is left as it was, possibly 5.
-			int terStart;
+			int searchStart;
 			if (currentType < 5) {
-				terStart = currentType;
+				searchStart = currentType;
 			} else {
-				terStart = 0;
+				searchStart = 0;
 			}
 			//Prioritize types after currentType
-			for (int i = terStart; i < 5; i++) {
+			for (int i = searchStart; i < 5; i++) {
 				if (typeCounts [i] > 0) {
 					currentType = i;
 					break;
 				}
 			}
 			//Now check types before currentType, only if none after it has stock
-			for (int i = 0; i < terStart && typeCounts [currentType] <= 0; i++) {
+			for (int i = 0; i < searchStart && typeCounts [currentType] <= 0; i++) {
 				if (typeCounts [i] > 0) {
 					currentType = i;
 					break;
