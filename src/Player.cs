@@ -214,7 +214,7 @@ public class Player : MonoBehaviour
             moveHistory *= 0.94f;
         }
 
-        if (moveHistory < 26)
+        if (moveHistory < ValuesGlobal.disableRatTreshold)
         {
             faceUpdate("rest");
             if (!resting)
@@ -310,7 +310,7 @@ public class Player : MonoBehaviour
 
         // lastHitTime runs 1.85 times faster for type 1, so its hit face reverts after about 0.18
         // s rather than 0.33 s.
-        if (spriteType == 2 && lastHitTime > 0.33f)
+        if (spriteType == 2 && lastHitTime > ValuesGlobal.playerHitAnimationLength)
         {
             faceUpdate("fly");
         }
@@ -457,9 +457,9 @@ public class Player : MonoBehaviour
         {
             // The target point is 0.52 units along the goal's up axis. The same offset is used in
             // died() and suckIntoGoal.
-            distanceToGoal = Vector3.Distance(transform.position, stageControl.currentStage.goal.position - stageControl.currentStage.goal.up * -0.52f);
+            distanceToGoal = Vector3.Distance(transform.position, stageControl.currentStage.goal.position - stageControl.currentStage.goal.up * ValuesGlobal.goalTargetLift);
 
-            if (distanceToGoal < 2.2f && goalEffectTime < 2.9f)
+            if (distanceToGoal < ValuesGlobal.winEffectStartDistance && goalEffectTime < 2.9f)
             {
                 stageControl.distanceToWin = distanceToGoal;
 
@@ -529,7 +529,7 @@ public class Player : MonoBehaviour
         {
             if (!inBooster && !squeezed)
             {
-                rb.velocity = rb.velocity.normalized * 11.5f * 1.1f;
+                rb.velocity = rb.velocity.normalized * ValuesGlobal.spawnVelocity * 1.1f;
             }
         }
     }
@@ -645,10 +645,10 @@ public class Player : MonoBehaviour
 
         stageControl.ratActive = false;
 
-        distanceToGoal = Vector3.Distance(transform.position, stageControl.currentStage.goal.position - stageControl.currentStage.goal.up * -0.52f);
+        distanceToGoal = Vector3.Distance(transform.position, stageControl.currentStage.goal.position - stageControl.currentStage.goal.up * ValuesGlobal.goalTargetLift);
 
         // If it dies inside the goal-effect range, the win-distance display is reset.
-        if (distanceToGoal < 2.2f && goalEffectTime < 2.9f)
+        if (distanceToGoal < ValuesGlobal.winEffectStartDistance && goalEffectTime < 2.9f)
         {
             stageControl.distanceToWin = 100;
         }
@@ -1013,7 +1013,7 @@ public class Player : MonoBehaviour
                 }
                 // Hard hit: the body is frozen, its velocity is saved with a 2.5% boost and the
                 // squeeze animation plays. release() restores the velocity afterwards.
-                if (rb.velocity.magnitude > 8.8f)
+                if (rb.velocity.magnitude > ValuesGlobal.speedTresholdForSqueeze)
                 {
                     spawnEffect(collision.contacts[0].point, false);
 
@@ -1101,7 +1101,7 @@ public class Player : MonoBehaviour
         Splatter spl = Instantiate(splatterPrefab, pos, Quaternion.identity);
         spl.splatColor = Color.Lerp(colors[type], Color.black, 0.35f);
         spl.transform.SetParent(parent, true);
-        spl.GetComponent<SpriteRenderer>().sortingOrder = 210;
+        spl.GetComponent<SpriteRenderer>().sortingOrder = ValuesGlobal.splatterOrder;
         spl.transform.localScale *= 0.7f;
     }
 
@@ -1459,11 +1459,11 @@ public class Player : MonoBehaviour
 
         // Eases the character toward the goal point (3 times deltaTime per frame) while shrinking
         // it; it is finished once within 0.1 units.
-        transform.position = Vector3.Lerp(transform.position, stageControl.currentStage.goal.position - stageControl.currentStage.goal.up * -0.52f, 3 * Time.deltaTime);
+        transform.position = Vector3.Lerp(transform.position, stageControl.currentStage.goal.position - stageControl.currentStage.goal.up * ValuesGlobal.goalTargetLift, 3 * Time.deltaTime);
         transform.Rotate(Vector3.forward * spinStart * Time.deltaTime);
         transform.localScale *= 1 - Time.deltaTime * 1.5f;
 
-        if(Vector3.Distance(transform.position, stageControl.currentStage.goal.position - stageControl.currentStage.goal.up * -0.52f) < 0.1f)
+        if(Vector3.Distance(transform.position, stageControl.currentStage.goal.position - stageControl.currentStage.goal.up * ValuesGlobal.goalTargetLift) < 0.1f)
         {
             stageControl.playerInGoal = lastLevel;
             if (!lastLevel)
