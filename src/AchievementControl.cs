@@ -209,7 +209,7 @@ public class AchievementControl : MonoBehaviour
 
                 // One bar step happens each time lastInc passes 1.31; lastInc grows by deltaTime
                 // times the increment, so a larger increment steps the bar faster.
-                if (achievemntMoveTime >= 1 && lastInc > 1.31f) //inc bar even future acvements
+                if (achievemntMoveTime >= 1 && lastInc > ValuesGlobal.achievementIncrementInterval) //inc bar even future acvements
                 {
                     lastInc = 0;
 

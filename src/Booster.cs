@@ -43,11 +43,11 @@ public class Booster : MonoBehaviour {
 				anim.speed=0;
 			
 				if(boosterType==1){
-					power=14.5f;
+					power=ValuesGlobal.boosterOne;
 				}
 				if(boosterType==2){//VERTICAL
 	
-					power=10.5f;
+					power=ValuesGlobal.boosterTwo;
 				}
 			}
 		}

@@ -25,7 +25,7 @@ public class CollisionCheck : MonoBehaviour
     public Vector3 solvePosition()
     {
         Vector3 placeablePos = stageControl.currentStage.transform.GetChild(closestBlock).position;
-        return placeablePos + (transform.position - placeablePos).normalized * 0.85f * 1.1f;
+        return placeablePos + (transform.position - placeablePos).normalized * ValuesGlobal.hitBoxDistance * 1.1f;
     }
 
     /// <summary>

@@ -269,12 +269,12 @@ public class PlaceableTray : MonoBehaviour {
             Vector3 pwp = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             pwp.z = 0;
             // Keeps the offset recorded at grab time, so the object does not jump to the finger.
-            Vector3 tpwp = pwp + Vector3.up * 0 + startDragDifference;
+            Vector3 tpwp = pwp + Vector3.up * ValuesGlobal.liftBlockFromMouse + startDragDifference;
             Vector3 ltpwp = tpwp - transform.position;
             // Illegal within 0.85 of the nearest block, or outside x -7 to 7 and y -2.6 to 5
             // relative to the tray. The object is parked off-screen, the cross shown and the trail
             // turned off.
-            if (dragged.GetComponent<CollisionCheck>().getNearestBlock(tpwp) < 0.85f || ltpwp.x < -7 || ltpwp.x > 7 || ltpwp.y < -2.6f || ltpwp.y > 5) {
+            if (dragged.GetComponent<CollisionCheck>().getNearestBlock(tpwp) < ValuesGlobal.hitBoxDistance || ltpwp.x < -7 || ltpwp.x > 7 || ltpwp.y < -2.6f || ltpwp.y > 5) {
                 cross.transform.position = tpwp;
                 dragged.transform.position = Vector3.right * 1000;
                 illegalPlacing = true;

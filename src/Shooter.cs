@@ -38,7 +38,7 @@ public class Shooter : MonoBehaviour {
             // Spawns 0.8 units along the spawn point's down axis and launches at 11.5 units per
             // second the same way.
             GameObject pl = Instantiate(player, stageControl.currentStage.spawn.transform.position - stageControl.currentStage.spawn.transform.up * 0.8f, player.transform.rotation);
-            pl.GetComponent<Rigidbody2D>().velocity = -stageControl.currentStage.spawn.transform.up * 11.5f;
+            pl.GetComponent<Rigidbody2D>().velocity = -stageControl.currentStage.spawn.transform.up * ValuesGlobal.spawnVelocity;
             pl.GetComponent<Player>().stageControl = stageControl;
             pl.GetComponent<Player>().type = ratType;
             lastSpawned = pl;

@@ -202,7 +202,7 @@ public class StageCtrl : MonoBehaviour {
 					firstLevel = false;
 					// Play resumes at 0.875 rather than 1, which is also the speed used after the
 					// tutorial.
-					Time.timeScale = 0.875f;
+					Time.timeScale = ValuesGlobal.defaultTimeScale;
 				}
 			}
 		}
@@ -221,11 +221,11 @@ public class StageCtrl : MonoBehaviour {
 
 
 			//I STILL DON'T KNOW WHY BUT ALL THE SHAKE STUFF NEEDS TO BE 2D
-			Camera.main.transform.position =  defCamPos + StageCtrl.Shake2D( 0.35f, 0.992f, 2, 0.1f, 10f, 0.4f, 2, (1f - (screenShakeTime/8) + randomAddon));
-			screenShakeAmount -= (2)*Time.deltaTime;
+			Camera.main.transform.position =  defCamPos + StageCtrl.Shake2D( 0.35f, 0.992f, 2, 0.1f, 10f, 0.4f, 2, (1f - (screenShakeTime/ValuesGlobal.screenShakeSpeed) + randomAddon));
+			screenShakeAmount -= ValuesGlobal.screenShakeAmountDecrease*Time.deltaTime;
 
 
-			screenShakeTime -= Time.deltaTime*8;
+			screenShakeTime -= Time.deltaTime*ValuesGlobal.screenShakeSpeed;
 
 			if(screenShakeTime < 0){
 				Camera.main.transform.position = defCamPos;
@@ -332,7 +332,7 @@ public class StageCtrl : MonoBehaviour {
 		// trail draws the path a shot would take.
 		GameObject newDummy = Instantiate(dummyPrefab, currentStage.spawn.transform.position - (currentStage.spawn.transform.up*0.8f),  dummyPrefab.transform.rotation);
 		lastTrail.Add( newDummy.transform.Find("Trail").GetComponent<Trail>());
-		newDummy.GetComponent<Rigidbody2D>().velocity = (-currentStage.spawn.transform.up*11.5f);
+		newDummy.GetComponent<Rigidbody2D>().velocity = (-currentStage.spawn.transform.up*ValuesGlobal.spawnVelocity);
 
 
 
