@@ -386,7 +386,7 @@ public class AchievementControl : MonoBehaviour
                 return ws.stageControl.deadRatTypes.Count;
             case 7:
                 // Counts 1 only if rat types 0 through 4 are all still in play.
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < ValuesGlobal.ratTypeCount; i++)
                 {
                     bool hasAlive = false;
                     foreach (int rat in ws.stageControl.ratsInPlayTypes)

@@ -541,7 +541,7 @@ public class Player : MonoBehaviour
     {
         int totalRats = 0;
    
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < ValuesGlobal.ratTypeCount; i++)
         {
             totalRats += PlayerPrefs.GetInt("rs" + i);
         }

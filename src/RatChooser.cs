@@ -81,7 +81,7 @@ public class RatChooser : MonoBehaviour {
         // Ten slots, matching max; pickRat also caps index at 10.
         chosenRatIcons = new Image[10];
         // Sized for five stock types; startPositions must not have more than five entries.
-        ratImages = new Image[5];
+        ratImages = new Image[ValuesGlobal.ratTypeCount];
         flyingTimes = new float[10];
         flyingTypes = new int[10];
         for (int i = 0; i < 10; i++) {

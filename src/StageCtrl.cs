@@ -94,7 +94,7 @@ public class StageCtrl : MonoBehaviour {
 		starControl = GameObject.Find("UI/Stars").GetComponent<StarCount>();
 	
 		helCollParent = GameObject.Find ("HelmetParent").transform;
-		ratTypesInGoal = new int[5];
+		ratTypesInGoal = new int[ValuesGlobal.ratTypeCount];
 		//StageInstances loaded automatically through child amount:
 		stages = new StageInstance[transform.childCount];
 		for(int i = 0; i < transform.childCount; i++){
@@ -106,7 +106,7 @@ public class StageCtrl : MonoBehaviour {
 		}
 		currentStage = stages[stageIndex];
 
-		typeCounts = new int[5];
+		typeCounts = new int[ValuesGlobal.ratTypeCount];
 
 
 		if(GameObject.Find("Cross")){
@@ -366,7 +366,7 @@ public class StageCtrl : MonoBehaviour {
 
 	public void checkTotalCount(){
 		totalCount = 0;
-		for(int i = 0; i < 5; i++){
+		for(int i = 0; i < ValuesGlobal.ratTypeCount; i++){
 			totalCount += typeCounts[i];
 		}
 	}
@@ -400,13 +400,13 @@ public class StageCtrl : MonoBehaviour {
 			// Searches from the type after the current one up to 4, then wraps to 0; with no stock
 			// anywhere currentType is left as it was, possibly 5.
 			int searchStart;
-			if (currentType < 5) {
+			if (currentType < ValuesGlobal.ratTypeCount) {
 				searchStart = currentType;
 			} else {
 				searchStart = 0;
 			}
 			//Prioritize types after currentType
-			for (int i = searchStart; i < 5; i++) {
+			for (int i = searchStart; i < ValuesGlobal.ratTypeCount; i++) {
 				if (typeCounts [i] > 0) {
 					currentType = i;
 					break;
@@ -453,7 +453,7 @@ public class StageCtrl : MonoBehaviour {
 		ballsInGoal = 0;
 		playerSuckedNotLast = false;
 		soundControl.playSound(soundControl.stageTransition);
-		for(int i = 0; i < 5; i++){
+		for(int i = 0; i < ValuesGlobal.ratTypeCount; i++){
 			ratTypesInGoal[i] = 0;
 
 		}
@@ -461,7 +461,7 @@ public class StageCtrl : MonoBehaviour {
 		//Prevents the bug if there's no  NEXT type in the sequence
 		if(typeCounts [currentType] <= 0){
 
-			for(int i = 0; i < 5; i++){
+			for(int i = 0; i < ValuesGlobal.ratTypeCount; i++){
 				if(typeCounts [i] > 0){
 					currentType = i;
 					break;
@@ -476,7 +476,7 @@ public class StageCtrl : MonoBehaviour {
 
 	void reload(){
 
-		for(int i = 0; i < 5; i++){
+		for(int i = 0; i < ValuesGlobal.ratTypeCount; i++){
 			typeCounts[i] += ratTypesInGoal[i];
 		}
 
