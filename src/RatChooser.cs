@@ -68,7 +68,7 @@ public class RatChooser : MonoBehaviour {
             stageCtrl.firstLevel = true;
         }
 
-        max = 10;
+        max = ValuesGlobal.maxRatLoad;
 
         undoIndexes = new List<int>();
         undoTimes = new List<float>();
@@ -79,12 +79,12 @@ public class RatChooser : MonoBehaviour {
         resetRatInfo();
 
         // Ten slots, matching max; pickRat also caps index at 10.
-        chosenRatIcons = new Image[10];
+        chosenRatIcons = new Image[ValuesGlobal.maxRatLoad];
         // Sized for five stock types; startPositions must not have more than five entries.
         ratImages = new Image[ValuesGlobal.ratTypeCount];
-        flyingTimes = new float[10];
-        flyingTypes = new int[10];
-        for (int i = 0; i < 10; i++) {
+        flyingTimes = new float[ValuesGlobal.maxRatLoad];
+        flyingTypes = new int[ValuesGlobal.maxRatLoad];
+        for (int i = 0; i < ValuesGlobal.maxRatLoad; i++) {
             GameObject newRatIcon = Instantiate(ratIconPrefab, ratTypeDisp.transform);
             chosenRatIcons[i] = newRatIcon.GetComponent<Image>();
             // Starting at 1 marks every slot as free for setNextIndex and undo.
@@ -271,7 +271,7 @@ public class RatChooser : MonoBehaviour {
             return;
         }
         // ratAvailable must hold the type; a slot of -1 has already been turned away above.
-        if (ratAvailable[type] > 0 && index < 10) {
+        if (ratAvailable[type] > 0 && index < ValuesGlobal.maxRatLoad) {
             ratAvailable[type]--;
             picked++;
             chosenRatIcons[index].enabled = true;
