@@ -178,17 +178,17 @@ public class AchievementControl : MonoBehaviour
 
                 // The content height covers every card plus gaps; the shift by half of it below
                 // moves the cards from centre-relative to top-relative positions.
-                float challenge = achList.Count * 20 + achList.Count * 300 + 20;
+                float contentHeight = achList.Count * 20 + achList.Count * 300 + 20;
 
-                RectTransform thisRT = content.GetComponent<RectTransform>();
+                RectTransform contentRT = content.GetComponent<RectTransform>();
 
-                thisRT.sizeDelta = Vector2.right * thisRT.sizeDelta.x + Vector2.up * challenge;
+                contentRT.sizeDelta = Vector2.right * contentRT.sizeDelta.x + Vector2.up * contentHeight;
 
-                content.GetComponent<RectTransform>().sizeDelta = thisRT.sizeDelta;
+                content.GetComponent<RectTransform>().sizeDelta = contentRT.sizeDelta;
                 foreach (Achievement ach in achList)
                 {
                     Vector3 pos = ach.GetComponent<RectTransform>().anchoredPosition;
-                    pos.y += challenge / 2;
+                    pos.y += contentHeight / 2;
                     ach.GetComponent<RectTransform>().anchoredPosition = pos;
                 }
             }
@@ -209,7 +209,7 @@ public class AchievementControl : MonoBehaviour
 
                 // One bar step happens each time lastInc passes 1.31; lastInc grows by deltaTime
                 // times the increment, so a larger increment steps the bar faster.
-                if (achievemntMoveTime >= 1 && lastInc > 1.31f) //inc bar even future acvements
+                if (achievemntMoveTime >= 1 && lastInc > ValuesGlobal.achievementIncrementInterval) //inc bar even future acvements
                 {
                     lastInc = 0;
 
@@ -386,7 +386,7 @@ public class AchievementControl : MonoBehaviour
                 return ws.stageControl.deadRatTypes.Count;
             case 7:
                 // Counts 1 only if rat types 0 through 4 are all still in play.
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < ValuesGlobal.ratTypeCount; i++)
                 {
                     bool hasAlive = false;
                     foreach (int rat in ws.stageControl.ratsInPlayTypes)

@@ -94,7 +94,7 @@ public class StageCtrl : MonoBehaviour {
 		starControl = GameObject.Find("UI/Stars").GetComponent<StarCount>();
 	
 		helCollParent = GameObject.Find ("HelmetParent").transform;
-		ratTypesInGoal = new int[5];
+		ratTypesInGoal = new int[ValuesGlobal.ratTypeCount];
 		//StageInstances loaded automatically through child amount:
 		stages = new StageInstance[transform.childCount];
 		for(int i = 0; i < transform.childCount; i++){
@@ -106,7 +106,7 @@ public class StageCtrl : MonoBehaviour {
 		}
 		currentStage = stages[stageIndex];
 
-		typeCounts = new int[5];
+		typeCounts = new int[ValuesGlobal.ratTypeCount];
 
 
 		if(GameObject.Find("Cross")){
@@ -202,7 +202,7 @@ public class StageCtrl : MonoBehaviour {
 					firstLevel = false;
 					// Play resumes at 0.875 rather than 1, which is also the speed used after the
 					// tutorial.
-					Time.timeScale = 0.875f;
+					Time.timeScale = ValuesGlobal.defaultTimeScale;
 				}
 			}
 		}
@@ -221,11 +221,11 @@ public class StageCtrl : MonoBehaviour {
 
 
 			//I STILL DON'T KNOW WHY BUT ALL THE SHAKE STUFF NEEDS TO BE 2D
-			Camera.main.transform.position =  defCamPos + StageCtrl.Shake2D( 0.35f, 0.992f, 2, 0.1f, 10f, 0.4f, 2, (1f - (screenShakeTime/8) + randomAddon));
-			screenShakeAmount -= (2)*Time.deltaTime;
+			Camera.main.transform.position =  defCamPos + StageCtrl.Shake2D( 0.35f, 0.992f, 2, 0.1f, 10f, 0.4f, 2, (1f - (screenShakeTime/ValuesGlobal.screenShakeSpeed) + randomAddon));
+			screenShakeAmount -= ValuesGlobal.screenShakeAmountDecrease*Time.deltaTime;
 
 
-			screenShakeTime -= Time.deltaTime*8;
+			screenShakeTime -= Time.deltaTime*ValuesGlobal.screenShakeSpeed;
 
 			if(screenShakeTime < 0){
 				Camera.main.transform.position = defCamPos;
@@ -330,9 +330,9 @@ public class StageCtrl : MonoBehaviour {
 
 		// The dummy starts 0.8 units along the spawn's down side at the shot speed of 11.5, so its
 		// trail draws the path a shot would take.
-		GameObject newDummy = (GameObject)Instantiate(dummyPrefab, currentStage.spawn.transform.position - (currentStage.spawn.transform.up*0.8f),  dummyPrefab.transform.rotation);
+		GameObject newDummy = Instantiate(dummyPrefab, currentStage.spawn.transform.position - (currentStage.spawn.transform.up*0.8f),  dummyPrefab.transform.rotation);
 		lastTrail.Add( newDummy.transform.Find("Trail").GetComponent<Trail>());
-		newDummy.GetComponent<Rigidbody2D>().velocity = (-currentStage.spawn.transform.up*11.5f);
+		newDummy.GetComponent<Rigidbody2D>().velocity = (-currentStage.spawn.transform.up*ValuesGlobal.spawnVelocity);
 
 
 
@@ -366,7 +366,7 @@ public class StageCtrl : MonoBehaviour {
 
 	public void checkTotalCount(){
 		totalCount = 0;
-		for(int i = 0; i < 5; i++){
+		for(int i = 0; i < ValuesGlobal.ratTypeCount; i++){
 			totalCount += typeCounts[i];
 		}
 	}
@@ -399,21 +399,21 @@ public class StageCtrl : MonoBehaviour {
 
 			// Searches from the type after the current one up to 4, then wraps to 0; with no stock
 			// anywhere currentType is left as it was, possibly 5.
-			int terStart;
-			if (currentType < 5) {
-				terStart = currentType;
+			int searchStart;
+			if (currentType < ValuesGlobal.ratTypeCount) {
+				searchStart = currentType;
 			} else {
-				terStart = 0;
+				searchStart = 0;
 			}
 			//Prioritize types after currentType
-			for (int i = terStart; i < 5; i++) {
+			for (int i = searchStart; i < ValuesGlobal.ratTypeCount; i++) {
 				if (typeCounts [i] > 0) {
 					currentType = i;
 					break;
 				}
 			}
 			//Now check types before currentType, only if none after it has stock
-			for (int i = 0; i < terStart && typeCounts [currentType] <= 0; i++) {
+			for (int i = 0; i < searchStart && typeCounts [currentType] <= 0; i++) {
 				if (typeCounts [i] > 0) {
 					currentType = i;
 					break;
@@ -453,7 +453,7 @@ public class StageCtrl : MonoBehaviour {
 		ballsInGoal = 0;
 		playerSuckedNotLast = false;
 		soundControl.playSound(soundControl.stageTransition);
-		for(int i = 0; i < 5; i++){
+		for(int i = 0; i < ValuesGlobal.ratTypeCount; i++){
 			ratTypesInGoal[i] = 0;
 
 		}
@@ -461,7 +461,7 @@ public class StageCtrl : MonoBehaviour {
 		//Prevents the bug if there's no  NEXT type in the sequence
 		if(typeCounts [currentType] <= 0){
 
-			for(int i = 0; i < 5; i++){
+			for(int i = 0; i < ValuesGlobal.ratTypeCount; i++){
 				if(typeCounts [i] > 0){
 					currentType = i;
 					break;
@@ -476,7 +476,7 @@ public class StageCtrl : MonoBehaviour {
 
 	void reload(){
 
-		for(int i = 0; i < 5; i++){
+		for(int i = 0; i < ValuesGlobal.ratTypeCount; i++){
 			typeCounts[i] += ratTypesInGoal[i];
 		}
 
