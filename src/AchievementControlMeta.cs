@@ -75,11 +75,11 @@ public class AchievementControlMeta : MonoBehaviour
         // The height counts every row, a last row with one card too.
         float contentHeight = achList.Count * 10 + Mathf.CeilToInt(achList.Count / 2f) * 420 + 20;
 
-        RectTransform thisRT = content.GetComponent<RectTransform>();
+        RectTransform contentRT = content.GetComponent<RectTransform>();
 
-        thisRT.sizeDelta = Vector2.right * thisRT.sizeDelta.x + Vector2.up * contentHeight;
+        contentRT.sizeDelta = Vector2.right * contentRT.sizeDelta.x + Vector2.up * contentHeight;
 
-        content.GetComponent<RectTransform>().sizeDelta = thisRT.sizeDelta;
+        content.GetComponent<RectTransform>().sizeDelta = contentRT.sizeDelta;
         foreach (Achievement ach in achList) {
             Vector3 pos = ach.GetComponent<RectTransform>().anchoredPosition;
             pos.y += contentHeight / 2;
